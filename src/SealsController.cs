@@ -1,0 +1,2 @@
+public class SealsController : Singleton<SealsController> {
+}

@@ -1,0 +1,6 @@
+public class SortingLayers {
+	public const string MovingChip = "MovingChip";
+
+	public const string OverAll = "GMOverAll";
+	public const string ScreenLock = "GMScreenLock";
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class TutorialQuestChainsIntro : TutorialBase
+{
+    protected override void OnBeforeStepAnimation()
+    {
+        base.OnBeforeStepAnimation();
+
+        if (CurrentTutorialStep == 1)
+        {
+            EnableLockAndBlocker();
+        }
+        else if (CurrentTutorialStep == 3)
+        {
+            DisableBlocker();
+        }
+    }
+}
