@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using SmartLocalization;
-using BraviNor.PlatformUtils;
+using static BraviNor.PlatformUtils;
 
 
 public class AboutPopup : PopupBase {

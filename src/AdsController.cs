@@ -2,18 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public interface IFSAdsProvider
-{
-    void CacheFSAd(string levelTitle);
-    bool ShowFSAd(string levelTitle, Action callback);
-}
-
-public interface IVideoAdsProvider
-{
-    void PrepareVideoAd();
-    void ShowVideoAd(Action<bool, bool> callback); 
-}
-
 /// <summary>
 /// Front end over all ad networks: tries the preferred provider first, then the others in list
 /// order.

@@ -34,18 +34,18 @@ public class ChestElement : ScrollElement
     }
 
     /// <summary>
-    /// Relies on the enum order: states at or above ReceivedLockedByLevel count as found.
+    /// Relies on the enum order: states at or above Found count as found.
     /// </summary>
     protected override bool JustFound()
     {
-        return _chest.State >= AddContentState.ReceivedLockedByLevel;
+        return _chest.State >= AddContentState.Found;
     }
 
     private void UnlockChest()
     {
-        // States below WaitingForClick play the opening after 0.8 s with input locked; others just
+        // States below ShownInLevels play the opening after 0.8 s with input locked; others just
         // show the chest open.
-        if (_chest.State < AddContentState.WaitingForClick)
+        if (_chest.State < AddContentState.ShownInLevels)
         {
             ScreenLock.Instance.Activate(false);
             Invoke("OnOpen", 0.8f);

@@ -1,4 +1,5 @@
 using BraviNor;
+using Bravinor;
 
 using UnityEngine;
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BraviNor;
-using BraviNor.PlatformUtils;
+using static BraviNor.PlatformUtils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -1703,11 +1703,11 @@ public class GameManager : MonoBehaviour
         GameStateManager.Instance.passedToNextLevel = mapPassed == null && chestPassed == null && !GameStateManager.Instance.isTotemEpisode;
 
         // A reward that has already been used is never downgraded back to found.
-        if (mapPassed != null && mapPassed.State < AddContentState.Used)
+        if (mapPassed != null && mapPassed.State < AddContentState.Found)
             mapPassed.State = AddContentState.Found;
-        if (chestPassed != null && chestPassed.State < AddContentState.Used)
+        if (chestPassed != null && chestPassed.State < AddContentState.Found)
             chestPassed.State = AddContentState.Found;
-        if (questPassed != null && questPassed.State < AddContentState.Used)
+        if (questPassed != null && questPassed.State < AddContentState.Found)
             questPassed.State = AddContentState.Found;
     }
 
@@ -1822,7 +1822,7 @@ public class GameManager : MonoBehaviour
     // Developer methods	
     public void LevelDeveloperPanel(bool IsWin, int score)
     {
-        if (GameWindow.Instance.LevelType == ModeType.TIME)
+        if (GameWindow.Instance.LevelType == LevelType.StarsForTime)
         {
             // In time mode a win subtracts 2 from the entered value when it is above 2.
             if (IsWin && score > 2)

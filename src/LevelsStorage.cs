@@ -544,7 +544,7 @@ public class LevelsStorage
         LevelType type = GetLevelType(levelId);
         // Normal levels rank higher scores as better. With the load defaults 5000/10000/20000, a
         // best of 12000 gives 2 stars and 4000 gives 0.
-        if (type == LevelType.Normal)
+        if (type == LevelType.Standart)
         {
             if (bestResult >= lvl.ThreeStar) return 3;
             else if (bestResult >= lvl.TwoStar) return 2;
@@ -669,9 +669,9 @@ public class LevelsStorage
 
     public int GetNextUncompletedMap(int episode, int level) {
         level = GetFakeIndex(episode, level);
-        // A map piece counts as unfinished while its State is below READY_TO_BUILD, which relies
+        // A map piece counts as unfinished while its State is below Received, which relies
         // on the numeric order of the enum values.
-        MapRegion targetMap = _mapRegions[episode].FirstOrDefault(m => m.Index >= level && m.State < UserMapState.READY_TO_BUILD);
+        MapRegion targetMap = _mapRegions[episode].FirstOrDefault(m => m.Index >= level && m.State < AddContentState.Received);
         if (targetMap == null)
             return -1;
         return targetMap.Index;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using BraviNor;
-using BraviNor.PlatformUtils;
+using static BraviNor.PlatformUtils;
 using SmartLocalization;
 
 

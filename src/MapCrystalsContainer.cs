@@ -100,16 +100,14 @@ public class MapCrystalsContainer : MonoBehaviour
 	public void ShowContinueCrystalPopup()
 	{
 		MapWindow.Instance._messagePopup.PopupInfo(SmartLocalization.LanguageManager.Instance.GetTextValue("info_OfferContinueCrystal"),
-			                                                 SmartLocalization.LanguageManager.Instance.GetTextValue("util_InfoTitle"),
-		                                                     relatedLocal: true);
+			                                                 SmartLocalization.LanguageManager.Instance.GetTextValue("util_InfoTitle"));
 	}
 	
 	public void ShowBonusTimePopup()
 	{
 		MapWindow.Instance._messagePopup.PopupInfoTimer(string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("info_OfferBonusTime"), ServerConfig.Instance.Config.Common.BonusCrystallTime),
 			                                                 SmartLocalization.LanguageManager.Instance.GetTextValue("util_InfoTitle"),
-			                                                 timeLeft: System.TimeSpan.FromSeconds(PlayerData.Instance.CrystalBonusTimeTimer),
-			                                                relatedLocal: true);
+			                                                 timeLeft: System.TimeSpan.FromSeconds(PlayerData.Instance.CrystalBonusTimeTimer));
 	}
 	
 	public void ShowThreeStarsOfferPopup()
@@ -123,15 +121,13 @@ public class MapCrystalsContainer : MonoBehaviour
 		
 		MapWindow.Instance._messagePopup.PopupInfoTimer(string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("info_OfferThreeStarsText"), ServerConfig.Instance.Config.ThreeStarsOffer.LevelsToComplete), 
 			                                                 SmartLocalization.LanguageManager.Instance.GetTextValue("util_InfoTitle"), 
-			                                                 timeLeft: threeStarsOfferTimeCheck,
-			                                                 relatedLocal: true);
+			                                                 timeLeft: threeStarsOfferTimeCheck);
 	}
 	
 	public void ShowDoubleRewardPopup()
 	{
 		MapWindow.Instance._messagePopup.PopupInfoTimer(SmartLocalization.LanguageManager.Instance.GetTextValue("info_OfferDoubleBonus"),
 			                                                 SmartLocalization.LanguageManager.Instance.GetTextValue("util_InfoTitle"),
-			                                                 timeLeft: PlayerData.Instance.CrystalDoubleRewardTimeLeft(),
-		                                                     relatedLocal: true);
+			                                                 timeLeft: PlayerData.Instance.CrystalDoubleRewardTimeLeft());
 	}
 }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using UnityEngine.EventSystems;
 using SmartLocalization;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// One tappable map piece. Its progress state is kept in PlayerPrefs under "MapPieceState_" + id,

@@ -246,7 +246,7 @@ public class MapWindow : MonoBehaviour
 	}
 
 	public void ShowStarterPackPopup() {
-		ServerConfig.NextPackDO starterPack = ServerConfig.Instance.Config.StarterPack;
+		ServerConfig.StarterPackSettingsDO starterPack = ServerConfig.Instance.Config.StarterPack;
 		if (starterPack.Enabled) {
 			// The starter pack waits until the Map17 piece's stored state is at least 40. It
 			// appears only if no "StarterPackShown" date is stored yet.

@@ -78,7 +78,7 @@ public class PopupBase : MonoBehaviour
 
         if (!silent)
         {
-            Bravinor.Singleton<AudioController>.Instance.PlaySound(SoundType.Popup);
+            Singleton<AudioController>.Instance.PlaySound(SoundType.Popup);
         }
 
         StartCoroutine(AnimAppearCoroutine());

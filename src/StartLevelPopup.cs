@@ -103,7 +103,7 @@ public class StartLevelPopup : PopupBase
             var levelType = (LevelType)levelAddTypes.Type;
             // Classic and StarsForTime levels show star rewards; every other level type shows the
             // clock goal.
-            if(levelType == LevelType.Classic || levelType == LevelType.StarsForTime) {
+            if(levelType == LevelType.Standart || levelType == LevelType.StarsForTime) {
                 SetForStars();
             } else {
                 SetForTimer();

@@ -6,7 +6,7 @@ using System.Text;
 using BlowFishCS;
 using Bravinor;
 using BraviNor;
-using BraviNor.PlatformUtils;
+using static BraviNor.PlatformUtils;
 using JsonFx.Json;
 using UnityEngine;
 

@@ -75,7 +75,7 @@ public class TotemPrizePopup : PopupBase
 
     private void SetDataAccordingPrize(PrizeLevel prize)
     {
-        var config = Bravinor.Singleton<ServerConfig>.Instance.Config.Totems;
+        var config = Singleton<ServerConfig>.Instance.Config.Totems;
         var resultText = string.Empty;
 
         switch (prize)

@@ -1,6 +1,7 @@
 /*
- * Gives the game one entry point for app and device queries. The constructor always creates the
- * Android implementation, and each public method forwards to it. Two values are derived here
+ * Gives the game one entry point for app and device queries. The constructor creates the
+ * implementation of the running platform (Android, iOS, else the Editor one), and each public
+ * method forwards to it. Two values are derived here
  * rather than by the implementation: an integer version built from the version string, and a short
  * language code picked from the device locale. A null appId mapping makes the enum overload of
  * IsAppInstalled report false.
@@ -16,7 +17,12 @@ namespace BraviNor
 
 		public PUCommonModule()
 		{
-			commonModuleImpl = new PUCommonModuleImplAndroid();
+			if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android)
+				commonModuleImpl = new PUCommonModuleImplAndroid();
+			else if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.IPhonePlayer)
+				commonModuleImpl = new PUCommonModuleImpliOS();
+			else
+				commonModuleImpl = new PUCommonModuleImplEditor();
 		}
 
 		#endregion

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Purchasing.Security;
 using UnityEngine.UI;
 using System;
 using System.Runtime.InteropServices;

@@ -1,8 +1,8 @@
 /*
- * Gives the game one entry point for local notifications. The constructor always creates the
- * Android implementation, and every method forwards its arguments unchanged. Scheduling,
- * cancelling and reading the id of the launching notification therefore follow the Android
- * module's rules, including how the delay is converted.
+ * Gives the game one entry point for local notifications. The constructor creates the
+ * implementation of the running platform (Android, iOS, else the Editor one), and every method
+ * forwards its arguments unchanged. Scheduling, cancelling and reading the id of the launching
+ * notification therefore follow that module's rules, including how the delay is converted.
  */
 using System.Collections.Generic;
 
@@ -15,7 +15,12 @@ namespace BraviNor
 
 		public PUNotificationsModule()
 		{
-			notificationsModuleImpl = new PUNotificationsModuleImplAndroid();
+			if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android)
+				notificationsModuleImpl = new PUNotificationsModuleImplAndroid();
+			else if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.IPhonePlayer)
+				notificationsModuleImpl = new PUNotificationsModuleImpliOS();
+			else
+				notificationsModuleImpl = new PUNotificationsModuleImplEditor();
 		}
 
 		#endregion
