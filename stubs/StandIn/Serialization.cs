@@ -191,8 +191,11 @@ namespace StandIn
                     var found = Find(type, owner);
                     if (found != null || type.IsAbstract) return found;
                 }
+                // A game script made for an unset reference starts inactive, so that it does not wake
+                // and act beside the scene's own objects; engine parts (texts, images, ...) start active.
                 var go = new GameObject(name);
                 go.transform.SetParent(owner.transform, false);
+                if (type.Assembly != Serialized.Own) go.SetActive(false);
                 var c = go.AddComponent(type);
                 queue.Enqueue(c);
                 return c;
