@@ -10,7 +10,9 @@ namespace JsonFx.Json
 {
     public static class JsonReader
     {
-        public static T Deserialize<T>(string value) => JsonConvert.DeserializeObject<T>(value);
+        /// <summary>Members found in the text replace the object's defaults, lists included.</summary>
+        public static T Deserialize<T>(string value) =>
+            JsonConvert.DeserializeObject<T>(value, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
     }
 
     public static class JsonWriter
