@@ -16,10 +16,12 @@ namespace Player
             Scenes.Register();
             Start();
             var window = WindowName.NONE;
+            bool playing = false;
             while (Engine.Time < seconds && !Engine.QuitRequested)
             {
                 Engine.Frame();
                 window = ReportWindow(window);
+                playing = ReportLevel(playing);
             }
             Stop();
             Console.WriteLine("[player] stopped at " + Engine.Time.ToString("0.0") + " s, window " + ReportWindow(window));
@@ -40,6 +42,15 @@ namespace Player
             Engine.SendToAll("OnApplicationPause", true);
             Engine.SendToAll("OnApplicationQuit");
             UnityEngine.PlayerPrefs.Save();
+        }
+
+        /// <summary>Prints the level when play starts on it.</summary>
+        static bool ReportLevel(bool playing)
+        {
+            var game = GameManager.Instance;
+            bool now = game != null && game.GameStarted;
+            if (now && !playing) Console.WriteLine("[level] " + game.LevelId + " started, " + game.GetChips.Count + " chips placed");
+            return now;
         }
 
         static WindowName ReportWindow(WindowName last)

@@ -16,6 +16,7 @@ namespace Player
         {
             Engine.Scenes[Boot] = BuildBoot;
             Engine.Scenes["Main"] = BuildMain;
+            Engine.Scenes["Game"] = BuildGame;
         }
 
         /// <summary>The first scene: Preload and the objects that live across scene loads under it.</summary>

@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Starting a level through Preload's route and playing it with taps.</summary>
+    public abstract class GameplayTest : GameTest
+    {
+        protected static GameManager Game => GameManager.Instance;
+
+        /// <summary>Opens the Game scene on a level as the editor route does, and waits for play to start.</summary>
+        protected void StartLevel(int episode, int level)
+        {
+            PlayerPrefs.SetInt("EditorMode", 1);
+            PlayerPrefs.SetInt("SelectedEpisode", episode);
+            PlayerPrefs.SetInt("SelectedLevel", level);
+            Launch();
+            WaitForPlay();
+        }
+
+        protected static void WaitForPlay() => RunUntil(() => Scene("Game") && Game != null && Game.GameStarted && !Game.HasMovingChips, "play to start");
+
+        protected static List<ChipBehavior> Board => Game.GetChips.Values.Where(c => !c.InsideTray && c.gameObject.activeSelf).ToList();
+        protected static List<ChipBehavior> Free => Board.Where(c => c.IsAvailable).ToList();
+        protected static List<ChipBehavior> InTray => Game.GetChips.Values.Where(c => c.InsideTray).ToList();
+
+        protected static void Tap(ChipBehavior chip)
+        {
+            chip.OnPointerDown(new PointerEventData(null));
+            Settle();
+        }
+
+        /// <summary>Runs frames until no chip flies and the tray has settled.</summary>
+        protected static void Settle() => RunUntil(() => !Game.HasMovingChips, "the chips to land", 10);
+
+        /// <summary>Taps the free chip that best completes a group: the type with most tiles in the tray that can still make three.</summary>
+        protected static ChipBehavior NextMove()
+        {
+            var tray = Game.Tray.Tiles.GroupBy(t => t.Type).ToDictionary(g => g.Key, g => g.Count());
+            return Free.Where(c => c.Chip.Type != ChipType.CHIP_STONE || Free.Count(f => f.Chip.Type == ChipType.CHIP_STONE) >= 3)
+                .OrderByDescending(c => tray.TryGetValue(c.Chip.Type, out var n) ? n : 0)
+                .ThenByDescending(c => Free.Count(f => f.Chip.Type == c.Chip.Type))
+                .FirstOrDefault();
+        }
+
+        /// <summary>Clears the board group by group.</summary>
+        protected static void PlayToEnd(int maxTaps = 100)
+        {
+            for (int i = 0; i < maxTaps && !Game.IsFinishedLevel; i++)
+            {
+                var chip = NextMove();
+                if (chip == null) break;
+                Tap(chip);
+            }
+        }
+    }
+}
