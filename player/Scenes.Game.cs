@@ -47,7 +47,7 @@ namespace Player
             window.Set("_endGamePanel", Add<EndGamePanel>("EndGamePanel", canvas, false));
             Add<LosePanel>("LosePanel", canvas, false);
             window.Set("_livesTakeAwayPanel", Add<LivesAwayPanel>("LivesAwayPanel", canvas, false));
-            window.Set("_boostersPopup", Add<BoostersBuyPopup>("BoostersBuyPopup", canvas, false));
+            window.Set("_boostersPopup", BoostersPopup(canvas));
             window.Set("_advancedInfoPopup", Add<AdvancedInfoPopup>("AdvancedInfoPopup", canvas, false));
             window.Set("_offerPopup", Add<OfferPopup>("OfferPopup", canvas, false));
             window.Set("_messagePopup", Add<PopUp>("PopUp", canvas, false));
@@ -81,6 +81,15 @@ namespace Player
             tutorials.tutorialTrayBlocker = Tutorial<TutorialTrayBlocker>("TutorialTrayBlocker", canvas, TutorialType.TrayBlock);
         }
 
+        /// <summary>The popup that sells boosters for coins, with its three pack items.</summary>
+        static BoostersBuyPopup BoostersPopup(GameObject parent)
+        {
+            var popup = Add<BoostersBuyPopup>("BoostersBuyPopup", parent, false);
+            var items = new List<BoostersBuyItem>();
+            for (int i = 0; i < 3; i++) items.Add(Add<BoostersBuyItem>("Pack" + i, popup.gameObject).Set("amountIndex", i));
+            return popup.Set("items", items);
+        }
+
         static T Tutorial<T>(string name, GameObject parent, TutorialType type) where T : TutorialBase
         {
             var tutorial = Add<T>(name, parent, false);
@@ -105,7 +114,9 @@ namespace Player
             var pool = Add<ObjectsPool>("Pool", parent);
             var chip = Prefab("Chip");
             chip.Add<SpriteRenderer>();
-            chip.Add<ChipBehavior>();
+            var behavior = chip.Add<ChipBehavior>();
+            foreach (var side in new[] { "Right", "Left", "Top", "Bottom" })
+                behavior.Set("lockImage" + side, Add<SpriteRenderer>("Lock" + side, chip, false).gameObject);
             var move = chip.Add<ChipMove>();
             move.enabled = false;
             move.Speed = 3;

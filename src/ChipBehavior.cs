@@ -505,6 +505,9 @@ public class ChipBehavior : MonoBehaviour, IPointerDownHandler
 		}
 		
 		Chip.MovesCount = -1;
+		GameManager.Instance.OnChipClick -= UpdateMovesCount;
+		GameManager.Instance.OnChipEndMove -= UpdateMovesCountOnEnd;
+		GameManager.Instance.OnChipClick -= RevertSpikes;
 		// With -1, SetMovesData shows no countdown and adds no handlers.
 		SetMovesData(Chip.MovesCount);
 		// Spiked is false at this point, so the spikes are hidden and RevertSpikes is not added

@@ -518,7 +518,7 @@ public class GameManager : MonoBehaviour
 
         RemoveGroups(ServerConfig.Instance.Config.Common.ContinueGameClearChips, removedTrayChips, removedLackingChips, removedLinkedChips);
 
-        // The lock is turned on here, and only other paths turn it off.
+        // The lock is held while the groups are removed.
         ScreenLock.Instance.Activate(false);
 
         foreach (var trayChip in removedTrayChips)
@@ -561,7 +561,7 @@ public class GameManager : MonoBehaviour
                 // For linked partners of removed chips, the call is made only for its effect on
                 // the level data; its return value is ignored before the view is updated.
                 _level.GetLinkedChip(chip.Key, chip.Value);
-                chipBehavior.SetUnlocked(false);
+                chipBehavior.SetUnlocked(true);
             }
         }
 
@@ -570,6 +570,7 @@ public class GameManager : MonoBehaviour
         UpdateBonusScoreTray(-1);
 
         Resizer.Instance.EnlargeChips();
+        ScreenLock.Instance.Deactivate();
         // Removing a gold chip wins the level even if other chips remain.
         if (IsWin() || removedTrayChips.Exists(c => c.Type == ChipType.CHIP_GOLD) || removedLackingChips.Keys.ToList().Exists(c => c.Type == ChipType.CHIP_GOLD))
         {
@@ -698,7 +699,7 @@ public class GameManager : MonoBehaviour
             if (linkedChipBehavior != null)
             {
                 _level.GetLinkedChip(linkedChip.Key, linkedChip.Value);
-                linkedChipBehavior.SetUnlocked(false);
+                linkedChipBehavior.SetUnlocked(true);
             }
         }
 
@@ -921,7 +922,7 @@ public class GameManager : MonoBehaviour
             if (chipBehavior != null)
             {
                 _level.GetLinkedChip(chip.Key, chip.Value);
-                chipBehavior.SetUnlocked(false);
+                chipBehavior.SetUnlocked(true);
             }
         }
 
@@ -1178,7 +1179,7 @@ public class GameManager : MonoBehaviour
 
         // This also loses when the board is empty, nothing is in flight, and unmatched tiles are
         // left in the tray.
-        if (_movingToTrayChips.Count == 0 && Level.ChipsCount() == 0 && Tray.Count > 0)
+        if (_movingToTrayChips.Count == 0 && Level.ChipsCount() == 0 && Tray.Count > 0 && !_levelFinished)
         {
             StartCoroutine(ShowLevelCompleteWindow(false));
         }
@@ -1223,6 +1224,7 @@ public class GameManager : MonoBehaviour
         // -4.2 is the fallback height if no removed chip is found in the tray.
         List<float> xPositions = new List<float>();
         float yPosition = -4.2f;
+        ChipContentType content = CheckForContent(removedChips);
 
         foreach (var removedChip in removedChips)
         {
@@ -1253,6 +1255,7 @@ public class GameManager : MonoBehaviour
         {
             pool.ReturnObjectToPool(explosion);
         });
+        AnimChipContent(content);
 
         if (chipType == ChipType.CHIP_TIME)
         {
@@ -1747,7 +1750,6 @@ public class GameManager : MonoBehaviour
 
     public void CompleteLevel()
     {
-        CheckFinished();	
         _levelFinished = true;
 			
         if (!GameStateManager.Instance.IsCompleted(_levelId))
@@ -1758,6 +1760,7 @@ public class GameManager : MonoBehaviour
                 PlayerData.Instance.GetLevelFails(_levelId) + 1);
             SetMapAndChestState();
         }
+        CheckFinished();
 
         AnalyticsController.Instance.RegisterLevelResult(_episodeIndex, LevelsStorage.Instance.GetFakeIndex(_levelIndex),
             GameWindow.Instance.GetTimeElapsed(),
@@ -1868,6 +1871,8 @@ public class GameManager : MonoBehaviour
     {
         usedRevs = 0;
         usedMagnets = 0;
+        usedHammers = 0;
+        usedShuffles = 0;
         usedContinue = 0;
     }
 

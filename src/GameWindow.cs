@@ -251,7 +251,7 @@ public class GameWindow : MonoBehaviour {
 	public void StartCountdown () {
 		if (LevelType == LevelType.LimitedTime)
 			StartCountdownLimitedTime ();
-		else
+		else if (LevelType == LevelType.StarsForTime)
 			StartCountdownTimeAttack ();
 	}
 
@@ -282,11 +282,11 @@ public class GameWindow : MonoBehaviour {
 
 		Singleton<AudioController>.Instance.PlaySound(SoundType.ButtonClick,false);
 
-		IsPaused = true;
 		if (GameManager.Instance.Level.ChipsCount() == 0) {
 			StartCoroutine (GameManager.Instance.ShowLevelCompleteWindow (true));
 		}
 		if (!GameManager.Instance.HasMovingChips && !GameManager.Instance.IsFinishedLevel) {
+			IsPaused = true;
 
 			_pauseWindow.Show ();
 			BoostersController.Instance.OnPauseClick.Invoke ();
@@ -403,7 +403,7 @@ public class GameWindow : MonoBehaviour {
 	/// </summary>
 	public int GetTimeElapsed () {
 		if (LevelType == LevelType.LimitedTime)
-			return (int)(LevelAddInfo.ThreeStar - TimeLeft);
+			return Mathf.Max(0, (int)(LevelAddInfo.ThreeStar - TimeLeft));
 		else
 			return (int)TimeElapsed;
 	}

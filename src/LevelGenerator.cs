@@ -573,17 +573,17 @@ public class LevelGenerator {
     void AddChipToMap(Dictionary<int, List<QueueChipProperty>> chipMap, int layerIdx, QueueChipProperty property) {
         // When the target layer is full, the tile goes to the nearest layer with room, checking
         // below before above.
-        if (chipMap[layerIdx].Count < _level.Layers[layerIdx].Chips.Count) {
+        if (chipMap[layerIdx].Count < _level.Layers[layerIdx].ChipsCount(ChipType.DUMMY)) {
             chipMap[layerIdx].Add(property);
         } else {
             for (int i = 1; i < _level.Layers.Count; i++) {
                 int idx = layerIdx - i;
-                if (idx >= 0 && chipMap[idx].Count < _level.Layers[idx].Chips.Count) {
+                if (idx >= 0 && chipMap[idx].Count < _level.Layers[idx].ChipsCount(ChipType.DUMMY)) {
                     chipMap[idx].Add(property);
                     break;
                 }
                 idx = layerIdx + i;
-                if (idx < _level.Layers.Count && chipMap[idx].Count < _level.Layers[idx].Chips.Count) {
+                if (idx < _level.Layers.Count && chipMap[idx].Count < _level.Layers[idx].ChipsCount(ChipType.DUMMY)) {
                     chipMap[idx].Add(property);
                     break;
                 }

@@ -71,7 +71,7 @@ public class PauseWindow : PopupBase {
 
         if (GameManager.Instance.MadeMove)
         {
-            GameWindow.Instance.ShowLivesPanel(LivesAwayPanel.Stat.EXIT);
+            Disappear(() => GameWindow.Instance.ShowLivesPanel(LivesAwayPanel.Stat.EXIT));
         }
         else
         {

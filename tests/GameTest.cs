@@ -56,7 +56,7 @@ namespace Game.Tests
         protected static void Run(float seconds) => Engine.RunSeconds(seconds);
 
         protected static void RunUntil(Func<bool> condition, string what, float maxSeconds = 20) =>
-            Assert.True(Engine.RunUntil(condition, maxSeconds), "timed out waiting for " + what);
+            Assert.True(Engine.RunUntil(condition, maxSeconds), "timed out waiting for " + what + "\n" + string.Join("\n", Engine.Log.TakeLast(30)));
 
         protected static T Find<T>() where T : Component => UnityEngine.Object.FindObjectOfType<T>();
 
