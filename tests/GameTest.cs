@@ -60,6 +60,12 @@ namespace Game.Tests
 
         protected static T Find<T>() where T : Component => UnityEngine.Object.FindObjectOfType<T>();
 
+        /// <summary>The component of that type in the loaded scenes, active or not.</summary>
+        protected static T Any<T>() where T : Component =>
+            Enumerable.Range(0, UnityEngine.SceneManagement.SceneManager.sceneCount).SelectMany(i => UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).GetRootGameObjects())
+                .Concat(Find<Preload>() is Preload p ? new[] { p.gameObject } : new GameObject[0])
+                .SelectMany(g => g.GetComponentsInChildren<T>(true)).Single();
+
         protected static void NoErrors() => Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
 
         protected static bool Logged(string text) => Engine.Log.Any(l => l.Contains(text));

@@ -22,6 +22,13 @@ namespace Game.Tests
             WaitForPlay();
         }
 
+        /// <summary>Waits for the level to start again after a restart or the next level.</summary>
+        protected static void WaitForRestart()
+        {
+            RunUntil(() => !Game.GameStarted, "the level to restart");
+            WaitForPlay();
+        }
+
         protected static void WaitForPlay() => RunUntil(() => Scene("Game") && Game != null && Game.GameStarted && !Game.HasMovingChips, "play to start");
 
         protected static List<ChipBehavior> Board => Game.GetChips.Values.Where(c => !c.InsideTray && c.gameObject.activeSelf).ToList();
