@@ -28,10 +28,11 @@ namespace Player
             return 0;
         }
 
-        /// <summary>Builds the boot scene and gives the app focus.</summary>
+        /// <summary>Builds the boot scene; the app starts running and gets focus.</summary>
         public static void Start()
         {
             Engine.LoadSceneNow(Scenes.Boot);
+            Engine.SendToAll("OnApplicationPause", false);
             Engine.SendToAll("OnApplicationFocus", true);
         }
 

@@ -15,6 +15,7 @@ namespace Player
         static void BuildGame()
         {
             Add<Camera>("Main Camera");
+            Add<GameWindowStyle>("GameWindowStyle").windowStyle = Styles();
             var canvas = Add<Canvas>("GameCanvas").gameObject;
             var window = Add<GameWindow>("GameWindow", canvas);
             var manager = Add<GameManager>("GameManager");
@@ -35,10 +36,6 @@ namespace Player
             sprites.ChipSprites = new Sprite[types];
             sprites.AdvancedChipSprites = new Sprite[types];
             sprites.SpecialChipSprites = new Sprite[types];
-
-            var styles = Add<GameWindowStyle>("GameWindowStyle");
-            foreach (WindowStyles style in Enum.GetValues(typeof(WindowStyles)))
-                styles.windowStyle.Add(new WindowStyle { style = style });
 
             window.Set("trayBlockers", new GameObject[Tray.MAX_CAPACITY]);
             window.pauseButton = Add<Button>("PauseButton", canvas);

@@ -17,6 +17,8 @@ namespace Player
             Engine.Scenes[Boot] = BuildBoot;
             Engine.Scenes["Main"] = BuildMain;
             Engine.Scenes["Game"] = BuildGame;
+            Engine.Scenes["Map"] = BuildMap;
+            Engine.Scenes["Levels"] = BuildLevels;
         }
 
         /// <summary>The first scene: Preload and the objects that live across scene loads under it.</summary>

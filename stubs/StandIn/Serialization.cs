@@ -150,22 +150,23 @@ namespace StandIn
             }
         }
 
-        static object FillValue(Type type, object value, string name, GameObject owner, Queue<Component> queue, int depth)
+        /// <summary>An element of an array or list gets an object of its own, never the scene's shared one.</summary>
+        static object FillValue(Type type, object value, string name, GameObject owner, Queue<Component> queue, int depth, bool element = false)
         {
             if (type == typeof(string)) return value ?? "";
             if (typeof(Object).IsAssignableFrom(type))
-                return value is Object o && !o.destroyed ? value : MakeReference(type, name, owner, queue);
+                return value is Object o && !o.destroyed ? value : MakeReference(type, name, owner, queue, element);
             if (type.IsArray && type.GetArrayRank() == 1)
             {
                 var a = (Array)value ?? Array.CreateInstance(type.GetElementType(), 0);
-                for (int i = 0; i < a.Length; i++) a.SetValue(FillValue(type.GetElementType(), a.GetValue(i), name + i, owner, queue, depth + 1), i);
+                for (int i = 0; i < a.Length; i++) a.SetValue(FillValue(type.GetElementType(), a.GetValue(i), name + i, owner, queue, depth + 1, true), i);
                 return a;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var l = (IList)value ?? (IList)Activator.CreateInstance(type);
                 var e = type.GetGenericArguments()[0];
-                for (int i = 0; i < l.Count; i++) l[i] = FillValue(e, l[i], name + i, owner, queue, depth + 1);
+                for (int i = 0; i < l.Count; i++) l[i] = FillValue(e, l[i], name + i, owner, queue, depth + 1, true);
                 return l;
             }
             if (type.IsClass && Serialized.IsSerializable(type) && !type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
@@ -176,7 +177,7 @@ namespace StandIn
             return value;
         }
 
-        static Object MakeReference(Type type, string name, GameObject owner, Queue<Component> queue)
+        static Object MakeReference(Type type, string name, GameObject owner, Queue<Component> queue, bool element)
         {
             if (type == typeof(GameObject) || type == typeof(Object))
             {
@@ -186,7 +187,7 @@ namespace StandIn
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
-                if (type.Assembly != Serialized.Own || type.IsAbstract)
+                if ((type.Assembly != Serialized.Own && !element) || type.IsAbstract)
                 {
                     var found = Find(type, owner);
                     if (found != null || type.IsAbstract) return found;
