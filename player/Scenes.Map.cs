@@ -41,14 +41,14 @@ namespace Player
                 piece.bonusLevelNum = p.bonusLevel;
                 piece.bonusPackId = p.bonusPack;
                 if (p.type == PieceType.RewardedVideo)
-                    piece.Set("foundedObject", Add<VideoIconMap>("Video", piece.gameObject).gameObject);
+                    piece.Set("foundedObject", Add<VideoIconMap>("Video", piece.gameObject).Set("coinPrefab", Coin()).gameObject);
             }
 
             var opened = Add<MapOpenedPanel>("MapOpenedPanel", canvas, false);
             opened.Set("BackgroundsImages", Sprites(12)).Set("MarksImages", Sprites(12));
             window.mapOpenedPanel = opened;
-            window.bonusLevelPopup = Add<BonusLevelPopup>("BonusLevelPopup", canvas, false);
-            window.advancedInfoPopup = Add<AdvancedInfoPopup>("AdvancedInfoPopup", canvas, false);
+            window.bonusLevelPopup = WithBonusItems(Add<BonusLevelPopup>("BonusLevelPopup", canvas, false));
+            window.advancedInfoPopup = WithBonusItems(Add<AdvancedInfoPopup>("AdvancedInfoPopup", canvas, false));
             window._rewardPanel = Add<RewardsWindow>("RewardsWindow", canvas, false);
             window._rewardPanel.Set("RewardIcons", new Image[5]).Set("PassIcons", new Image[5]).Set("GetIcons", new Image[5]).Set("Texts", new Text[5]).Set("Amounts", new Text[5]);
             window._rewardPanel.Set("RewardIconsSprites", new Sprite[8]).Set("_getIcon", Add<Image>("GetIcon", window._rewardPanel.gameObject, false).gameObject);
@@ -114,7 +114,7 @@ namespace Player
             scroll.Set("_threeStarsChestElementPrefab", Element<ThreeStarsChestElement>("ThreeStarsChestElement"));
             window.levelScroll = scroll;
             window._messagePopup = Add<PopUp>("PopUp", canvas, false);
-            window.advancedInfoPopup = Add<AdvancedInfoPopup>("AdvancedInfoPopup", canvas, false);
+            window.advancedInfoPopup = WithBonusItems(Add<AdvancedInfoPopup>("AdvancedInfoPopup", canvas, false));
             window.startLevelPopup = StartPopup(canvas);
             window.boostersPopup = BoostersPopup(canvas);
             window.rateGamePopup = Add<RateGamePopup>("RateGamePopup", canvas, false);
@@ -131,6 +131,7 @@ namespace Player
             var prefab = Prefab(name);
             var element = prefab.Add<T>();
             if (element is LevelElement) element.Set("_starImage", new Image[3]);
+            if (element is QuestElement) WithBonusItems(element);
             if (element is ChestElement || element is ThreeStarsChestElement)
             {
                 var anim = Obj("OpenAnimation", prefab, false);
@@ -139,6 +140,23 @@ namespace Player
                 element.Set("openAnimation", anim);
             }
             return prefab;
+        }
+
+        static GameObject Coin()
+        {
+            var coin = Prefab("Coin");
+            coin.Add<ShopCoinRemove>();
+            return coin;
+        }
+
+        /// <summary>Gives a popup or tile its own set of reward tiles.</summary>
+        static T WithBonusItems<T>(T owner) where T : Component
+        {
+            var setter = Add<BonusItemsSetter>("BonusItems", owner.gameObject);
+            var tiles = new List<PieceInfoPanelItem>();
+            for (int i = 0; i < 4; i++) tiles.Add(Add<PieceInfoPanelItem>("Tile" + i, setter.gameObject));
+            setter.Set("tiles", tiles);
+            return owner.Set("bonusItemsContainer", setter);
         }
 
         static StartLevelPopup StartPopup(GameObject parent) =>

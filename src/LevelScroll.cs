@@ -220,17 +220,17 @@ public class LevelScroll : MonoBehaviour
 
 		foreach (var element in mapElements)
 		{
-			element.SetInteractable();
+			element.Start();
 		}
 
 		foreach (var element in chestElements)
 		{
-			element.SetInteractable();
+			element.Start();
 		}
 
 		if (threeStarsChestElement != null)
 		{
-			threeStarsChestElement.SetInteractable();
+			threeStarsChestElement.Start();
 		}
 	}
 

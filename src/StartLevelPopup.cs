@@ -56,7 +56,7 @@ public class StartLevelPopup : PopupBase
     public void OnEnable()
     {
         WindowManager.Instance.SetCurrentWindow(WindowName.START_LEVEL_PANEL);
-        WindowManager.Instance.OnStartLevelPanelClose.AddListener(Close);
+        WindowManager.Instance.OnStartLevelPanelClose.AddListener(OnCloseButtonClick);
 
         // Keeps the booster counts live while the panel is open; OnDisable unsubscribes under the
         // same flag, which must not change while the panel is shown.

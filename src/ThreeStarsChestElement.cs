@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
@@ -92,7 +93,7 @@ public class ThreeStarsChestElement : ScrollElement {
 	}
 
 	private bool CheckForThreeStars() {
-		if(completedStars < 3.0f) {
+		if(completedStars < 3.0f || LevelsStorage.Instance.GetThreeStarsChestGot(LevelsWindow.Instance._selectedEpisode)) {
 			return false;
 		}
 		
@@ -159,7 +160,7 @@ public class ThreeStarsChestElement : ScrollElement {
 
 	private void FillStars() {
 		var episode = LevelsWindow.Instance._selectedEpisode;
-		var gainedStars = GameStateManager.Instance.EpisodeStars[episode];
+		var gainedStars = Enumerable.Range(0, LevelsStorage.Instance.LevelCount(episode)).Where(i => !LevelsStorage.Instance.GetLevelAddInfo(episode, i).Hidden).Sum(i => LevelsStorage.Instance.GetStarsByIndex(episode, i));
 		var levelCount = LevelsStorage.Instance.LevelCountNoHidden(episode);
 		// Shows gained stars over the maximum, three per level, for example 20/30 for 10 levels.
 		starsCount.text = string.Format("{0}/{1}", gainedStars, levelCount*3);

@@ -24,8 +24,25 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_SERVER", null);
         }
 
+        ServerStandIn.GameServer server;
+
+        /// <summary>The server stand-in, started in-process; the game reaches it through GAME_SERVER.</summary>
+        protected ServerStandIn.GameServer Server
+        {
+            get
+            {
+                if (server == null)
+                {
+                    server = new ServerStandIn.GameServer();
+                    Environment.SetEnvironmentVariable("GAME_SERVER", server.Address);
+                }
+                return server;
+            }
+        }
+
         public virtual void Dispose()
         {
+            server?.Dispose();
             Engine.Reset();
             if (Directory.Exists(PrefsDir)) Directory.Delete(PrefsDir, true);
         }
@@ -61,10 +78,12 @@ namespace Game.Tests
         protected static T Find<T>() where T : Component => UnityEngine.Object.FindObjectOfType<T>();
 
         /// <summary>The component of that type in the loaded scenes, active or not.</summary>
-        protected static T Any<T>() where T : Component =>
+        protected static T Any<T>() where T : Component => All<T>().Single();
+
+        protected static System.Collections.Generic.List<T> All<T>() where T : Component =>
             Enumerable.Range(0, UnityEngine.SceneManagement.SceneManager.sceneCount).SelectMany(i => UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).GetRootGameObjects())
                 .Concat(Find<Preload>() is Preload p ? new[] { p.gameObject } : new GameObject[0])
-                .SelectMany(g => g.GetComponentsInChildren<T>(true)).Single();
+                .SelectMany(g => g.GetComponentsInChildren<T>(true)).ToList();
 
         protected static void NoErrors() => Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
 

@@ -90,3 +90,160 @@ namespace Game.Tests
         }
     }
 }
+namespace Game.Tests
+{
+    public class MapPieceTests : GameplayTest
+    {
+        static MapPiece Piece(string id) => MapWindow.Instance.PiecesList.Single(p => p.id == id);
+
+        void OpenMap(params string[] shown)
+        {
+            foreach (var id in shown) PlayerPrefs.SetInt("MapPieceState_" + id, (int)AddContentState.ShownOnMap);
+            PlayerPrefs.SetInt("MapActivated", 1);
+            PlayerPrefs.SetInt("TutorialTypeLevels", 1);
+            BootToMainMenu().OnPlayClick();
+            RunUntil(() => Scene("Map") && Window == WindowName.MAP_WINDOW, "the map");
+            Run(3);
+        }
+
+        static void TapPiece(string id)
+        {
+            Piece(id).OnPointerDown(new PointerEventData(null));
+            Run(1);
+        }
+
+        [Fact]
+        public void J12_QuestBonusAndInfoPieces()
+        {
+            OpenMap("Map19", "Map6", "Map8");
+            TapPiece("Map19");
+            Assert.Equal(WindowName.BONUS_LEVEL_PANEL, Window);
+            var popup = Any<BonusLevelPopup>();
+            typeof(BonusLevelPopup).GetMethod("OnStartClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(popup, null);
+            RunUntil(() => Scene("Levels"), "the quest episode");
+            Assert.Equal(13, LevelsWindow.Instance._selectedEpisode);
+
+            OpenMap();
+            TapPiece("Map8");
+            Assert.True(Any<AdvancedInfoPopup>().gameObject.activeSelf);
+
+            OpenMap();
+            TapPiece("Map6");
+            Assert.Equal(WindowName.BONUS_LEVEL_PANEL, Window);
+            popup = Any<BonusLevelPopup>();
+            typeof(BonusLevelPopup).GetMethod("OnStartClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(popup, null);
+            WaitForPlay();
+            Assert.Equal("epi12_lev0", Game.LevelId);
+            int spins = PlayerData.Instance.SpinsCount;
+            PlayToEnd();
+            RunUntil(() => Any<AdvancedInfoPopup>().gameObject.activeSelf, "the reward popup");
+            Run(1);
+            Any<AdvancedInfoPopup>().OnOkButtonClick();
+            Run(3);
+            Assert.Equal(spins + 10, PlayerData.Instance.SpinsCount);
+            NoErrors();
+        }
+
+        [Fact]
+        public void J13_VideoCoinsPieceTakesTheNoAdBranch()
+        {
+            _ = Server;
+            OpenMap("Map17");
+            int coins = PlayerData.Instance.CoinsCount;
+            TapPiece("Map17");
+            var popup = Any<AdvancedInfoPopup>();
+            Assert.True(popup.gameObject.activeSelf, string.Join("\n", Engine.Log.TakeLast(20)));
+            popup.OnOkButtonClick();
+            Run(1);
+            Assert.True(PlayerPrefsUtils.HasDateTime("LastInterstitialLaunch"), string.Join("\n", Engine.Log.TakeLast(20)));
+            Any<AdvancedInfoPopup>().OnOkButtonClick();
+            Run(5);
+            Assert.Equal(coins + ServerConfig.Instance.Config.Ads.VideoCoinsCount, PlayerData.Instance.CoinsCount);
+            Assert.False(MapWindow.Instance.RewardedVideoAvailable());
+            NoErrors();
+        }
+    }
+}
+namespace Game.Tests
+{
+    public class TotemTests : GameplayTest
+    {
+        void OpenTotems(bool unlocked)
+        {
+            PlayerPrefs.SetInt("MapPieceState_Map12", (int)AddContentState.PopupShown);
+            PlayerPrefs.SetInt("TutorialTypeTotems", 1);
+            PlayerPrefs.SetInt("TutorialTypeTotemsChains", 1);
+            PlayerPrefs.SetInt("TotemQuestComplete", unlocked ? 1 : 0);
+            PlayerPrefs.SetInt("MapActivated", 1);
+            BootToMainMenu().OnPlayClick();
+            RunUntil(() => Scene("Map") && Window == WindowName.MAP_WINDOW, "the map");
+            Run(2);
+            MapWindow.Instance.OnTotemsButtonClick();
+            Run(2);
+            Assert.Equal(WindowName.TOTEMS_PANEL, Window);
+        }
+
+        static int Wealth => PlayerData.Instance.CoinsCount + PlayerData.Instance.ReverseBonusCount + PlayerData.Instance.MagnetBonusCount
+            + PlayerData.Instance.HammerBonusCount + PlayerData.Instance.ShuffleBonusCount + PlayerData.Instance.SpinsCount + LivesController.Instance.LivesCount
+            + (LivesController.Instance.IsLivesUnlimited ? 1 : 0);
+
+        static void Swipe()
+        {
+            var hand = Any<TotemHand>();
+            Input.touches = new[] { new Touch { position = new Vector2(0, 0) } };
+            hand.OnPointerDown(new PointerEventData(null));
+            Input.touches = new[] { new Touch { position = new Vector2(0, 100) } };
+            hand.OnPointerUp(new PointerEventData(null));
+        }
+
+        [Fact]
+        public void J14_LeverSpendsASpinAndPaysAPrize()
+        {
+            OpenTotems(true);
+            int spins = PlayerData.Instance.SpinsCount;
+            int wealth = Wealth;
+            Swipe();
+            Assert.Equal(spins - 1, PlayerData.Instance.SpinsCount);
+            Run(10);
+            Assert.True(Wealth > wealth - 1, "a prize is paid");
+            NoErrors();
+        }
+
+        [Fact]
+        public void J14_LocksStartTotemLevelsAndChainsBreakWhenAllAreDone()
+        {
+            OpenTotems(false);
+            All<TotemsLock>()[0].OnClick();
+            Run(1);
+            Assert.Equal(WindowName.START_LEVEL_PANEL, Window);
+            Any<StartLevelPopup>().OnGoButtonClick();
+            WaitForPlay();
+            Assert.Equal(16, Game.EpisodeIndex);
+
+            for (int i = 0; i < 3; i++) GameStateManager.Instance.SetLevelCompleted("epi16_lev" + i);
+            OpenTotems(false);
+            Run(3);
+            Assert.Equal(1, PlayerPrefs.GetInt("TotemQuestComplete"));
+            NoErrors();
+        }
+
+        [Fact]
+        public void J15_SpinsForTheStoreOrAVideo()
+        {
+            _ = Server;
+            PlayerPrefs.SetInt("TotemSpinsCount", 0);
+            OpenTotems(true);
+            var buy = Any<TotemsBuy>();
+            buy.BuySpins();
+            Run(2);
+            Assert.Equal(0, PlayerData.Instance.SpinsCount);
+            Assert.Equal(WindowName.MESSAGE_POPUP, Window);
+            Assert.True(Logged("purchase") && Logged("unpaid"));
+
+            buy.ShowRewardedAd();
+            Run(1);
+            Assert.Equal(ServerConfig.Instance.Config.Ads.VideoSpinsCount, PlayerData.Instance.SpinsCount);
+            NoErrors();
+        }
+    }
+}

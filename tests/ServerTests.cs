@@ -11,13 +11,7 @@ namespace Game.Tests
     /// <summary>Jobs that talk to the game's servers, with the server stand-in started in-process.</summary>
     public class ServerTests : GameTest
     {
-        readonly GameServer server = new GameServer();
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            server.Dispose();
-        }
+        GameServer server => Server;
 
         void Connect() => Environment.SetEnvironmentVariable("GAME_SERVER", server.Address);
 
