@@ -53,7 +53,8 @@ namespace Player
             window._rewardPanel.Set("RewardIcons", new Image[5]).Set("PassIcons", new Image[5]).Set("GetIcons", new Image[5]).Set("Texts", new Text[5]).Set("Amounts", new Text[5]);
             window._rewardPanel.Set("RewardIconsSprites", new Sprite[8]).Set("_getIcon", Add<Image>("GetIcon", window._rewardPanel.gameObject, false).gameObject);
             window._messagePopup = Add<PopUp>("PopUp", canvas, false);
-            window.starterPackPopup = Add<StarterPackPopup>("StarterPackPopup", canvas, false);
+            window.starterPackPopup = StarterPack(canvas);
+            window.starterPackButton = Add<StarterPackCountdown>("StarterPackButton", canvas).gameObject;
             window.startLevelPopup = StartPopup(canvas);
             window.offerPopup = Add<OfferPopup>("OfferPopup", canvas, false);
             window.boostersPopup = BoostersPopup(canvas);
@@ -140,6 +141,14 @@ namespace Player
                 element.Set("openAnimation", anim);
             }
             return prefab;
+        }
+
+        /// <summary>The starter pack popup with its countdown.</summary>
+        static StarterPackPopup StarterPack(GameObject parent)
+        {
+            var popup = Add<StarterPackPopup>("StarterPackPopup", parent, false);
+            Add<StarterPackCountdown>("Countdown", popup.gameObject).Set("popup", true);
+            return popup;
         }
 
         static GameObject Coin()

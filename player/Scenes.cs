@@ -19,6 +19,7 @@ namespace Player
             Engine.Scenes["Game"] = BuildGame;
             Engine.Scenes["Map"] = BuildMap;
             Engine.Scenes["Levels"] = BuildLevels;
+            Engine.Scenes["Shop"] = BuildShop;
         }
 
         /// <summary>The first scene: Preload and the objects that live across scene loads under it.</summary>

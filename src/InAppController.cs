@@ -409,13 +409,14 @@ public class InAppController : Singleton<InAppController>, IStoreListener
 				Info = itemsInfoDictionary[inAppItem],
 				Receipt = receipt,
         Signature = signature,
-        FailureReason = failureReason
+        FailureReason = failureReason,
+        Restored = restored
       });
 	}
 
 	private InAppItem ItemById(string itemId)
 	{
-		return itemsInfoDictionary.Keys.FirstOrDefault((item) => itemsInfoDictionary[item] != null && itemsInfoDictionary[item].StoreId() == itemId);
+		return itemsInfoDictionary.Keys.Where((item) => itemsInfoDictionary[item] != null && itemsInfoDictionary[item].StoreId() == itemId).DefaultIfEmpty(InAppItem.NoItem).First();
 	}
 
 	private InAppItemInfo ItemInfoById(string itemId)

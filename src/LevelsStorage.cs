@@ -700,12 +700,12 @@ public class LevelsStorage
         // Starts from level so the input is returned when the episode is out of range.
         int val = level;
         if (episode >= 0 && episode < _storage.Count) {
-            // TryGetValue sets val to 0 when the key is missing, and the next line then falls back
-            // to level.
-            _fakeIndexes[episode].TryGetValue(level, out val);
+            // A level missing from the map keeps its own index.
+            if (!_fakeIndexes[episode].TryGetValue(level, out val))
+                val = level;
         }
         
-        return val != 0 ? val : level;
+        return val;
     }
 
     public int GetFakeIndex(int level) {

@@ -139,9 +139,9 @@ public class LivesBuy : PopupBase {
         {
             // Polled every 0.2 s, which also refreshes the refill price as lives regenerate.
             yield return new WaitForSeconds(0.2f);
-            if (LivesController.Instance.NextLifeTimer > 0 && LivesController.Instance.LivesCount < ServerConfig.Instance.Config.Common.NominalLives)
+            if (LivesController.Instance.LivesCount < ServerConfig.Instance.Config.Common.NominalLives)
             {
-                timeLeftText.text = LanguageManager.Instance.GetTextValue("livesbuy_Newlife") + TimeFormatter.GetFormattedTime(System.TimeSpan.FromSeconds(LivesController.Instance.NextLifeTimer));
+                if (LivesController.Instance.NextLifeTimer > 0) timeLeftText.text = LanguageManager.Instance.GetTextValue("livesbuy_Newlife") + TimeFormatter.GetFormattedTime(System.TimeSpan.FromSeconds(LivesController.Instance.NextLifeTimer));
                 SetLivesCost();
             }else{ 
                 SetForUnlimOnly();
@@ -289,12 +289,11 @@ public class LivesBuy : PopupBase {
     }
 
     public void OnShopButtonClick() {
-        // Shop opens only when the caller was the map or levels window; from any other caller this
-        // does nothing.
-        if (callerWindowName == WindowName.MAP_WINDOW) {
+        // The shop opens over the map or the levels, whichever scene the popup is on.
+        if (SceneManager.GetActiveScene().name == "Map") {
             MapWindow.Instance.OnShopButtonClick("LivesMap");
         }
-        else if (callerWindowName == WindowName.LEVEL_WINDOW) {
+        else {
             LevelsWindow.Instance.OnShopButtonClick("LivesLeves");
         }
     }

@@ -391,6 +391,7 @@ public class PlayerData
         _isNotificationsEnabled = PlayerPrefs.GetInt("SendNotifications", 1) == 1;
         _soundActive = PlayerPrefs.GetInt("SoundEnableKey", 1) == 1;
         _musicActive = PlayerPrefs.GetInt("MusicEnableKey", 1) == 1;
+        _zoomActive = PlayerPrefs.GetInt("ZoomEnableKey", 1) == 1;
         // Goes through the property, so on screens with a ratio under 1.5 the off state is also
         // saved, and UpdateZoomActive fires if it is already assigned.
         if(WindowManager.Instance.ScreenRatio < 1.5f)

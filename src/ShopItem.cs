@@ -67,10 +67,11 @@ public class ShopItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Restores the labels only; the button still buys whatever BuyItem holds.
+    /// Restores the labels and the normal product.
     /// </summary>
     public void OnDisableOffer()
     {
+        BuyItem = item;
         amountOfferContainer.SetActive(false);
         amountText.text = Singleton<ServerConfig>.Instance.GetCoinsCount(item).ToString();
     }

@@ -21,9 +21,10 @@ public class ShopManager : MonoBehaviour
 
   public void BuyItem(InAppController.InAppItem itemToPass, Action<bool, bool> handler = null)
   {
-    IAC.BuyItem(itemToPass, ParseBuy);
-    AnalyticsController.Instance.RegisterPurchaseClicked(itemToPass.ToString());
     _callOnComplete = handler;
+    if (!IAC.BuyItem(itemToPass, ParseBuy))
+      ParseBuy(false, new InAppController.PurchaseResultData { Item = itemToPass, FailureReason = PurchaseFailureReason.PurchasingUnavailable });
+    AnalyticsController.Instance.RegisterPurchaseClicked(itemToPass.ToString());
   }
 
   public void ParseBuy(bool success, InAppController.PurchaseResultData result)
@@ -61,6 +62,9 @@ public class ShopManager : MonoBehaviour
 					}
 					break;
 				default:
+					if (_callOnComplete != null)
+						_callOnComplete(false, false);
+					_callOnComplete = null;
 					return;
 			}
 			PlayerData.Instance.IsDisabledAds = true;

@@ -42,6 +42,7 @@ public class ShopWindow : MonoBehaviour {
     public void Awake()
     {
         Instance = this;
+        _itemsList.AddRange(GetComponentsInChildren<ShopItem>(true));
 
         PlayerData.Instance.UpdateCoinsCount += UpdateShopButton;
     }

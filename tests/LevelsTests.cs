@@ -144,6 +144,7 @@ namespace Game.Tests
             Any<PauseWindow>().OnExitLevelButtonClick();
             RunUntil(() => Scene("Levels") && LevelsWindow.Instance != null, "the levels");
             Run(5);
+            Assert.False(Any<AdvancedInfoPopup>().gameObject.activeSelf);
             Assert.Equal(coins + 100, PlayerData.Instance.CoinsCount);
             NoErrors();
         }
