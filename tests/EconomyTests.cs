@@ -100,3 +100,131 @@ namespace Game.Tests
 
     }
 }
+namespace Game.Tests
+{
+    public class LivesAndShopTests : GameplayTest
+    {
+        void OpenLevelsWithLives(int lives)
+        {
+            PlayerPrefs.SetInt("TutorialTypeLevels", 1);
+            BootToMainMenu();
+            LivesController.Instance.DeveloperLives(lives);
+            Find<MainMenu>().OnPlayClick();
+            RunUntil(() => Scene("Levels") && LevelsWindow.Instance != null, "the levels");
+            Run(2);
+            LevelsWindow.Instance.OnBuyLivesButtonClick();
+            Run(1);
+            Assert.Equal(WindowName.BUY_LIVES_PANEL, Window);
+        }
+
+        static string Message => ((Text)typeof(PopUp).GetField("messageText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(All<PopUp>().First(p => p.gameObject.activeSelf))).text;
+
+        [Fact]
+        public void J35_LivesPopupRefillsSellsUnlimitedAndGivesAVideoLife()
+        {
+            OpenLevelsWithLives(2);
+            var popup = Any<LivesBuy>();
+            int coins = PlayerData.Instance.CoinsCount;
+            popup.OnRefillButtonClick();
+            Run(2);
+            Assert.Equal(5, LivesController.Instance.LivesCount);
+            Assert.Equal(coins - 3 * ServerConfig.Instance.Config.Prices.LivesCost, PlayerData.Instance.CoinsCount);
+
+            popup.OnUnlimButtonClick(0);
+            Run(1);
+            Assert.Equal(WindowName.SHOP_WINDOW_FROM_LEVEL, Window);
+
+            PlayerData.Instance.CoinsCount = 1000;
+            OpenLevelsWithLives(4);
+            Any<LivesBuy>().OnUnlimButtonClick(0);
+            Assert.True(LivesController.Instance.IsLivesUnlimited);
+            Assert.Equal(1000 - ServerConfig.Instance.Config.Prices.UnlimitedLivesCost[0], PlayerData.Instance.CoinsCount);
+            NoErrors();
+        }
+
+        [Fact]
+        public void J35_VideoLifeAndZeroLivesTutorial()
+        {
+            _ = Server;
+            PlayerPrefs.SetInt("LivesWasRestored", 1);
+            OpenLevelsWithLives(3);
+            Any<LivesBuy>().ShowRewardedAd();
+            Run(1);
+            Assert.Equal(4, LivesController.Instance.LivesCount);
+            Assert.Equal(0, PlayerPrefs.GetInt("LivesWasRestored"));
+
+            OpenLevelsWithLives(0);
+            Run(1);
+            Assert.True(Any<TutorialLives>().gameObject.activeSelf);
+            int coins = PlayerData.Instance.CoinsCount;
+            Any<LivesBuy>().OnRefillButtonClick();
+            Run(2);
+            Assert.Equal(5, LivesController.Instance.LivesCount);
+            Assert.Equal(coins, PlayerData.Instance.CoinsCount);
+            Assert.Equal(1, PlayerPrefs.GetInt("TutorialTypeLives"));
+            NoErrors();
+        }
+
+        void OpenShop()
+        {
+            PlayerPrefs.SetInt("MapActivated", 1);
+            BootToMainMenu().OnPlayClick();
+            RunUntil(() => Scene("Map") && MapWindow.Instance != null, "the map");
+            Run(3);
+            MapWindow.Instance.OnShopButtonClick();
+            RunUntil(() => Scene("Shop") && ShopWindow.Instance != null, "the shop");
+            Run(2);
+        }
+
+        static void Buy(int pack) => All<ShopItem>()[pack - 1].GetComponentsInChildren<Button>(true).First().onClick.Invoke();
+
+        [Fact]
+        public void J36_ShopSellsCoinPacksOnlyWhenPaid()
+        {
+            _ = Server;
+            OpenShop();
+            int coins = PlayerData.Instance.CoinsCount;
+            Buy(1);
+            Run(1);
+            Assert.Equal("The purchase failed.", Message);
+            Assert.Equal(coins, PlayerData.Instance.CoinsCount);
+
+            var paid = typeof(UnityEngine.Purchasing.ProductType).Assembly.GetType("UnityEngine.Purchasing.Store").GetField("Paid", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            paid.SetValue(null, true);
+            OfferController.Instance.developerShopOfferActive = true;
+            ShopWindow.Instance.OnEnableOffer();
+            Buy(2);
+            Run(1);
+            Assert.Equal(coins + ServerConfig.Instance.Config.Shop.CoinsPack2 * ServerConfig.Instance.Config.Shop.CoinsOfferMultiplier, PlayerData.Instance.CoinsCount);
+            Assert.Equal("Thank you for your purchase!", Message);
+            Assert.True(PlayerData.Instance.IsDisabledAds);
+            Assert.False(OfferController.Instance.ShopOfferActive());
+            Assert.True(Server.Purchases.Count == 1);
+
+            Buy(1);
+            Run(1);
+            Assert.Equal(coins + ServerConfig.Instance.Config.Shop.CoinsPack2 * 2 + ServerConfig.Instance.Config.Shop.CoinsPack1, PlayerData.Instance.CoinsCount);
+            NoErrors();
+        }
+
+        [Fact]
+        public void J36_FreeCoinsRestoreAndLeavingReturnsToTheCaller()
+        {
+            PlayerPrefs.SetInt("ShopCoinsCount_", 2);
+            OpenShop();
+            var free = ShopWindow.Instance.GetComponentsInChildren<ShopCoinRemove>().Where(c => c.transform.parent.name == "coinsContainer").ToList();
+            Assert.Equal(3, free.Count);
+            int coins = PlayerData.Instance.CoinsCount;
+            free[0].CoinMoveShop();
+            Run(2);
+            Assert.Equal(coins + 1, PlayerData.Instance.CoinsCount);
+            Assert.Equal(2, PlayerPrefs.GetInt("ShopCoinsCount_"));
+            ShopManager.Instance.RestorePurchases();
+            ShopWindow.Instance.OnExitButtonClick();
+            Run(2);
+            Assert.False(Scene("Shop"));
+            Assert.Equal(WindowName.MAP_WINDOW, Window);
+            NoErrors();
+        }
+    }
+}

@@ -13,7 +13,8 @@ namespace UnityEngine
         [NonSerialized] internal int id = ++nextId;
         [NonSerialized] internal bool destroyed;
         [NonSerialized] internal bool isAsset;
-        public string name = "";
+        [NonSerialized] string nameValue = "";
+        public virtual string name { get => nameValue; set => nameValue = value; }
 
         public int GetInstanceID() => id;
 
@@ -156,6 +157,7 @@ namespace UnityEngine
     public class Component : Object
     {
         [NonSerialized] internal GameObject gameObjectValue;
+        public override string name { get => gameObjectValue?.name ?? base.name; set { if (gameObjectValue != null) gameObjectValue.name = value; else base.name = value; } }
         public GameObject gameObject => gameObjectValue;
         public Transform transform => gameObjectValue?.transform;
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
