@@ -20,7 +20,7 @@ namespace Game.Tests
             foreach (var chip in Free.Where(c => c.Chip.Type == type).Take(3 - Game.Tray.ChipsByType(type).Count).ToList()) Tap(chip);
         }
 
-        static void TapOther(ChipBehavior except) => Tap(Free.Where(c => c != except).OrderByDescending(c => Game.Tray.ChipsByType(c.Chip.Type).Count).First());
+        static void TapOther(ChipBehavior except) => Tap(Free.Where(c => c != except && !c.Chip.Spiked).OrderByDescending(c => Game.Tray.ChipsByType(c.Chip.Type).Count).First());
 
         [Fact]
         public void J24_LinkedChipsGoTogetherAndGoldGroupWins()
