@@ -92,9 +92,9 @@ public class NotificationController : Singleton<NotificationController>
         // The reminder is sent only when no lives are left.
         if (LivesController.Instance.LivesCount > 0)
             return;
-        // Time to full lives from zero: all lives' time minus the remaining time on the current
-        // one. Example: 600 × 5 − 200 = 2800 s.
-        int toFullSec = Singleton<ServerConfig>.Instance.Config.Common.OneLiveTime*Singleton<ServerConfig>.Instance.Config.Common.NominalLives - LivesController.Instance.NextLifeTimer;
+        // Time to full lives from zero: the time left on the current life plus a full period for
+        // each other one. Example: 200 + 600 × 4 = 2600 s.
+        int toFullSec = Singleton<ServerConfig>.Instance.Config.Common.OneLiveTime*(Singleton<ServerConfig>.Instance.Config.Common.NominalLives - 1) + LivesController.Instance.NextLifeTimer;
         ScheduleNotification(NotificationID.Lives.GetHashCode(), toFullSec, GetNotifMessage(NotificationID.Lives));
     }
     public void ScheduleShopOfferEnd()

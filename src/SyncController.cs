@@ -130,7 +130,7 @@ public class SyncController : Singleton<SyncController>
 			syncProgressDO.starterPackPurchased = PlayerPrefs.GetInt("StarterPackPurchased");
 			syncProgressDO.starterPackShown = PlayerPrefsUtils.GetDateTime("StarterPackShown").Ticks;
 			syncProgressDO.threeStarsChestState = new List<int>();
-			foreach (int episodeId in LevelsStorage.Instance.StorageEpisodeId)
+			for (int episodeId = 0; episodeId < LevelsStorage.Instance.EpisodeCount; episodeId++)
 			{
 				if (PlayerPrefs.GetInt("ThreeStarsChestGot" + episodeId, 0) == 1)
 				{
@@ -138,22 +138,22 @@ public class SyncController : Singleton<SyncController>
 				}
 			}
 			syncProgressDO.chestState = new List<string>();
-			foreach (int chestEpisodeId in LevelsStorage.Instance.StorageEpisodeId)
+			for (int chestEpisodeId = 0; chestEpisodeId < LevelsStorage.Instance.EpisodeCount; chestEpisodeId++)
 			{
 				foreach (Chest chest in LevelsStorage.Instance.GetChestsForEpisode(chestEpisodeId))
 				{
-					if (PlayerPrefs.GetInt("ChestState_" + chest.Id, 0) == 1)
+					if (PlayerPrefs.GetInt("ChestState_" + chest.Id, 0) >= (int)AddContentState.Received)
 					{
 						syncProgressDO.chestState.Add(chest.Id);
 					}
 				}
 			}
 			syncProgressDO.questState = new List<string>();
-			foreach (int questEpisodeId in LevelsStorage.Instance.StorageEpisodeId)
+			for (int questEpisodeId = 0; questEpisodeId < LevelsStorage.Instance.EpisodeCount; questEpisodeId++)
 			{
-				foreach (Chest questChest in LevelsStorage.Instance.GetChestsForEpisode(questEpisodeId))
+				foreach (Quest questChest in LevelsStorage.Instance.GetQuestsForEpisode(questEpisodeId))
 				{
-					if (PlayerPrefs.GetInt("QuestState_" + questChest.Id, 0) == 1)
+					if (PlayerPrefs.GetInt("QuestState_" + questChest.Id, 0) >= (int)AddContentState.Received)
 					{
 						syncProgressDO.questState.Add(questChest.Id);
 					}
@@ -329,7 +329,7 @@ public class SyncController : Singleton<SyncController>
 						{
 							syncDO.syncProgressDO.completedLevels = new Dictionary<string, int>();
 						}
-						syncDO.syncProgressDO.completedLevels.Add(levelId, bestResult);
+						syncDO.syncProgressDO.completedLevels[levelId] = bestResult;
 						SaveCommonData(syncDO);
 						StartCoroutine(UploadProgress(syncDO));
 						IsUpdating = false;
@@ -399,7 +399,6 @@ public class SyncController : Singleton<SyncController>
 		SaveCoinsData(syncDO);
 		SaveSpinsData(syncDO);
 		SaveCrystalsData(syncDO);
-		syncDO.FillFlags();
 	}
 
 	private IEnumerator CheckLogin(Action<bool> resultCallback)
@@ -492,6 +491,7 @@ public class SyncController : Singleton<SyncController>
 	private IEnumerator UploadProgress(SyncDO syncDO, string method)
 	{
 		Debug.Log("GEMS, Upload progress");
+		syncDO.FillFlags();
 		syncDO.method = method;
 		syncDO.token = activeStateManager.GetAccessToken();
 		WWW www = SendRequest(syncDO);
@@ -574,14 +574,14 @@ public class SyncController : Singleton<SyncController>
 				PlayerPrefs.SetInt("TutorialType" + (TutorialType)tutorialType, 1);
 			}
 		}
-		PlayerPrefsUtils.SetDateTime("CrystalsBonusTimeStartTime", new DateTime(syncProgressDO.crystalBonusTime));
-		PlayerPrefs.SetInt("CrystalsBonusTimeSeconds", syncProgressDO.crystalBonusDuration);
-		PlayerPrefs.SetInt("MapActivated", syncProgressDO.mapActivated);
-		PlayerPrefs.SetInt("PurchasesCount", syncProgressDO.purchasesCount);
-		PlayerPrefsUtils.SetDateTime("UnlimitedLivesStartTime", new DateTime(syncProgressDO.unlimLivesStart));
-		PlayerPrefs.SetInt("UnlimitedLivesSeconds", syncProgressDO.unlimLivesDuration);
-		PlayerPrefs.SetInt("StarterPackPurchased", syncProgressDO.starterPackPurchased);
-		PlayerPrefsUtils.SetDateTime("StarterPackShown", new DateTime(syncProgressDO.starterPackShown));
+		if (syncProgressDO.crystalBonusTime > 0) PlayerPrefsUtils.SetDateTime("CrystalsBonusTimeStartTime", new DateTime(syncProgressDO.crystalBonusTime));
+		if (syncProgressDO.crystalBonusTime > 0) PlayerPrefs.SetInt("CrystalsBonusTimeSeconds", syncProgressDO.crystalBonusDuration);
+		PlayerPrefs.SetInt("MapActivated", Math.Max(PlayerPrefs.GetInt("MapActivated", 0), syncProgressDO.mapActivated));
+		PlayerPrefs.SetInt("PurchasesCount", Math.Max(PlayerPrefs.GetInt("PurchasesCount", 0), syncProgressDO.purchasesCount));
+		if (syncProgressDO.unlimLivesStart > 0) PlayerPrefsUtils.SetDateTime("UnlimitedLivesStartTime", new DateTime(syncProgressDO.unlimLivesStart));
+		if (syncProgressDO.unlimLivesStart > 0) PlayerPrefs.SetInt("UnlimitedLivesSeconds", syncProgressDO.unlimLivesDuration);
+		PlayerPrefs.SetInt("StarterPackPurchased", Math.Max(PlayerPrefs.GetInt("StarterPackPurchased", 0), syncProgressDO.starterPackPurchased));
+		if (syncProgressDO.starterPackShown > 0) PlayerPrefsUtils.SetDateTime("StarterPackShown", new DateTime(syncProgressDO.starterPackShown));
 		if (syncProgressDO.threeStarsChestState.Count != 0)
 		{
 			foreach (int episodeId in syncProgressDO.threeStarsChestState)
@@ -593,14 +593,14 @@ public class SyncController : Singleton<SyncController>
 		{
 			foreach (string chestId in syncProgressDO.chestState)
 			{
-				PlayerPrefs.SetInt("ChestState_" + chestId, 1);
+				PlayerPrefs.SetInt("ChestState_" + chestId, (int)AddContentState.Received);
 			}
 		}
 		if (syncProgressDO.questState.Count != 0)
 		{
 			foreach (string questId in syncProgressDO.questState)
 			{
-				PlayerPrefs.SetInt("QuestState_" + questId, 1);
+				PlayerPrefs.SetInt("QuestState_" + questId, (int)AddContentState.Received);
 			}
 		}
 		return syncDO;

@@ -558,7 +558,7 @@ public class WinPanel : PopupBase
                 break;
         }
 
-        Singleton<SyncController>.Instance.SendLevelCompleted(GameManager.Instance.LevelId);
+        Singleton<SyncController>.Instance.SendLevelCompleted(GameManager.Instance.StartLevelId);
 
         PlayerData.Instance.ResetLevelFails(GameManager.Instance.LevelId);
     }

@@ -1,7 +1,8 @@
 /*
  * Logs each notification call through Debug.Log instead of scheduling anything.
  * GetStartedNotificationId reports that no notification started the app. The ScheduleNotification
- * log omits the delay and message. CancelAllNotifications logs once regardless of the list.
+ * log gives the id, the delay and the texts. CancelAllNotifications logs once regardless of the
+ * list.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -21,7 +22,7 @@ namespace BraviNor
 
 		public void ScheduleNotification(int notificationId, long delay, string title, string message)
 		{
-			Debug.Log("Scheduled notification with id " + notificationId + ", title " + title);
+			Debug.Log("Scheduled notification with id " + notificationId + " in " + delay + " s, title " + title + ", message " + message);
 		}
 
 

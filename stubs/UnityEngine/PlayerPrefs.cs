@@ -12,6 +12,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, object> values;
+        static string loadedFrom;
         static bool dirty;
 
         public static string FilePath
@@ -31,8 +32,9 @@ namespace UnityEngine
             {
                 if (values != null) return values;
                 values = new Dictionary<string, object>();
-                if (File.Exists(FilePath))
-                    foreach (var p in JObject.Parse(File.ReadAllText(FilePath)).Properties())
+                loadedFrom = FilePath;
+                if (File.Exists(loadedFrom))
+                    foreach (var p in JObject.Parse(File.ReadAllText(loadedFrom)).Properties())
                         values[p.Name] = p.Value.Type == JTokenType.Integer ? (object)p.Value.Value<int>()
                             : p.Value.Type == JTokenType.Float ? p.Value.Value<float>() : (object)p.Value.Value<string>();
                 return values;
@@ -72,8 +74,8 @@ namespace UnityEngine
         {
             if (!dirty || values == null) return;
             dirty = false;
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(values, Formatting.Indented));
+            Directory.CreateDirectory(Path.GetDirectoryName(loadedFrom));
+            File.WriteAllText(loadedFrom, JsonConvert.SerializeObject(values, Formatting.Indented));
         }
     }
 }
