@@ -76,6 +76,10 @@ namespace Player
             tutorials.tutorialSpikes = Tutorial<TutorialSpikes>("TutorialSpikes", canvas, TutorialType.Spikes);
             tutorials.tutorialCountdown = Tutorial<TutorialCountdown>("TutorialCountdown", canvas, TutorialType.Countdown);
             tutorials.tutorialTrayBlocker = Tutorial<TutorialTrayBlocker>("TutorialTrayBlocker", canvas, TutorialType.TrayBlock);
+            var blockerEffect = Obj("TrayBlockerEffect", tutorials.tutorialTrayBlocker.gameObject, false);
+            blockerEffect.Add<AnimationCustomEnd>();
+            blockerEffect.Add<Animator>().Declare("Play", EffectTime, "OnFinished").defaultState = "Play";
+            tutorials.tutorialTrayBlocker.Set("trayBlockerEffect", blockerEffect);
         }
 
         /// <summary>The popup that sells boosters for coins, with its three pack items.</summary>

@@ -59,7 +59,7 @@ namespace Player
             window.offerPopup = Add<OfferPopup>("OfferPopup", canvas, false);
             window.boostersPopup = BoostersPopup(canvas);
             window._livesBuyPanel = LivesPopup(canvas);
-            window._tutorialMap = Add<TutorialMap>("TutorialMap", canvas, false);
+            window._tutorialMap = Add<TutorialMap>("TutorialMap", canvas, false).Set("mapPiece17", pieces.transform.Find("Map17").gameObject);
             window._tutorialAfterQuest = Add<TutorialAfterQuest>("TutorialAfterQuest", canvas, false);
             window.Set("_developerMapPanel", Add<DeveloperPanel>("DeveloperMapPanel", canvas, false));
             window.Set("_developerTotemPanel", Add<DeveloperPanel>("DeveloperTotemPanel", canvas, false));

@@ -50,7 +50,9 @@ namespace Player
             Add<MainMenu>("MainMenu", canvas);
             Add<TitleMainScript>("Title", canvas).gameObject.Add<Animator>().Declare("Logo", 1.5f);
             Add<RecommendationBanner>("RecommendationBanner", canvas);
-            Add<SettingsPopup>("SettingsPopup", canvas, false);
+            var settings = Add<SettingsPopup>("SettingsPopup", canvas, false).gameObject;
+            Add<SoundButton>("SoundButton", settings);
+            Add<MusicButton>("MusicButton", settings);
             Add<AboutPopup>("AboutPopup", canvas, false);
             Add<PopUp>("PopUp", canvas, false);
             Add<DeveloperPanel>("DeveloperPanel", canvas, false);

@@ -29,8 +29,8 @@ public class BoostersBuyPopup : PopupBase {
         this.currentType = type;
         this.isFromGame = fromGame;
         InitItems();
-        WindowManager.Instance.SetCurrentWindow(WindowName.BUY_BOOSTERS_PANEL);
         Appear();
+        WindowManager.Instance.SetCurrentWindow(WindowName.BUY_BOOSTERS_PANEL);
     }
 
     private void Close() {
@@ -156,6 +156,6 @@ public class BoostersBuyPopup : PopupBase {
             AudioController.Instance.PlaySound(SoundType.ButtonClick);
         WindowManager.Instance.LoadSceneWithFadeAdditive("Shop");
         AnalyticsController.Instance.RegisterOpenStore("Shop", "BuyBoosters");
-        WindowManager.Instance.SetCurrentWindow(WindowName.SHOP_WINDOW_FROM_GAME);
+        WindowManager.Instance.SetCurrentWindow(isFromGame ? WindowName.SHOP_WINDOW_FROM_GAME : UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Map" ? WindowName.SHOP_WINDOW_FROM_MAP : WindowName.SHOP_WINDOW_FROM_LEVEL);
     }
 }

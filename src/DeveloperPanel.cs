@@ -367,7 +367,7 @@ public class DeveloperPanel : MonoBehaviour
             PlayerPrefs.SetInt("BestResult_" + _levelID, levelAddInfo.OneStar);
         }
 
-        if ( refresh )
+        if ( refresh && LevelsWindow.Instance != null )
         {
             LevelsWindow.Instance.RefreshLevels();
         }

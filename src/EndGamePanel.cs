@@ -144,8 +144,8 @@ public class EndGamePanel : PopupBase
 
     public void OnDisable()
     {
-        // Removes every listener on OnWinPanelClose, including ones added elsewhere.
-        WindowManager.Instance.OnWinPanelClose.RemoveAllListeners();
+        // Removes every listener on OnEndGamePanelClose, including ones added elsewhere.
+        WindowManager.Instance.OnEndGamePanelClose.RemoveAllListeners();
         PlayerData.Instance.UpdateCoinsCount -= UpdateShopButton;
     }
 

@@ -177,7 +177,7 @@ public class TutorialController : MonoBehaviour
 
     private void ActivateChainsTutorial(ChipBehavior chip)
     {
-        if (chip.Chip.Chains > 0)
+        if (chip.Chip.Chains > 0 && chipToSelect == null)
         {
             chipToSelect = chip;
             chipToSelect.SetEffectState(true);

@@ -6,7 +6,7 @@ public class TutorialLevelShow : MonoBehaviour {
 
     public void Show() {
         gameObject.SetActive(true);
-        // Scrolling is turned off here and is never turned back on in this class.
+        // Scrolling is turned off here and back on in Hide.
         LevelsWindow.Instance.ScrollOff();
         // The 0.6 second lock keeps taps from reaching the overlay while it opens.
         ScreenLock.Instance.Activate();
@@ -21,6 +21,7 @@ public class TutorialLevelShow : MonoBehaviour {
     public void Hide() {
         // Setting the flag to 1 marks this tutorial as done.
         PlayerPrefs.SetInt("TutorialType" + TutorialType.Levels, 1);
+        LevelsWindow.Instance.ScrollOn();
         Singleton<AnalyticsController>.Instance.RegisterTutorialCompleted("Levels");
         animator.Play("TutGirlOut");
         // The delay gives the TutGirlOut animation time to play before the object is switched off.

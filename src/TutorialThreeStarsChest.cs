@@ -52,9 +52,9 @@ public class TutorialThreeStarsChest : MonoBehaviour {
     }
 
     public void Hide() {
-        // Calling Hide in state 1 reaches Close twice, once here and once on the next line.
+        // In state 1 the animation step already closes the tutorial.
         PlayAnimation();
-        Close();
+        if (currentState != 2) Close();
     }
 
     private void Close() {

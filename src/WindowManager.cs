@@ -87,6 +87,9 @@ public class WindowManager : MonoBehaviour {
 				case WindowName.SETTINGS_WINDOW:
 					OnSettingsWindowClose.Invoke ();
 					break;
+				case WindowName.ABOUT_PANEL:
+					OnAboutWindowClose.Invoke ();
+					break;
 				case WindowName.LEVEL_WINDOW:
 					OnLevelWindowClose.Invoke ();
 					break;

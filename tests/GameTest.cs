@@ -85,7 +85,12 @@ namespace Game.Tests
                 .Concat(Find<Preload>() is Preload p ? new[] { p.gameObject } : new GameObject[0])
                 .SelectMany(g => g.GetComponentsInChildren<T>(true)).ToList();
 
-        protected static void NoErrors() => Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
+        /// <summary>No exception escaped the game's code, and every text it asked for was found.</summary>
+        protected static void NoErrors()
+        {
+            Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
+            Assert.Empty(Engine.Log.Where(l => l.Contains("missing text key")));
+        }
 
         protected static bool Logged(string text) => Engine.Log.Any(l => l.Contains(text));
 
