@@ -155,10 +155,12 @@ namespace Game.Tests
             Assert.IsType<GooglePlayConfig>(BuildConfigurator.Instance);
             Assert.Contains("/gp/", BuildConfigurator.Instance.Common.ServerConfigUrl);
             Find<BuildTypeSettings>().BuildType = BuildConfigurator.BuildType.Amazon;
-            typeof(BuildConfigurator).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            var instance = typeof(BuildConfigurator).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            instance.SetValue(null, null);
             Assert.IsType<AmazonConfig>(BuildConfigurator.Instance);
             Assert.Equal(BuildConfigurator.BuildType.Amazon, BuildConfigurator.Instance.CurrentBuildType);
             Assert.Contains("/amazon/", BuildConfigurator.Instance.Common.ServerConfigUrl);
+            instance.SetValue(null, null); // the next launch builds its own
         }
 
         [Fact]
