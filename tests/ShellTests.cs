@@ -134,6 +134,36 @@ namespace Game.Tests
             NoErrors();
         }
 
+        /// <summary>The notification that a device reports as having opened the app; on this platform none does.</summary>
+        class LaunchNotification : BraviNor.IPUNotificationsModuleImpl
+        {
+            public int Id;
+            public void RegisterForNotifications() { }
+            public void ScheduleNotification(int notificationId, long delay, string title, string message) { }
+            public void CancelNotification(int notificationId) { }
+            public void CancelAllNotifications(System.Collections.Generic.List<int> possibleNotificationIds) { }
+            public int GetStartedNotificationId() => Id;
+        }
+
+        [Fact]
+        public void J06_LaunchNotificationsOpenLevelsShopOrMap()
+        {
+            PlayerPrefs.SetInt("MapActivated", 1);
+            BootToMainMenu().OnPlayClick();
+            RunUntil(() => Scene("Map") && Window == WindowName.MAP_WINDOW, "the map");
+            var launch = new LaunchNotification();
+            typeof(BraviNor.PUNotificationsModule).GetField("notificationsModuleImpl", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(BraviNor.PlatformUtils.Notifications, launch);
+            foreach (var (id, scene) in new[] { (1000, "Levels"), (2000, "Shop"), (3000, "Map") })
+            {
+                launch.Id = id;
+                Engine.SendToAll("OnApplicationFocus", false);
+                Engine.SendToAll("OnApplicationFocus", true);
+                RunUntil(() => Scene(scene), scene);
+                Run(2);
+            }
+            NoErrors();
+        }
+
         [Fact]
         public void J07_SoundAndMusicToggles()
         {
