@@ -15,7 +15,7 @@ namespace Game.Tests
         {
             PlayerPrefs.SetInt("TutorialTypeBoosters", 1);
             PlayerPrefs.SetInt("TutorialTypeLinked", 1);
-            foreach (var key in new[] { "RBC", "MBC", "HBC", "SBC" }) PlayerPrefs.SetInt(key, count);
+            SetBoosters(count);
             StartLevel(episode, level);
         }
 

@@ -12,15 +12,7 @@ namespace Game.Tests
     /// <summary>J16, J17, J34 to J36: starter pack, offers, lives, the lives popup and the shop.</summary>
     public class EconomyTests : GameplayTest
     {
-        void OpenMap()
-        {
-            PlayerPrefs.SetInt("MapActivated", 1);
-            BootToMainMenu().OnPlayClick();
-            RunUntil(() => Scene("Map") && MapWindow.Instance != null, "the map");
-            Run(3);
-        }
-
-        static string Message => ((Text)typeof(PopUp).GetField("messageText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Any<PopUp>())).text;
+        static string Message => Private<Text>(Any<PopUp>(), "messageText").text;
 
         [Fact]
         public void J16_StarterPackShowsCountsDownAndIsRefusedUnpaid()
@@ -31,7 +23,7 @@ namespace Game.Tests
             Assert.Equal(WindowName.STARTER_PACK_PANEL, Window);
             Assert.True(PlayerPrefsUtils.HasDateTime("StarterPackShown"));
             var countdown = Any<StarterPackPopup>().GetComponentInChildren<StarterPackCountdown>();
-            Assert.StartsWith("23h 59m", ((Text)typeof(StarterPackCountdown).GetField("textToSet", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(countdown)).text);
+            Assert.StartsWith("23h 59m", Private<Text>(countdown, "textToSet").text);
             Any<StarterPackPopup>().OnBuyClick();
             Run(2);
             Assert.Equal(WindowName.MESSAGE_POPUP, Window);
@@ -117,7 +109,7 @@ namespace Game.Tests
             Assert.Equal(WindowName.BUY_LIVES_PANEL, Window);
         }
 
-        static string Message => ((Text)typeof(PopUp).GetField("messageText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(All<PopUp>().First(p => p.gameObject.activeSelf))).text;
+        static string Message => Private<Text>(All<PopUp>().First(p => p.gameObject.activeSelf), "messageText").text;
 
         [Fact]
         public void J35_LivesPopupRefillsSellsUnlimitedAndGivesAVideoLife()
@@ -167,10 +159,7 @@ namespace Game.Tests
 
         void OpenShop()
         {
-            PlayerPrefs.SetInt("MapActivated", 1);
-            BootToMainMenu().OnPlayClick();
-            RunUntil(() => Scene("Map") && MapWindow.Instance != null, "the map");
-            Run(3);
+            OpenMap();
             MapWindow.Instance.OnShopButtonClick();
             RunUntil(() => Scene("Shop") && ShopWindow.Instance != null, "the shop");
             Run(2);

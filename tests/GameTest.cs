@@ -66,6 +66,13 @@ namespace Game.Tests
             return Find<MainMenu>();
         }
 
+        /// <summary>A private field, or else a private property, of a game object.</summary>
+        protected static T Private<T>(object owner, string name)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.NonPublic;
+            return (T)(owner.GetType().GetField(name, all)?.GetValue(owner) ?? owner.GetType().GetProperty(name, all).GetValue(owner));
+        }
+
         protected static WindowName Window => WindowManager.Instance.GetCurrentWindow();
 
         protected static bool Scene(string name) => UnityEngine.SceneManagement.SceneManager.GetSceneByName(name).isLoaded;

@@ -31,6 +31,31 @@ namespace Game.Tests
 
         protected static void WaitForPlay() => RunUntil(() => Scene("Game") && Game != null && Game.GameStarted && !Game.HasMovingChips, "play to start");
 
+        /// <summary>Opens the Map from the main menu's Play, with the given pieces already shown on it.</summary>
+        protected void OpenMap(params string[] shown)
+        {
+            foreach (var id in shown) PlayerPrefs.SetInt("MapPieceState_" + id, (int)AddContentState.ShownOnMap);
+            PlayerPrefs.SetInt("MapActivated", 1);
+            PlayerPrefs.SetInt("TutorialTypeLevels", 1);
+            BootToMainMenu().OnPlayClick();
+            RunUntil(() => Scene("Map") && MapWindow.Instance != null, "the map");
+            Run(3);
+        }
+
+        protected static MapPiece Piece(string id) => MapWindow.Instance.PiecesList.Single(p => p.id == id);
+
+        protected static void TapPiece(string id)
+        {
+            Piece(id).OnPointerDown(new PointerEventData(null));
+            Run(1);
+        }
+
+        /// <summary>Gives each of the four boosters the same count.</summary>
+        protected static void SetBoosters(int count)
+        {
+            foreach (var key in new[] { "RBC", "MBC", "HBC", "SBC" }) PlayerPrefs.SetInt(key, count);
+        }
+
         protected static List<ChipBehavior> Board => Game.GetChips.Values.Where(c => !c.InsideTray && c.gameObject.activeSelf).ToList();
         protected static List<ChipBehavior> Free => Board.Where(c => c.IsAvailable).ToList();
         protected static List<ChipBehavior> InTray => Game.GetChips.Values.Where(c => c.InsideTray).ToList();

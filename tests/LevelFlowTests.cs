@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,8 +10,8 @@ namespace Game.Tests
     public class LevelFlowTests : GameplayTest
     {
         static T Panel<T>() where T : Component => Any<T>();
-        static string Hud(string field) => ((Text)typeof(GameWindow).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameWindow.Instance)).text;
-        static Image Star(int i) => ((Image[])typeof(GameWindow).GetField("stars", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameWindow.Instance))[i];
+        static string Hud(string field) => Private<Text>(GameWindow.Instance, field).text;
+        static Image Star(int i) => Private<Image[]>(GameWindow.Instance, "stars")[i];
 
         /// <summary>Fills the tray with chips that make no group.</summary>
         static void FillTray()

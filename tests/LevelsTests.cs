@@ -58,7 +58,7 @@ namespace Game.Tests
             Assert.NotNull(Element("ThreeStarsChest Map23"));
             Tap(levels[5]);
             Assert.Equal(WindowName.LEVEL_WINDOW, Window);
-            var content = (RectTransform)typeof(LevelScroll).GetField("_contentRectTransform", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(LevelsWindow.Instance.levelScroll);
+            var content = Private<RectTransform>(LevelsWindow.Instance.levelScroll, "_contentRectTransform");
             Assert.NotEqual(0, content.anchoredPosition.x);
             NoErrors();
         }

@@ -10,22 +10,6 @@ namespace Game.Tests
     /// <summary>J10 to J15: the map, its pieces, the daily reward and the totems.</summary>
     public class MapTests : GameplayTest
     {
-        static MapPiece Piece(string id) => MapWindow.Instance.PiecesList.Single(p => p.id == id);
-
-        void OpenMap()
-        {
-            PlayerPrefs.SetInt("MapActivated", 1);
-            BootToMainMenu().OnPlayClick();
-            RunUntil(() => Scene("Map") && Window == WindowName.MAP_WINDOW, "the map");
-            Run(3);
-        }
-
-        static void TapPiece(string id)
-        {
-            Piece(id).OnPointerDown(new PointerEventData(null));
-            Run(1);
-        }
-
         [Fact]
         public void J10_MapShowsPiecesByTheirStates()
         {
@@ -94,24 +78,6 @@ namespace Game.Tests
 {
     public class MapPieceTests : GameplayTest
     {
-        static MapPiece Piece(string id) => MapWindow.Instance.PiecesList.Single(p => p.id == id);
-
-        void OpenMap(params string[] shown)
-        {
-            foreach (var id in shown) PlayerPrefs.SetInt("MapPieceState_" + id, (int)AddContentState.ShownOnMap);
-            PlayerPrefs.SetInt("MapActivated", 1);
-            PlayerPrefs.SetInt("TutorialTypeLevels", 1);
-            BootToMainMenu().OnPlayClick();
-            RunUntil(() => Scene("Map") && Window == WindowName.MAP_WINDOW, "the map");
-            Run(3);
-        }
-
-        static void TapPiece(string id)
-        {
-            Piece(id).OnPointerDown(new PointerEventData(null));
-            Run(1);
-        }
-
         [Fact]
         public void J12_QuestBonusAndInfoPieces()
         {
@@ -174,10 +140,7 @@ namespace Game.Tests
             PlayerPrefs.SetInt("TutorialTypeTotems", 1);
             PlayerPrefs.SetInt("TutorialTypeTotemsChains", 1);
             PlayerPrefs.SetInt("TotemQuestComplete", unlocked ? 1 : 0);
-            PlayerPrefs.SetInt("MapActivated", 1);
-            BootToMainMenu().OnPlayClick();
-            RunUntil(() => Scene("Map") && Window == WindowName.MAP_WINDOW, "the map");
-            Run(2);
+            OpenMap();
             MapWindow.Instance.OnTotemsButtonClick();
             Run(2);
             Assert.Equal(WindowName.TOTEMS_PANEL, Window);

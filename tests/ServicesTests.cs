@@ -17,7 +17,7 @@ namespace Game.Tests
             menu.OnSettingsButtonClick();
             Run(1);
             var settings = Any<SettingsPopup>();
-            var toggle = (UnityEngine.UI.Toggle)typeof(SettingsPopup).GetField("_synchronizeToggle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(settings);
+            var toggle = Private<UnityEngine.UI.Toggle>(settings, "_synchronizeToggle");
             toggle.isOn = true;
             settings.OnSyncToggleClick(true);
             Run(1);

@@ -10,8 +10,6 @@ namespace Game.Tests
     /// <summary>J01 to J09, J46: the boot, the main menu and its popups, the back key, the focus routes, audio, links and the developer panel.</summary>
     public class ShellTests : GameplayTest
     {
-        static string TextOf(object owner, string field) => ((Text)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner)).text;
-
         static void Back()
         {
             Input.SetKey(KeyCode.Escape, true);
@@ -51,12 +49,12 @@ namespace Game.Tests
             Run(1);
             var settings = Any<SettingsPopup>();
             Assert.Equal(WindowName.SETTINGS_WINDOW, Window);
-            Assert.Equal("Settings", TextOf(settings, "_titleText"));
-            var notifications = (Toggle)typeof(SettingsPopup).GetField("_notificationToggle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(settings);
+            Assert.Equal("Settings", Private<Text>(settings, "_titleText").text);
+            var notifications = Private<Toggle>(settings, "_notificationToggle");
             notifications.isOn = false;
             settings.OnNotificationToggleClick(false);
             Assert.Equal(0, PlayerPrefs.GetInt("SendNotifications"));
-            var sync = (Toggle)typeof(SettingsPopup).GetField("_synchronizeToggle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(settings);
+            var sync = Private<Toggle>(settings, "_synchronizeToggle");
             sync.isOn = true;
             settings.OnSyncToggleClick(true);
             Run(1);
@@ -74,7 +72,7 @@ namespace Game.Tests
             Run(1);
             var about = Any<AboutPopup>();
             Assert.Equal(WindowName.ABOUT_PANEL, Window);
-            Assert.StartsWith("Version 1.0", TextOf(about, "_messageText"));
+            Assert.StartsWith("Version 1.0", Private<Text>(about, "_messageText").text);
             about.OnCloseButtonClick();
             Run(1);
             Assert.False(about.gameObject.activeSelf);
@@ -119,12 +117,8 @@ namespace Game.Tests
         [Fact]
         public void J06_FocusAfterALongAbsenceResetsToTheMap()
         {
-            PlayerPrefs.SetInt("MapActivated", 1);
-            PlayerPrefs.SetInt("TutorialTypeLevels", 1);
-            BootToMainMenu().OnPlayClick();
-            RunUntil(() => Scene("Map"), "the map");
-            Run(2);
-            MapWindow.Instance.PiecesList.Single(p => p.id == "Map24").OnPointerDown(null);
+            OpenMap();
+            Piece("Map24").OnPointerDown(null);
             RunUntil(() => Scene("Levels") && Window == WindowName.LEVEL_WINDOW, "the levels");
             Engine.SendToAll("OnApplicationFocus", false);
             PlayerPrefsUtils.SetDateTime("TimeUserLeftGame", DateTime.UtcNow.AddHours(-5));
@@ -148,9 +142,7 @@ namespace Game.Tests
         [Fact]
         public void J06_LaunchNotificationsOpenLevelsShopOrMap()
         {
-            PlayerPrefs.SetInt("MapActivated", 1);
-            BootToMainMenu().OnPlayClick();
-            RunUntil(() => Scene("Map") && Window == WindowName.MAP_WINDOW, "the map");
+            OpenMap();
             var launch = new LaunchNotification();
             typeof(BraviNor.PUNotificationsModule).GetField("notificationsModuleImpl", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(BraviNor.PlatformUtils.Notifications, launch);
             foreach (var (id, scene) in new[] { (1000, "Levels"), (2000, "Shop"), (3000, "Map") })

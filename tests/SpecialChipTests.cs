@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -9,12 +8,6 @@ namespace Game.Tests
     /// <summary>J24: the special chips and the contents of chips, each as its code says.</summary>
     public class SpecialChipTests : GameplayTest
     {
-        static object Private(object o, string name)
-        {
-            const BindingFlags all = BindingFlags.Instance | BindingFlags.NonPublic;
-            return o.GetType().GetField(name, all)?.GetValue(o) ?? o.GetType().GetProperty(name, all).GetValue(o);
-        }
-
         static void TapGroupOf(ChipType type)
         {
             foreach (var chip in Free.Where(c => c.Chip.Type == type).Take(3 - Game.Tray.ChipsByType(type).Count).ToList()) Tap(chip);
@@ -60,8 +53,8 @@ namespace Game.Tests
             PlayerPrefs.SetInt("TutorialTypeSpikes", 1);
             StartLevel(2, 2);
             var spiked = Free.First(c => c.Chip.Spiked);
-            if (!(bool)Private(spiked, "_spikesActive")) TapOther(spiked);
-            Assert.True((bool)Private(spiked, "_spikesActive"));
+            if (!Private<bool>(spiked, "_spikesActive")) TapOther(spiked);
+            Assert.True(Private<bool>(spiked, "_spikesActive"));
             Tap(spiked);
             Assert.False(spiked.InsideTray);
             TapOther(spiked);
@@ -92,7 +85,7 @@ namespace Game.Tests
             StartLevel(7, 0);
             var chameleons = Free.Where(c => c.Chip.Chameleon).ToList();
             Assert.Equal(3, chameleons.Count);
-            var next = chameleons.ToDictionary(c => c, c => (ChipType)Private(c, "NextChipType"));
+            var next = chameleons.ToDictionary(c => c, c => Private<ChipType>(c, "NextChipType"));
             Tap(Free.First(c => !c.Chip.Chameleon));
             Assert.All(chameleons, c => Assert.Equal(next[c], c.Chip.Type));
             NoErrors();

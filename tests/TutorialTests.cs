@@ -17,7 +17,7 @@ namespace Game.Tests
             StartLevel(0, 1);
             GameWindow.Instance.OnPauseButtonClick();
             Run(1);
-            var title = (UnityEngine.UI.Text)typeof(PauseWindow).GetField("_titleText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Any<PauseWindow>());
+            var title = Private<UnityEngine.UI.Text>(Any<PauseWindow>(), "_titleText");
             Assert.Equal("Level 2", title.text);
             NoErrors();
         }
@@ -44,7 +44,7 @@ namespace Game.Tests
         [Fact]
         public void BoostersTutorialWalksThroughTheFourBoosters()
         {
-            foreach (var key in new[] { "RBC", "MBC", "HBC", "SBC" }) PlayerPrefs.SetInt(key, 1); // the chest before this level gives them
+            SetBoosters(1); // the chest before this level gives them
             StartLevel(0, 6);
             Run(1);
             var tutorial = Any<TutorialBoosters>();
@@ -177,13 +177,11 @@ namespace Game.Tests
         [Fact]
         public void MapTotemsAndAfterQuestTutorials()
         {
-            PlayerPrefs.SetInt("MapActivated", 1);
             PlayerPrefs.SetInt("MapPieceState_Map17", (int)AddContentState.Found);
-            BootToMainMenu().OnPlayClick();
-            RunUntil(() => Scene("Map") && MapWindow.Instance != null, "the map");
-            Run(4);
+            OpenMap();
+            Run(1);
             Assert.True(Any<TutorialMap>().gameObject.activeSelf);
-            MapWindow.Instance.PiecesList.Single(p => p.id == "Map17").OnPointerDown(null);
+            Piece("Map17").OnPointerDown(null);
             Run(1);
             Assert.True(GameStateManager.Instance.OpenAfterBonusTutorial);
             Assert.True(Logged("FLURRY: Event Tutorial.Completed.Map"));
@@ -195,9 +193,7 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("TutorialTypeTotemsChains"));
 
             for (int i = 0; i < 3; i++) GameStateManager.Instance.SetLevelCompleted("epi16_lev" + i);
-            BootToMainMenu().OnPlayClick();
-            RunUntil(() => Scene("Map") && MapWindow.Instance != null, "the map");
-            Run(2);
+            OpenMap();
             MapWindow.Instance.OnTotemsButtonClick();
             Run(4);
             var totems = All<TutorialTotemShow>().Single(t => t.gameObject.activeSelf);
