@@ -574,12 +574,18 @@ public class SyncController : Singleton<SyncController>
 				PlayerPrefs.SetInt("TutorialType" + (TutorialType)tutorialType, 1);
 			}
 		}
-		if (syncProgressDO.crystalBonusTime > 0) PlayerPrefsUtils.SetDateTime("CrystalsBonusTimeStartTime", new DateTime(syncProgressDO.crystalBonusTime));
-		if (syncProgressDO.crystalBonusTime > 0) PlayerPrefs.SetInt("CrystalsBonusTimeSeconds", syncProgressDO.crystalBonusDuration);
+		if (syncProgressDO.crystalBonusTime > 0)
+		{
+			PlayerPrefsUtils.SetDateTime("CrystalsBonusTimeStartTime", new DateTime(syncProgressDO.crystalBonusTime));
+			PlayerPrefs.SetInt("CrystalsBonusTimeSeconds", syncProgressDO.crystalBonusDuration);
+		}
 		PlayerPrefs.SetInt("MapActivated", Math.Max(PlayerPrefs.GetInt("MapActivated", 0), syncProgressDO.mapActivated));
 		PlayerPrefs.SetInt("PurchasesCount", Math.Max(PlayerPrefs.GetInt("PurchasesCount", 0), syncProgressDO.purchasesCount));
-		if (syncProgressDO.unlimLivesStart > 0) PlayerPrefsUtils.SetDateTime("UnlimitedLivesStartTime", new DateTime(syncProgressDO.unlimLivesStart));
-		if (syncProgressDO.unlimLivesStart > 0) PlayerPrefs.SetInt("UnlimitedLivesSeconds", syncProgressDO.unlimLivesDuration);
+		if (syncProgressDO.unlimLivesStart > 0)
+		{
+			PlayerPrefsUtils.SetDateTime("UnlimitedLivesStartTime", new DateTime(syncProgressDO.unlimLivesStart));
+			PlayerPrefs.SetInt("UnlimitedLivesSeconds", syncProgressDO.unlimLivesDuration);
+		}
 		PlayerPrefs.SetInt("StarterPackPurchased", Math.Max(PlayerPrefs.GetInt("StarterPackPurchased", 0), syncProgressDO.starterPackPurchased));
 		if (syncProgressDO.starterPackShown > 0) PlayerPrefsUtils.SetDateTime("StarterPackShown", new DateTime(syncProgressDO.starterPackShown));
 		if (syncProgressDO.threeStarsChestState.Count != 0)
