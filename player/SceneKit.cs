@@ -24,6 +24,13 @@ namespace Player
         /// <summary>A prefab: outside the scene, copied by Instantiate.</summary>
         public static GameObject Prefab(string name) => Engine.Prefab(name);
 
+        /// <summary>Builds each named GameObject field as an inactive child: an object that the code only switches on at a step.</summary>
+        public static T Hidden<T>(this T target, params string[] fields) where T : Component
+        {
+            foreach (var field in fields) target.Set(field, Obj(field, target.gameObject, false));
+            return target;
+        }
+
         /// <summary>Sets a serialized field by its name, as the inspector does.</summary>
         public static T Set<T>(this T target, string field, object value)
         {

@@ -26,6 +26,7 @@ namespace Player
             manager.ChipsParentTransform = chips.transform;
             manager.BlockPanel = Obj("BlockPanel", canvas);
             manager.BlockPanel.Add<Button>();
+            manager.Hidden("GameFieldBlockPanel");
             manager.pool = Pool(manager.gameObject);
 
             var resizer = Add<Resizer>("Resizer", manager.gameObject);
@@ -37,25 +38,32 @@ namespace Player
             sprites.AdvancedChipSprites = new Sprite[types];
             sprites.SpecialChipSprites = new Sprite[types];
 
-            window.Set("trayBlockers", new GameObject[Tray.MAX_CAPACITY]);
+            var trayBlockers = new GameObject[Tray.MAX_CAPACITY];
+            for (int i = 0; i < trayBlockers.Length; i++) trayBlockers[i] = Obj("TrayBlocker" + i, window.gameObject, false);
+            window.Set("trayBlockers", trayBlockers);
             window.pauseButton = Add<Button>("PauseButton", canvas);
             window.Set("_pauseWindow", Add<PauseWindow>("PauseWindow", canvas, false));
-            window.Set("_winPanel", Add<WinPanel>("WinPanel", canvas, false).Set("starsObject", new GameObject[3]));
-            window.Set("_endGamePanel", Add<EndGamePanel>("EndGamePanel", canvas, false));
+            var win = Add<WinPanel>("WinPanel", canvas, false).Hidden("winGirlFirst", "winGirlSecond", "wellDoneText");
+            var stars = Obj("StarsContainer", win.gameObject);
+            window.Set("_winPanel", win.Set("starsContainer", stars).Set("starsObject", new[] { Obj("Star1", stars, false), Obj("Star2", stars, false), Obj("Star3", stars, false) }));
+            window.Set("_endGamePanel", Add<EndGamePanel>("EndGamePanel", canvas, false).Hidden("continueText", "surrenderText"));
             Add<LosePanel>("LosePanel", canvas, false);
             window.Set("_livesTakeAwayPanel", Add<LivesAwayPanel>("LivesAwayPanel", canvas, false));
             window.Set("_boostersPopup", BoostersPopup(canvas));
             window.Set("_advancedInfoPopup", WithBonusItems(Add<AdvancedInfoPopup>("AdvancedInfoPopup", canvas, false)));
-            window.Set("_offerPopup", Add<OfferPopup>("OfferPopup", canvas, false));
+            window.Set("_offerPopup", OfferPopup(canvas));
             window.Set("_messagePopup", Add<PopUp>("PopUp", canvas, false));
             window.Set("_developerPanel", Add<DeveloperPanel>("DeveloperPanel", canvas, false));
             var goals = Add<GoalsPanel>("GoalsPanel", canvas, false);
-            goals.Set("mainGoalElement", Add<GoalsElement>("MainGoal", goals.gameObject));
-            goals.Set("questGoalElement", Add<GoalsElement>("QuestGoal", goals.gameObject));
-            Add<Freezer>("Freezer", canvas);
+            goals.Set("mainGoalElement", Add<GoalsElement>("MainGoal", goals.gameObject, false));
+            goals.Set("questGoalElement", Add<GoalsElement>("QuestGoal", goals.gameObject, false));
+            Add<Freezer>("Freezer", canvas).Hidden("leftFreezeStart", "leftFreezeDuration", "rightFreezeStart", "rightFreezeDuration");
             manager.shaker = Add<ScreenShaker>("ScreenShaker", manager.gameObject);
 
-            var cracks = Add<CrackAnimator>("CrackAnimator", canvas, false);
+            var cracks = Add<CrackAnimator>("CrackAnimator", canvas, false).Hidden("cracksCanvas");
+            var tapDetector = Add<Button>("UserTapDetector", cracks.gameObject, false);
+            tapDetector.onClick.AddListener(cracks.OnUserClick);
+            cracks.Set("userTapDetector", tapDetector.gameObject);
             cracks.Set("cracks", new List<GameObject> { Obj("Crack1", cracks.gameObject, false), Obj("Crack2", cracks.gameObject, false), Obj("Crack3", cracks.gameObject, false) });
             cracks.Set("tutorialCracks", Tutorial<TutorialChipContent>("TutorialCracks", canvas, TutorialType.Cracks));
             manager.crackAnim = cracks;
@@ -79,7 +87,7 @@ namespace Player
             var blockerEffect = Obj("TrayBlockerEffect", tutorials.tutorialTrayBlocker.gameObject, false);
             blockerEffect.Add<AnimationCustomEnd>();
             blockerEffect.Add<Animator>().Declare("Play", EffectTime, "OnFinished").defaultState = "Play";
-            tutorials.tutorialTrayBlocker.Set("trayBlockerEffect", blockerEffect);
+            tutorials.tutorialTrayBlocker.Set("trayBlockerEffect", blockerEffect).Set("trayBlocker", trayBlockers[0]);
         }
 
         /// <summary>The popup that sells boosters for coins, with its three pack items.</summary>
@@ -96,6 +104,7 @@ namespace Player
             var tutorial = Add<T>(name, parent, false);
             tutorial.Set("type", type).Set("animName", name);
             tutorial.Set("animator", tutorial.gameObject.Add<Animator>());
+            Add<Button>("TapArea", tutorial.gameObject).onClick.AddListener(() => TutorialController.Instance.RemoveAll());
             return tutorial;
         }
 
@@ -115,7 +124,7 @@ namespace Player
             var pool = Add<ObjectsPool>("Pool", parent);
             var chip = Prefab("Chip");
             chip.Add<SpriteRenderer>();
-            var behavior = chip.Add<ChipBehavior>();
+            var behavior = chip.Add<ChipBehavior>().Hidden("selectEffect");
             foreach (var side in new[] { "Right", "Left", "Top", "Bottom" })
                 behavior.Set("lockImage" + side, Add<SpriteRenderer>("Lock" + side, chip, false).gameObject);
             var move = chip.Add<ChipMove>();
@@ -136,6 +145,7 @@ namespace Player
                 Effect<AnimationCustomEnd>("CountdownEffect"),
                 Effect<ShopCoinRemove>("Coins", null),
             };
+            infos[11].prefab.GetComponent<ShopCoinRemove>().Hidden("coinBoom", "trailCoin");
             infos[10].prefab.Add<CountdownEffect>().Set("customEnd", infos[10].prefab.GetComponent<AnimationCustomEnd>());
             pool.Set("poolInfo", infos.ToArray());
             return pool;

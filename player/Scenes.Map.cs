@@ -45,7 +45,8 @@ namespace Player
             }
 
             var opened = Add<MapOpenedPanel>("MapOpenedPanel", canvas, false);
-            opened.Set("BackgroundsImages", Sprites(12)).Set("MarksImages", Sprites(12));
+            // The art of MapID's 12 pieces, then of a piece outside that list.
+            opened.Set("BackgroundsImages", Sprites(13)).Set("MarksImages", Sprites(13));
             window.mapOpenedPanel = opened;
             window.bonusLevelPopup = WithBonusItems(Add<BonusLevelPopup>("BonusLevelPopup", canvas, false));
             window.advancedInfoPopup = WithBonusItems(Add<AdvancedInfoPopup>("AdvancedInfoPopup", canvas, false));
@@ -56,16 +57,16 @@ namespace Player
             window.starterPackPopup = StarterPack(canvas);
             window.starterPackButton = Add<StarterPackCountdown>("StarterPackButton", canvas).gameObject;
             window.startLevelPopup = StartPopup(canvas);
-            window.offerPopup = Add<OfferPopup>("OfferPopup", canvas, false);
+            window.offerPopup = OfferPopup(canvas);
             window.boostersPopup = BoostersPopup(canvas);
             window._livesBuyPanel = LivesPopup(canvas);
-            window._tutorialMap = Add<TutorialMap>("TutorialMap", canvas, false).Set("mapPiece17", pieces.transform.Find("Map17").gameObject);
+            window._tutorialMap = Add<TutorialMap>("TutorialMap", canvas, false).Hidden("circleMap", "clickCatcher").Set("mapPiece17", pieces.transform.Find("Map17").gameObject);
             window._tutorialAfterQuest = Add<TutorialAfterQuest>("TutorialAfterQuest", canvas, false);
             window.Set("_developerMapPanel", Add<DeveloperPanel>("DeveloperMapPanel", canvas, false));
             window.Set("_developerTotemPanel", Add<DeveloperPanel>("DeveloperTotemPanel", canvas, false));
             window.Set("_developerAdsPanel", Add<DeveloperPanel>("DeveloperAdsPanel", canvas, false));
             window.Set("_mapComingSon", Obj("MapComingSoon", canvas, false));
-            window.Set("_crystalsContainer", Add<MapCrystalsContainer>("MapCrystalsContainer", canvas));
+            window.Set("_crystalsContainer", Add<MapCrystalsContainer>("MapCrystalsContainer", canvas).Hidden("continueCrystals", "bonusTimeCrystal", "threeStarsOfferCrystal", "doubleRewardCrystal"));
             window.Set("_totemsPanel", TotemsPanel(canvas));
         }
 
@@ -122,7 +123,7 @@ namespace Player
             window.Set("_livesByPanel", LivesPopup(canvas));
             window.Set("_developerPanel", Add<DeveloperPanel>("DeveloperPanel", canvas, false));
             window._tutorialLevel = Add<TutorialLevelShow>("TutorialLevels", canvas, false);
-            window._tutorialQuest = Add<TutorialQuestShow>("TutorialQuest", canvas, false);
+            window._tutorialQuest = Add<TutorialQuestShow>("TutorialQuest", canvas, false).Hidden("tap");
             window._tutorialThreeStarsChest = Add<TutorialThreeStarsChest>("TutorialThreeStarsChest", canvas, false);
         }
 
@@ -135,6 +136,7 @@ namespace Player
             if (element is QuestElement) WithBonusItems(element);
             if (element is ChestElement || element is ThreeStarsChestElement)
             {
+                element.Hidden("openChest");
                 var anim = Obj("OpenAnimation", prefab, false);
                 anim.Add<AnimationCustomEnd>();
                 anim.Add<Animator>().Declare("Open", EffectTime, "OnFinished").defaultState = "Open";
@@ -147,14 +149,14 @@ namespace Player
         static StarterPackPopup StarterPack(GameObject parent)
         {
             var popup = Add<StarterPackPopup>("StarterPackPopup", parent, false);
-            Add<StarterPackCountdown>("Countdown", popup.gameObject).Set("popup", true);
+            Add<StarterPackCountdown>("Countdown", popup.gameObject).Set("popup", true).Hidden("lastChanceText");
             return popup;
         }
 
         static GameObject Coin()
         {
             var coin = Prefab("Coin");
-            coin.Add<ShopCoinRemove>();
+            coin.Add<ShopCoinRemove>().Hidden("coinBoom", "trailCoin");
             return coin;
         }
 
@@ -169,14 +171,19 @@ namespace Player
         }
 
         static StartLevelPopup StartPopup(GameObject parent) =>
-            Add<StartLevelPopup>("StartLevelPopup", parent, false).Set("coinsAmountText", new Text[4]);
+            Add<StartLevelPopup>("StartLevelPopup", parent, false).Set("coinsAmountText", new Text[4]).Hidden("stars", "clocks", "standartGems", "glassGems", "goldGems");
 
         static LivesBuy LivesPopup(GameObject parent)
         {
             var lives = Add<LivesBuy>("LivesBuy", parent, false);
             int packs = new ServerConfig.CommonSettingsDO().UnlimitedLivesDuration.Length;
+            lives.Set("tutorialLives", Add<TutorialLives>("TutorialLives", lives.gameObject, false).Hidden("tap", "fakeButton"));
             return lives.Set("unlimDurationText", new Text[packs]).Set("unlimCostText", new Text[packs]);
         }
+
+        /// <summary>The offer popup; it switches on the image of the offer that it shows.</summary>
+        static OfferPopup OfferPopup(GameObject parent) =>
+            Add<OfferPopup>("OfferPopup", parent, false).Hidden("ThreeStarsOfferImage", "DoubleRewardImage", "BonusTimeImage", "ShopOfferImage");
 
         static List<WindowStyle> Styles()
         {

@@ -10,18 +10,18 @@ namespace Player
         static void BuildShop()
         {
             var canvas = Add<Canvas>("ShopCanvas").gameObject;
-            var shop = canvas.Add<ShopWindow>();
+            var shop = canvas.Add<ShopWindow>().Hidden("waitPanel");
             for (int pack = 1; pack <= 5; pack++)
             {
                 var item = (InAppController.InAppItem)pack;
-                Add<ShopItem>("ShopItem" + pack, canvas).Set("item", item).Set("itemOfferCoins", (InAppController.InAppItem)(pack * 10 + 1));
+                Add<ShopItem>("ShopItem" + pack, canvas).Hidden("amountOfferContainer").Set("item", item).Set("itemOfferCoins", (InAppController.InAppItem)(pack * 10 + 1));
             }
             var coin = Coin();
             coin.Add<ShopCoinShine>();
             shop.Set("coinPrefab", coin);
             shop.starterPackPopup = StarterPack(canvas);
             shop.Set("starterPackButton", Add<StarterPackCountdown>("StarterPackButton", canvas).gameObject);
-            shop.Set("_offerPopup", Add<OfferPopup>("OfferPopup", canvas, false));
+            shop.Set("_offerPopup", OfferPopup(canvas));
             shop._messagePopup = Add<PopUp>("PopUp", canvas, false);
             shop.Set("_developerPanel", Add<DeveloperPanel>("DeveloperPanel", canvas, false));
         }

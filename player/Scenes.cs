@@ -27,8 +27,8 @@ namespace Player
         {
             var preload = Add<Preload>("Preload").gameObject;
             Add<WindowManager>("WindowManager", preload);
-            Add<ScreenLock>("ScreenLock", preload);
-            Add<LoadingScreen>("LoadingScreen", preload);
+            Add<ScreenLock>("ScreenLock", preload).Hidden("blockerImage");
+            Add<LoadingScreen>("LoadingScreen", preload).Hidden("loadingText", "waitText");
             Add<LivesController>("LivesController", preload);
             Add<ShopManager>("ShopManager", preload);
             Add<OfferController>("OfferController", preload);
@@ -47,7 +47,7 @@ namespace Player
         {
             var canvas = Add<Canvas>("MainCanvas").gameObject;
             Add<FrameRateCounter>("FrameRateCounter", canvas);
-            Add<MainMenu>("MainMenu", canvas);
+            var menu = Add<MainMenu>("MainMenu", canvas);
             Add<TitleMainScript>("Title", canvas).gameObject.Add<Animator>().Declare("Logo", 1.5f);
             Add<RecommendationBanner>("RecommendationBanner", canvas);
             var settings = Add<SettingsPopup>("SettingsPopup", canvas, false).gameObject;
@@ -55,7 +55,7 @@ namespace Player
             Add<MusicButton>("MusicButton", settings);
             Add<AboutPopup>("AboutPopup", canvas, false);
             Add<PopUp>("PopUp", canvas, false);
-            Add<DeveloperPanel>("DeveloperPanel", canvas, false);
+            menu.Set("_developerPanel", Add<DeveloperPanel>("DeveloperPanel", canvas, false).gameObject);
         }
     }
 }

@@ -257,6 +257,7 @@ public class AdvancedInfoPopup : PopupBase
     {
         winGirl.SetActive(false);
         WindowManager.Instance.OnPieceInfoPanelClose.AddListener(Close);
+        WindowManager.Instance.SetCurrentWindow(WindowName.PIECE_INFO_PANEL);
     }
 
     public void OnDisable()

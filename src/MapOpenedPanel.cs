@@ -46,7 +46,8 @@ public class MapOpenedPanel : PopupBase {
         this._packNum = packNum;
         GameStateManager.Instance.SelectedEpisode = _packNum;
         int mapNum = 0;
-        // An unknown id leaves mapNum at MapID.Count, past the end of both sprite lists.
+        // An unknown id leaves mapNum at MapID.Count, the last entry of both sprite lists: the art of
+        // a piece outside the list.
         for (mapNum = 0; mapNum < MapID.Count; mapNum++)
             if (MapID[mapNum] == piece.id)
                 break;

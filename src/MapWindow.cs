@@ -117,7 +117,9 @@ public class MapWindow : MonoBehaviour
 		// Takes the manager's array reference, replacing the 12-slot default.
 		_starsEpisode = GameStateManager.Instance.EpisodeStars;
 
-        WindowManager.Instance.SetCurrentWindow(WindowName.MAP_WINDOW);
+        // Awake has opened the totems panel after a totem level; the back key then closes that panel.
+        if (!_totemsPanel.gameObject.activeSelf)
+            WindowManager.Instance.SetCurrentWindow(WindowName.MAP_WINDOW);
         // OnDestroy clears every listener on this event, including ones other objects added.
         WindowManager.Instance.OnMapWindowClose.AddListener(OnBackButtonClick);
 		ShopManager.Instance.onShowLastChance += starterPackPopup.ShowLastChance;

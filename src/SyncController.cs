@@ -130,7 +130,7 @@ public class SyncController : Singleton<SyncController>
 			syncProgressDO.starterPackPurchased = PlayerPrefs.GetInt("StarterPackPurchased");
 			syncProgressDO.starterPackShown = PlayerPrefsUtils.GetDateTime("StarterPackShown").Ticks;
 			syncProgressDO.threeStarsChestState = new List<int>();
-			for (int episodeId = 0; episodeId < LevelsStorage.Instance.EpisodeCount; episodeId++)
+			foreach (int episodeId in LevelsStorage.Instance.StorageEpisodeId)
 			{
 				if (PlayerPrefs.GetInt("ThreeStarsChestGot" + episodeId, 0) == 1)
 				{
@@ -138,7 +138,7 @@ public class SyncController : Singleton<SyncController>
 				}
 			}
 			syncProgressDO.chestState = new List<string>();
-			for (int chestEpisodeId = 0; chestEpisodeId < LevelsStorage.Instance.EpisodeCount; chestEpisodeId++)
+			foreach (int chestEpisodeId in LevelsStorage.Instance.StorageEpisodeId)
 			{
 				foreach (Chest chest in LevelsStorage.Instance.GetChestsForEpisode(chestEpisodeId))
 				{
@@ -149,7 +149,7 @@ public class SyncController : Singleton<SyncController>
 				}
 			}
 			syncProgressDO.questState = new List<string>();
-			for (int questEpisodeId = 0; questEpisodeId < LevelsStorage.Instance.EpisodeCount; questEpisodeId++)
+			foreach (int questEpisodeId in LevelsStorage.Instance.StorageEpisodeId)
 			{
 				foreach (Quest questChest in LevelsStorage.Instance.GetQuestsForEpisode(questEpisodeId))
 				{

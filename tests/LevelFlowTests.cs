@@ -90,13 +90,15 @@ namespace Game.Tests
             StartLevel(0, 4);
             int coins = PlayerData.Instance.CoinsCount;
             PlayToEnd();
+            GameWindow.Instance.CurrentScore = 800; // a win with few points
             RunUntil(() => Window == WindowName.WIN_PANEL, "the win panel");
             Run(3);
-            int score = GameWindow.Instance.CurrentScore;
-            Assert.Equal(score, PlayerPrefs.GetInt("BestResult_epi0_lev4"));
+            Assert.Equal(800, PlayerPrefs.GetInt("BestResult_epi0_lev4"));
+            Assert.Equal("Score: 800", Private<Text>(Any<WinPanel>(), "currentScore").text);
             Assert.True(GameStateManager.Instance.IsCompleted("epi0_lev4"));
             int stars = LevelsStorage.Instance.GetStarsByLevelId("epi0_lev4");
-            Assert.True(stars >= 1);
+            Assert.Equal(1, stars);
+            Assert.Equal(stars, Private<GameObject[]>(Any<WinPanel>(), "starsObject").Count(s => s.activeSelf));
             Assert.Equal(coins + ServerConfig.Instance.Config.Common.StarCoins[stars - 1], PlayerData.Instance.CoinsCount);
 
             Panel<WinPanel>().OnRestartButtonClick();

@@ -51,6 +51,7 @@ namespace Game.Tests
             PlayerPrefs.SetInt("BestResult_epi0_lev1", 1000);
             OpenLevels(0);
             var levels = Object.FindObjectsOfType<LevelElement>().ToDictionary(l => l.LevelNumber);
+            Assert.Equal("Pack 1", Private<UnityEngine.UI.Text>(LevelsWindow.Instance, "_titleLabelEpisode").text);
             Assert.Equal(16, levels.Count);
             Assert.Equal(2, levels[1].GetComponentsInChildren<UnityEngine.UI.Image>(true).Count(i => i.enabled && i.gameObject.name.StartsWith("_starImage")));
             Assert.NotNull(Element("Chest Chest_Epi0"));
@@ -72,6 +73,8 @@ namespace Game.Tests
             var level = Object.FindObjectsOfType<LevelElement>().Single(l => l.LevelNumber == 2);
             Tap(level);
             Assert.Equal(WindowName.START_LEVEL_PANEL, Window);
+            Assert.True(Private<GameObject>(Any<StartLevelPopup>(), "stars").activeSelf);
+            Assert.False(Private<GameObject>(Any<StartLevelPopup>(), "clocks").activeSelf);
             Any<StartLevelPopup>().OnGoButtonClick();
             WaitForPlay();
             Assert.Equal("epi0_lev2", Game.LevelId);
@@ -146,6 +149,24 @@ namespace Game.Tests
             Run(5);
             Assert.False(Any<AdvancedInfoPopup>().gameObject.activeSelf);
             Assert.Equal(coins + 100, PlayerData.Instance.CoinsCount);
+            NoErrors();
+        }
+
+        [Fact]
+        public void J21_LastLevelOfAPackWithHiddenLevelsFindsItsMapPiece()
+        {
+            BootToMainMenu();
+            Complete(1, 9);
+            LevelsStorage.Instance.GetChestForIndex(1, 4).State = AddContentState.Received;
+            LevelsStorage.Instance.GetMapForIndex(1, 3).State = AddContentState.Received;
+            StartLevel(1, 9);
+            PlayToEnd();
+            RunUntil(() => Window == WindowName.WIN_PANEL, "the win panel");
+            Assert.Equal(AddContentState.Found, LevelsStorage.Instance.GetMapForIndex(1, 9).State);
+            Any<WinPanel>().OnNextLevelButtonClick();
+            RunUntil(() => Scene("Levels") && LevelsWindow.Instance != null, "the levels");
+            Run(3);
+            Assert.NotNull(Element("ThreeStarsChest Map4"));
             NoErrors();
         }
 

@@ -60,15 +60,16 @@ namespace Game.Tests
         [Fact]
         public void J12_PackPieceOpensItsLevels()
         {
-            PlayerPrefs.SetInt("MapPieceState_Map23", (int)AddContentState.ShownOnMap);
+            PlayerPrefs.SetInt("MapPieceState_Map7", (int)AddContentState.ShownOnMap);
             PlayerPrefs.SetInt("TutorialTypeLevels", 1);
             OpenMap();
-            TapPiece("Map23");
+            TapPiece("Map7"); // a piece without art of its own
             Assert.Equal(WindowName.MAP_OPENED_PANEL, Window);
+            Assert.NotEmpty(Private<UnityEngine.UI.Text>(Any<MapOpenedPanel>(), "_titleText").text);
             Any<MapOpenedPanel>().OnContinueButtonClick();
             RunUntil(() => Scene("Levels"), "the levels of the pack");
             Run(2);
-            Assert.Equal(1, LevelsWindow.Instance._selectedEpisode);
+            Assert.Equal(11, LevelsWindow.Instance._selectedEpisode);
             Assert.Equal(WindowName.START_LEVEL_PANEL, Window);
             NoErrors();
         }

@@ -37,9 +37,16 @@ namespace Game.Tests
             PlayerPrefs.SetInt("TutorialTypeFirst", 1);
             PlayerPrefs.SetInt("MapActivated", 1);
             PlayerPrefs.SetInt("ChestState_Chest_Epi0", (int)AddContentState.Received);
+            PlayerPrefs.SetInt("QuestState_Quest_Epi17", (int)AddContentState.Received);
             EnableSync();
             Assert.True(SyncController.Instance.IsSyncEnabled);
             Assert.True(Logged("Upload progress, response"));
+            StartLevel(0, 2); // relaunched, the sign-in kept
+            PlayToEnd();
+            RunUntil(() => Window == WindowName.WIN_PANEL, "the win panel");
+            Run(3);
+            Assert.Equal(1, PlayerPrefs.GetInt("sync"));
+            int coins = PlayerData.Instance.CoinsCount;
 
             var deviceB = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             try
@@ -50,12 +57,14 @@ namespace Game.Tests
                 Assert.False(GameStateManager.Instance.IsCompleted("epi0_lev1"));
                 EnableSync();
                 Assert.True(GameStateManager.Instance.IsCompleted("epi0_lev1"));
+                Assert.True(GameStateManager.Instance.IsCompleted("epi0_lev2"));
                 Assert.Equal(1500, PlayerPrefs.GetInt("BestResult_epi0_lev1"));
-                Assert.Equal(500, PlayerData.Instance.CoinsCount);
+                Assert.Equal(coins, PlayerData.Instance.CoinsCount);
                 Assert.Equal((int)AddContentState.ShownOnMap, PlayerPrefs.GetInt("MapPieceState_Map23"));
                 Assert.Equal(1, PlayerPrefs.GetInt("TutorialTypeFirst"));
                 Assert.Equal(1, PlayerPrefs.GetInt("MapActivated"));
                 Assert.Equal((int)AddContentState.Received, PlayerPrefs.GetInt("ChestState_Chest_Epi0"));
+                Assert.Equal((int)AddContentState.Received, PlayerPrefs.GetInt("QuestState_Quest_Epi17"));
                 Assert.False(PlayerPrefsUtils.HasDateTime("StarterPackShown"));
 
                 PlayerData.Instance.MagnetBonusCount += 3;

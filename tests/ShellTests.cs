@@ -106,6 +106,24 @@ namespace Game.Tests
             Back();
             Assert.Equal(WindowName.GAME_WINDOW, Window);
 
+            OpenMap("Map8");
+            TapPiece("Map8");
+            Back();
+            Assert.False(Any<AdvancedInfoPopup>().gameObject.activeSelf);
+            Assert.Equal(WindowName.MAP_WINDOW, Window);
+
+            PlayerPrefs.SetInt("MapPieceState_Map12", (int)AddContentState.PopupShown);
+            PlayerPrefs.SetInt("TutorialTypeTotems", 1);
+            menu = BootToMainMenu();
+            GameStateManager.Instance.isTotemEpisode = true; // as after a totem level
+            menu.OnPlayClick();
+            RunUntil(() => Scene("Map") && Window == WindowName.TOTEMS_PANEL, "the totems panel");
+            Run(3);
+            Back();
+            Run(1);
+            Assert.False(Any<Totems>().gameObject.activeSelf);
+            Assert.True(Scene("Map"));
+
             BootToMainMenu();
             Back();
             Assert.True(Engine.QuitRequested);
@@ -205,6 +223,7 @@ namespace Game.Tests
 
             menu.OnDeveloperPanelButtonClick();
             var panel = Any<DeveloperPanel>();
+            Assert.True(panel.gameObject.activeSelf);
             int coins = PlayerData.Instance.CoinsCount;
             panel.OnCoins3ButtonClick();
             panel.OnMagnetButtonClick(1);

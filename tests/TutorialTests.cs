@@ -59,7 +59,7 @@ namespace Game.Tests
             Run(2);
             BoostersController.Instance.boosters.OfType<MagnetToggle>().Single().toggle.isOn = true;
             Run(0.5f);
-            InTray.First().OnPointerDown(null);
+            InTray.First(c => c.IsAvailable).OnPointerDown(null); // a chip of two chains keeps one after the hammer
             Run(3);
             BoostersController.Instance.boosters.OfType<ShuffleButton>().Single().button.onClick.Invoke();
             Run(3);
@@ -84,10 +84,12 @@ namespace Game.Tests
             Run(1);
             var shown = All<TutorialBase>().Where(t => t.gameObject.activeSelf).ToList();
             Assert.Single(shown);
-            TutorialController.Instance.RemoveAll();
-            Run(1);
+            if (name == "Countdown") Assert.Equal(2, Free.Count(c => c.Chip.MovesCount > 0 && Private<GameObject>(c, "selectEffect").activeSelf));
+            shown[0].GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == "TapArea").onClick.Invoke();
+            Run(2);
             Assert.Equal(1, PlayerPrefs.GetInt("TutorialType" + name));
             Assert.False(shown[0].gameObject.activeSelf);
+            if (name == "TrayBlock") Assert.True(Private<GameObject[]>(GameWindow.Instance, "trayBlockers")[0].activeSelf);
             NoErrors();
         }
 

@@ -1,8 +1,11 @@
 // Stand-ins for the Facebook sign-in plugin (SPFacebook, FB_LoginResult), Facebook.Unity.AccessToken and
 // Facebook.Unity.FB app events. Init and login succeed at once; the user id comes from the environment
-// variable FACEBOOK_USER_ID (default "local-user"). App events are logged.
+// variable FACEBOOK_USER_ID (default "local-user"). The signed-in user and permissions are kept on the
+// device, in facebook-login.txt beside the PlayerPrefs file, and restored at init. App events are logged.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using StandIn;
 
 public class FB_LoginResult
@@ -25,8 +28,16 @@ public class SPFacebook
     public bool IsInited { get; private set; }
     public bool IsLoggedIn => Facebook.Unity.AccessToken.CurrentAccessToken != null;
 
+    static string SavedLogin => Path.Combine(Path.GetDirectoryName(UnityEngine.PlayerPrefs.FilePath), "facebook-login.txt");
+
     public void Init()
     {
+        if (File.Exists(SavedLogin))
+        {
+            var saved = File.ReadAllLines(SavedLogin);
+            Facebook.Unity.AccessToken.CurrentAccessToken = new Facebook.Unity.AccessToken(saved[0]);
+            Facebook.Unity.AccessToken.CurrentAccessToken.Permissions.AddRange(saved.Skip(1));
+        }
         IsInited = true;
         Engine.Write("[facebook] init");
         OnInitCompleteAction?.Invoke();
@@ -38,6 +49,8 @@ public class SPFacebook
         if (string.IsNullOrEmpty(userId)) userId = "local-user";
         var token = Facebook.Unity.AccessToken.CurrentAccessToken ??= new Facebook.Unity.AccessToken(userId);
         token.Permissions.AddRange(scopes);
+        Directory.CreateDirectory(Path.GetDirectoryName(SavedLogin));
+        File.WriteAllLines(SavedLogin, new[] { token.UserId }.Concat(token.Permissions));
         Engine.Write("[facebook] login " + userId + " " + string.Join(",", scopes));
         OnAuthCompleteAction?.Invoke(new FB_LoginResult { IsSucceeded = true });
     }

@@ -1,6 +1,8 @@
 // Stand-in for SmartLocalization's LanguageManager: texts from a plain key=value file per language
 // (Resources "Languages/<code>", one line a key, "\n" in a value for a line break). English is shipped and
-// loaded first; ChangeLanguage to a language without a file keeps the current one. A missing key is logged.
+// loaded first; ChangeLanguage to a language without a file keeps the current one and raises no change.
+// A missing key is logged.
+using System;
 using System.Collections.Generic;
 using StandIn;
 using UnityEngine;
@@ -12,6 +14,8 @@ namespace SmartLocalization
         static LanguageManager instance;
         readonly Dictionary<string, string> texts = new Dictionary<string, string>();
         public string CurrentLanguage { get; private set; }
+        public event Action<LanguageManager> OnChangeLanguage;
+        public static bool HasInstance => instance != null;
 
         static LanguageManager()
         {
@@ -47,6 +51,7 @@ namespace SmartLocalization
             }
             CurrentLanguage = languageCode;
             Debug.Log("[lang] language " + languageCode);
+            OnChangeLanguage?.Invoke(this);
         }
 
         public string GetTextValue(string key)
