@@ -50,7 +50,7 @@ namespace Player
             Add<LosePanel>("LosePanel", canvas, false);
             window.Set("_livesTakeAwayPanel", Add<LivesAwayPanel>("LivesAwayPanel", canvas, false));
             window.Set("_boostersPopup", BoostersPopup(canvas));
-            window.Set("_advancedInfoPopup", WithBonusItems(Add<AdvancedInfoPopup>("AdvancedInfoPopup", canvas, false)));
+            window.Set("_advancedInfoPopup", InfoPopup(canvas));
             window.Set("_offerPopup", OfferPopup(canvas));
             window.Set("_messagePopup", Add<PopUp>("PopUp", canvas, false));
             window.Set("_developerPanel", Add<DeveloperPanel>("DeveloperPanel", canvas, false));

@@ -49,7 +49,7 @@ namespace Player
             opened.Set("BackgroundsImages", Sprites(13)).Set("MarksImages", Sprites(13));
             window.mapOpenedPanel = opened;
             window.bonusLevelPopup = WithBonusItems(Add<BonusLevelPopup>("BonusLevelPopup", canvas, false));
-            window.advancedInfoPopup = WithBonusItems(Add<AdvancedInfoPopup>("AdvancedInfoPopup", canvas, false));
+            window.advancedInfoPopup = InfoPopup(canvas);
             window._rewardPanel = Add<RewardsWindow>("RewardsWindow", canvas, false);
             window._rewardPanel.Set("RewardIcons", new Image[5]).Set("PassIcons", new Image[5]).Set("GetIcons", new Image[5]).Set("Texts", new Text[5]).Set("Amounts", new Text[5]);
             window._rewardPanel.Set("RewardIconsSprites", new Sprite[8]).Set("_getIcon", Add<Image>("GetIcon", window._rewardPanel.gameObject, false).gameObject);
@@ -116,7 +116,7 @@ namespace Player
             scroll.Set("_threeStarsChestElementPrefab", Element<ThreeStarsChestElement>("ThreeStarsChestElement"));
             window.levelScroll = scroll;
             window._messagePopup = Add<PopUp>("PopUp", canvas, false);
-            window.advancedInfoPopup = WithBonusItems(Add<AdvancedInfoPopup>("AdvancedInfoPopup", canvas, false));
+            window.advancedInfoPopup = InfoPopup(canvas);
             window.startLevelPopup = StartPopup(canvas);
             window.boostersPopup = BoostersPopup(canvas);
             window.rateGamePopup = Add<RateGamePopup>("RateGamePopup", canvas, false);
@@ -168,6 +168,17 @@ namespace Player
             for (int i = 0; i < 4; i++) tiles.Add(Add<PieceInfoPanelItem>("Tile" + i, setter.gameObject));
             setter.Set("tiles", tiles);
             return owner.Set("bonusItemsContainer", setter);
+        }
+
+        /// <summary>The reward and info popup: its close button, shown only for the video offer, and its OK button.</summary>
+        static AdvancedInfoPopup InfoPopup(GameObject parent)
+        {
+            var popup = WithBonusItems(Add<AdvancedInfoPopup>("AdvancedInfoPopup", parent, false));
+            var close = Add<Button>("CloseButton", popup.gameObject, false);
+            close.onClick.AddListener(popup.OnCloseButtonClick);
+            var ok = Add<Button>("OkButton", popup.gameObject);
+            ok.onClick.AddListener(popup.OnOkButtonClick);
+            return popup.Set("CloseButton", close).Set("OkButton", ok);
         }
 
         static StartLevelPopup StartPopup(GameObject parent) =>

@@ -256,7 +256,7 @@ public class AdvancedInfoPopup : PopupBase
     public void OnEnable()
     {
         winGirl.SetActive(false);
-        WindowManager.Instance.OnPieceInfoPanelClose.AddListener(Close);
+        WindowManager.Instance.OnPieceInfoPanelClose.AddListener(OnBack);
         WindowManager.Instance.SetCurrentWindow(WindowName.PIECE_INFO_PANEL);
     }
 
@@ -278,6 +278,20 @@ public class AdvancedInfoPopup : PopupBase
         else
         {
             Close();
+        }
+    }
+
+    // Back presses the button that the popup shows: close where it is shown, else OK, which is
+    // disabled while the prize flies.
+    private void OnBack()
+    {
+        if (CloseButton.gameObject.activeSelf)
+        {
+            Close();
+        }
+        else if (OkButton.enabled)
+        {
+            OnOkButtonClick();
         }
     }
 

@@ -640,8 +640,8 @@ public class GameWindow : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only the star matching the counter may leave, so each star flies away once even though the
-	/// check runs every frame.
+	/// Only the star matching the counter may leave, so each star flies away once while lit, even
+	/// though the check runs every frame.
 	/// </summary>
 	void AnimStarDisappear (int starNum) {
 		if (animatedStarNum < 1)
@@ -670,8 +670,10 @@ public class GameWindow : MonoBehaviour {
 		
 		if (TimeElapsed < (LevelAddInfo.TwoStar + bonusTime.TotalSeconds)) {
 			stars [1].gameObject.SetActive (true);
+			animatedStarNum = 1;
 			if (TimeElapsed < (LevelAddInfo.ThreeStar + bonusTime.TotalSeconds)) {
 				stars [2].gameObject.SetActive (true);
+				animatedStarNum = 2;
 			}
 		}
 	}

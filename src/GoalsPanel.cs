@@ -68,7 +68,7 @@ public class GoalsPanel : MonoBehaviour
         int nextChest = LevelsStorage.Instance.GetNextUncompletedChestIndex(episodeIndex, levelInd) + 1;
         int nextMap = LevelsStorage.Instance.GetNextUncompletedMap(episodeIndex, levelInd) + 1;
 
-        int completedLvl = LevelsStorage.Instance.CompletedLevelCount(episodeIndex);
+        int completedLvl = LevelsStorage.Instance.GetFakeIndex(episodeIndex, LevelsStorage.Instance.CompletedLevelCount(episodeIndex));
         // A helper is how many levels remain to the next goal of that kind; a negative value means
         // it is already passed.
         float chestHelper = nextChest - completedLvl;

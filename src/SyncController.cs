@@ -209,7 +209,7 @@ public class SyncController : Singleton<SyncController>
 	{
 		get
 		{
-			return PlayerPrefs.GetInt("sync", 0) > 0;
+			return !BuildConfigurator.Instance.Common.SynchronizationDisabled && PlayerPrefs.GetInt("sync", 0) > 0;
 		}
 		set
 		{

@@ -50,6 +50,15 @@ namespace Game.Tests
             Run(1);
         }
 
+        /// <summary>Presses the back key.</summary>
+        protected static void Back()
+        {
+            Input.SetKey(KeyCode.Escape, true);
+            Engine.Frame();
+            Input.SetKey(KeyCode.Escape, false);
+            Run(1);
+        }
+
         /// <summary>Gives each of the four boosters the same count.</summary>
         protected static void SetBoosters(int count)
         {

@@ -32,12 +32,16 @@ namespace Game.Tests
             Assert.Equal("0", Hud("currentStateNum"));
             Assert.Equal("2000", Hud("goalToAchieveNum"));
 
-            StartLevel(2, 1);
+            StartLevel(6, 2); // holds time chips
             Run(65);
             Assert.InRange(GameWindow.Instance.TimeElapsed, 60, 66);
             Assert.Equal("01:0", Hud("currentStateNum").Substring(0, 4));
             Assert.False(Star(2).gameObject.activeSelf);
             Assert.True(Star(1).gameObject.activeSelf);
+            foreach (var chip in Free.Where(c => c.Chip.Type == ChipType.CHIP_TIME).ToList()) Tap(chip);
+            Assert.True(Star(2).gameObject.activeSelf);
+            Run(10); // past the three-star time again
+            Assert.False(Star(2).gameObject.activeSelf);
 
             StartLevel(2, 4);
             RunUntil(() => Window == WindowName.END_GAME_PANEL, "the time to run out", 70);
@@ -104,6 +108,14 @@ namespace Game.Tests
             Panel<WinPanel>().OnRestartButtonClick();
             WaitForRestart();
             Assert.Equal("epi0_lev4", Game.LevelId);
+
+            BootToMainMenu();
+            for (int i = 0; i < 7; i++) GameStateManager.Instance.SetLevelCompleted("epi1_lev" + i);
+            StartLevel(1, 7); // the end of pack 2's hidden series
+            PlayToEnd();
+            RunUntil(() => Window == WindowName.WIN_PANEL, "the win panel");
+            Run(2);
+            Assert.Equal("6/8", Private<Text>(Private<GoalsElement>(Panel<GoalsPanel>(), "mainGoalElement"), "goalText").text);
             NoErrors();
         }
 

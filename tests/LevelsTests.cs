@@ -167,6 +167,15 @@ namespace Game.Tests
             RunUntil(() => Scene("Levels") && LevelsWindow.Instance != null, "the levels");
             Run(3);
             Assert.NotNull(Element("ThreeStarsChest Map4"));
+
+            var packs = Private<int[]>(LevelsStorage.Instance, "PackEpisodes");
+            foreach (int episode in Enumerable.Range(0, LevelsStorage.Instance.EpisodeCount).Except(packs))
+                foreach (var map in LevelsStorage.Instance.GetMapRegionsForEpisode(episode))
+                    Assert.InRange(map.Index, 0, LevelsStorage.Instance.LevelCountNoHidden(episode) - 2);
+            Complete(11, 3);
+            OpenLevels(11);
+            Assert.Null(Element("ThreeStarsChest Map8"));
+            Assert.NotNull(Element("Map Map8"));
             NoErrors();
         }
 

@@ -105,7 +105,8 @@ namespace Game.Tests
             PlayToEnd();
             RunUntil(() => Any<AdvancedInfoPopup>().gameObject.activeSelf, "the reward popup");
             Run(1);
-            Any<AdvancedInfoPopup>().OnOkButtonClick();
+            Back(); // presses OK, as the popup shows no close button
+            Back();
             Run(3);
             Assert.Equal(spins + 10, PlayerData.Instance.SpinsCount);
             NoErrors();

@@ -160,6 +160,7 @@ namespace Game.Tests
         [Fact]
         public void J48_BuildFlavourPicksTheStoreSettings()
         {
+            _ = Server;
             BootToMainMenu();
             Assert.IsType<GooglePlayConfig>(BuildConfigurator.Instance);
             Assert.Contains("/gp/", BuildConfigurator.Instance.Common.ServerConfigUrl);
@@ -169,6 +170,9 @@ namespace Game.Tests
             Assert.IsType<AmazonConfig>(BuildConfigurator.Instance);
             Assert.Equal(BuildConfigurator.BuildType.Amazon, BuildConfigurator.Instance.CurrentBuildType);
             Assert.Contains("/amazon/", BuildConfigurator.Instance.Common.ServerConfigUrl);
+            EnableSync();
+            Assert.False(SyncController.Instance.IsSyncEnabled);
+            Assert.False(Logged("Download progress"));
             instance.SetValue(null, null); // the next launch builds its own
         }
 

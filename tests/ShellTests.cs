@@ -10,14 +10,6 @@ namespace Game.Tests
     /// <summary>J01 to J09, J46: the boot, the main menu and its popups, the back key, the focus routes, audio, links and the developer panel.</summary>
     public class ShellTests : GameplayTest
     {
-        static void Back()
-        {
-            Input.SetKey(KeyCode.Escape, true);
-            Engine.Frame();
-            Input.SetKey(KeyCode.Escape, false);
-            Run(1);
-        }
-
         [Fact]
         public void J01_BootReachesMainMenu()
         {
@@ -105,6 +97,18 @@ namespace Game.Tests
             Assert.Equal(WindowName.BUY_BOOSTERS_PANEL, Window);
             Back();
             Assert.Equal(WindowName.GAME_WINDOW, Window);
+
+            for (int i = 0; i < 6; i++) GameStateManager.Instance.SetLevelCompleted("epi0_lev" + i);
+            LevelsStorage.Instance.GetChestForIndex(0, 5).State = AddContentState.Found;
+            PlayerPrefs.SetInt("TutorialTypeLevels", 1);
+            BootToMainMenu().OnPlayClick();
+            RunUntil(() => Scene("Levels") && Any<AdvancedInfoPopup>().gameObject.activeSelf, "the chest popup");
+            Run(1);
+            Back();
+            Back(); // while the prize flies
+            Run(5);
+            Assert.Equal(6, PlayerData.Instance.ReverseBonusCount);
+            Assert.False(Any<AdvancedInfoPopup>().gameObject.activeSelf);
 
             OpenMap("Map8");
             TapPiece("Map8");
