@@ -50,6 +50,32 @@ namespace Game.Tests
             Run(1);
         }
 
+        /// <summary>Marks the first levels of an episode completed with a best result.</summary>
+        protected static void Complete(int episode, int count, int score = 2000)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                GameStateManager.Instance.SetLevelCompleted("epi" + episode + "_lev" + i);
+                PlayerPrefs.SetInt("BestResult_epi" + episode + "_lev" + i, score);
+            }
+        }
+
+        /// <summary>Opens the strip of an episode: from the main menu, or through its pack piece once the map is active.</summary>
+        protected void OpenLevels(int episode)
+        {
+            PlayerPrefs.SetInt("TutorialTypeLevels", 1);
+            PlayerPrefs.SetInt("SelectedEpisode", episode);
+            BootToMainMenu().OnPlayClick();
+            if (PlayerPrefs.GetInt("MapActivated") == 1)
+            {
+                RunUntil(() => Scene("Map") && Window == WindowName.MAP_WINDOW, "the map");
+                Run(3);
+                MapWindow.Instance.PiecesList.Single(p => p.type == PieceType.Pack && p.packNum == episode).OnPointerDown(null);
+            }
+            RunUntil(() => Scene("Levels") && LevelsWindow.Instance != null, "the levels");
+            Run(3);
+        }
+
         /// <summary>Presses the back key.</summary>
         protected static void Back()
         {

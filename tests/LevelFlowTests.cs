@@ -110,7 +110,7 @@ namespace Game.Tests
             Assert.Equal("epi0_lev4", Game.LevelId);
 
             BootToMainMenu();
-            for (int i = 0; i < 7; i++) GameStateManager.Instance.SetLevelCompleted("epi1_lev" + i);
+            Complete(1, 7);
             StartLevel(1, 7); // the end of pack 2's hidden series
             PlayToEnd();
             RunUntil(() => Window == WindowName.WIN_PANEL, "the win panel");

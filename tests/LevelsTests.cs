@@ -9,31 +9,6 @@ namespace Game.Tests
     /// <summary>J18 to J21: the level strip, starting a level, unlocking the next, and the strip's rewards.</summary>
     public class LevelsTests : GameplayTest
     {
-        void Complete(int episode, int count, int score = 2000)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                GameStateManager.Instance.SetLevelCompleted("epi" + episode + "_lev" + i);
-                PlayerPrefs.SetInt("BestResult_epi" + episode + "_lev" + i, score);
-            }
-        }
-
-        /// <summary>Opens the strip of an episode: from the main menu, or through its pack piece once the map is active.</summary>
-        void OpenLevels(int episode)
-        {
-            PlayerPrefs.SetInt("TutorialTypeLevels", 1);
-            PlayerPrefs.SetInt("SelectedEpisode", episode);
-            BootToMainMenu().OnPlayClick();
-            if (PlayerPrefs.GetInt("MapActivated") == 1)
-            {
-                RunUntil(() => Scene("Map") && Window == WindowName.MAP_WINDOW, "the map");
-                Run(3);
-                MapWindow.Instance.PiecesList.Single(p => p.type == PieceType.Pack && p.packNum == episode).OnPointerDown(null);
-            }
-            RunUntil(() => Scene("Levels") && LevelsWindow.Instance != null, "the levels");
-            Run(3);
-        }
-
         static GameObject Element(string name) => GameObject.Find(name);
 
         static void Tap(ScrollElement element)

@@ -98,12 +98,9 @@ namespace Game.Tests
             Back();
             Assert.Equal(WindowName.GAME_WINDOW, Window);
 
-            for (int i = 0; i < 6; i++) GameStateManager.Instance.SetLevelCompleted("epi0_lev" + i);
+            Complete(0, 6);
             LevelsStorage.Instance.GetChestForIndex(0, 5).State = AddContentState.Found;
-            PlayerPrefs.SetInt("TutorialTypeLevels", 1);
-            BootToMainMenu().OnPlayClick();
-            RunUntil(() => Scene("Levels") && Any<AdvancedInfoPopup>().gameObject.activeSelf, "the chest popup");
-            Run(1);
+            OpenLevels(0);
             Back();
             Back(); // while the prize flies
             Run(5);
