@@ -146,6 +146,8 @@ namespace Player
                 Effect<ShopCoinRemove>("Coins", null),
             };
             infos[11].prefab.GetComponent<ShopCoinRemove>().Hidden("coinBoom", "trailCoin");
+            var score = infos[3].prefab.GetComponent<ScoreEffect>();
+            (score.ScoreText, score.HitText) = (Add<Text>("ScoreText", infos[3].prefab), Add<Text>("HitText", infos[3].prefab));
             infos[10].prefab.Add<CountdownEffect>().Set("customEnd", infos[10].prefab.GetComponent<AnimationCustomEnd>());
             pool.Set("poolInfo", infos.ToArray());
             return pool;

@@ -69,6 +69,8 @@ public class AnalyticsController : Singleton<AnalyticsController>
 
     public void RefreshUserId()
     {
+        if (IsStatisticsDisabled) return;
+
         if (BuildConfigurator.Instance.Common.GoogleAnalyticsEnabled){
             gaTracker.SetUserIDOverride(PlayerData.Instance.UserId);
         }

@@ -20,9 +20,10 @@ public abstract class BoosterToggle : BoosterSelector, IEventSystemHandler {
     }
 
     private void OnClick(bool value) {
-        // The toggle is turned back off so that it cannot stay on while it is blocked.
+        // The toggle is set back to the booster's state, so a switch made while it is blocked
+        // changes neither.
         if (!Enabled || GameManager.Instance.HasMovingChips) {
-            toggle.isOn = false;
+            toggle.isOn = GetState();
             return;
         }
 

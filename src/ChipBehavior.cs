@@ -363,9 +363,9 @@ public class ChipBehavior : MonoBehaviour, IPointerDownHandler
 
 	private void UpdateMovesData()
 	{
-		// Copies the live counter into the Chip so its data follows the display; the countdown
-		// sprite is hidden at 0.
-		Chip.MovesCount = _movesLeft;
+		// Copies the live counter into the Chip so its data follows the display; at 0 the Chip
+		// stores -1 (no countdown) and the countdown sprite is hidden.
+		Chip.MovesCount = _movesLeft > 0 ? _movesLeft : -1;
 		_countdownRenderer.gameObject.SetActive(_movesLeft > 0);
 		if (_movesLeft > 0)
 		{

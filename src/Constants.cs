@@ -91,7 +91,7 @@ public enum TutorialCategory {
 	QuestChainsChestUnlocked = 2105,
 
 	MapParallelFreezePacks = 1050,
-	MapSealsAdaptationIntro = 1015,
+	MapSealsAdaptationIntro = 1055,
 }
 
 

@@ -43,6 +43,11 @@ public class Freezer : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
         }
+        // Another activation may have started its countdown while this one waited.
+        if (freezeCoroutine != null)
+        {
+            ResetState();
+        }
 
         freezeCoroutine = StartCoroutine(FreezeTimerCountdown());
 

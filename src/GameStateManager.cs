@@ -162,6 +162,7 @@ public class GameStateManager {
         ChangeStarsEpisode(100);
 
         liveBuyShow = false;
+        passedQuest = false;
         OpenAfterBonusTutorial = false;
         MapPiece = null;
         showPackPopup = false;

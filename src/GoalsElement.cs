@@ -21,6 +21,7 @@ public class GoalsElement : MonoBehaviour {
 			goalText.text = curState + "/" + goal;
 			barImage.fillAmount = (float)curState / (float)goal;
 			unitText.text = units;
+			unitText.gameObject.SetActive (true);
 		} else {
 			goalText.text = SmartLocalization.LanguageManager.Instance.GetTextValue ("win_goals_Done");
 			barImage.fillAmount = 1f;

@@ -206,12 +206,12 @@ public class LevelDW
 			return 0;
 		}
 
-		if(bestScore <= ThreeStar)
+		if(bestScore >= ThreeStar)
 		{
 			return 3;
 		}
 
-		return bestScore <= TwoStar ? 2 : 1;
+		return bestScore >= TwoStar ? 2 : 1;
 	}
 	
 	/// <summary>

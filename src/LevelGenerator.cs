@@ -47,8 +47,9 @@ public class LevelGenerator {
     }
 
     public void Generate(bool force = false, bool disableRandom = false) {
-        // Only DUMMY slots are counted; the generator fills these and leaves other tile types
-        // alone.
+        // Only DUMMY slots are counted, after a reset has emptied the tiles it deals again; the
+        // generator fills these and leaves other tile types alone.
+        if (force || _level.HasEmptyChips()) ResetBoard();
         _chipsCount = _level.ChipsCount(ChipType.DUMMY);
         // Every kind is dealt in whole groups of three, so a count that is not a multiple of three
         // cannot be filled and generation stops here.
@@ -131,8 +132,8 @@ public class LevelGenerator {
 
                 case 0:
                      // Unity's int Range excludes the upper bound, so the start layer leaves room
-                     // for the third tile to land inside the layer list.
-                     oneLayerChipsIndex = UnityEngine.Random.Range(0, _level.Layers.Count - maxStuckinessLayer - 1);
+                     // for the third tile to land inside the layer list, on the top layer at most.
+                     oneLayerChipsIndex = UnityEngine.Random.Range(0, _level.Layers.Count - maxStuckinessLayer);
                     AddChipToMap(chipMap, oneLayerChipsIndex, limitedChipQueue[i]);
                     break;
                 case 1:

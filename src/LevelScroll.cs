@@ -431,7 +431,8 @@ public class LevelScroll : MonoBehaviour
 			int levelStars = LevelsStorage.Instance.GetStarsByIndex(episodeIndex, i);
 			if (levelStars < 3)
 			{
-				needLevelIndex = i;
+				// Hidden levels have no element, so the level's visible position is used.
+				needLevelIndex = LevelsStorage.Instance.GetFakeIndex(episodeIndex, i);
 				break;
 			}
 		}

@@ -205,6 +205,7 @@ public class LevelsStorage
         // data shares one position; the returned value is that position.
         _storage.Add(new Dictionary<string, LevelAddInfo>());
         _storageEpisodeId.Add(_episodeId);
+        _fakeIndexes.Add(new Dictionary<int, int>());
         _chests.Add(new List<Chest>());
         _quests.Add(new List<Quest>());
         _mapRegions.Add(new List<MapRegion>());
@@ -218,9 +219,15 @@ public class LevelsStorage
     /// </summary>
     /// <param name="episode">Индекс эпизода.</param>
     public void RemoveEpisode(int episode) {
-        // Out-of-range positions are ignored.
+        // Out-of-range positions are ignored; the parallel lists lose the same position.
         if (episode >= 0 && episode < _storage.Count) {
             _storage.RemoveAt(episode);
+            _storageEpisodeId.RemoveAt(episode);
+            _fakeIndexes.RemoveAt(episode);
+            _chests.RemoveAt(episode);
+            _quests.RemoveAt(episode);
+            _mapRegions.RemoveAt(episode);
+            _episodeComments.RemoveAt(episode);
         }
     }
 
@@ -760,6 +767,12 @@ public class LevelsStorage
         }
 
         _storage.Clear();
+        _storageEpisodeId.Clear();
+        _fakeIndexes.Clear();
+        _chests.Clear();
+        _quests.Clear();
+        _mapRegions.Clear();
+        _episodeComments.Clear();
         if(!string.IsNullOrEmpty(levels_loaded_json))
         {
             // Every element of the "Episodes" array must be an object, since the foreach casts
@@ -966,16 +979,17 @@ public class LevelsStorage
             foreach (MapRegion region in _mapRegions[i]) {
                 string regionId = region.PieceId;
                 int currentEpisode = i;
-                for (int j = 0; j < _mapRegions.Count && j != currentEpisode; j++) {
+                for (int j = 0; j < _mapRegions.Count; j++) {
                     // Compares PieceId strings exactly, case included.
-                    if (_mapRegions[j].ToList().Exists(p => p.PieceId == regionId))
+                    if (j != currentEpisode && _mapRegions[j].ToList().Exists(p => p.PieceId == regionId))
                         episodesHavingThisId.Add(j);
                 }
                 // Only ids also found in another episode are reported; the shared list is copied
-                // into the result and then cleared for the next region.
+                // into the result, replacing the entry an earlier episode or repeat made, and then
+                // cleared for the next region.
                 if (episodesHavingThisId.Count > 0) {
                     episodesHavingThisId.Add(currentEpisode);
-                    result.Add( regionId, episodesHavingThisId.ToList() );
+                    result[regionId] = episodesHavingThisId.ToList();
                     episodesHavingThisId.Clear();                    
                 }
             }

@@ -28,6 +28,7 @@ public class MapPiece : MonoBehaviour, IPointerDownHandler
 	
 	private float _offColor = 0f;
     private Action onClick;
+    private bool packIconRaised;
     
     public Vector3 CameraPoint
     {
@@ -401,12 +402,16 @@ public class MapPiece : MonoBehaviour, IPointerDownHandler
         if (!HasUncompletedPack())
         {
             // A finished pack is dimmed, shrunk and raised by 0.3. The offsets add to the current
-            // position, so calling this twice shifts the icon again.
+            // position, so they are applied only on the first call.
             foundedSprite.color = new Color(0.6f, 0.6f, 0.6f);
             foundedObject.transform.localScale = new Vector2(0.6f, 0.6f);
             foundedObjectBright.transform.localScale = new Vector2(0.6f, 0.6f);
-            foundedObject.transform.localPosition += new Vector3(0f, 0.3f, 0f);
-            foundedObjectBright.transform.localPosition += new Vector3(0f, 0.3f, 0f);
+            if (!packIconRaised)
+            {
+                foundedObject.transform.localPosition += new Vector3(0f, 0.3f, 0f);
+                foundedObjectBright.transform.localPosition += new Vector3(0f, 0.3f, 0f);
+                packIconRaised = true;
+            }
             _stars.transform.localPosition = foundedObject.transform.localPosition - new Vector3(0.3f, 0.5f, 0f);
         }
         else

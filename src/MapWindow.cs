@@ -120,7 +120,7 @@ public class MapWindow : MonoBehaviour
         // Awake has opened the totems panel after a totem level; the back key then closes that panel.
         if (!_totemsPanel.gameObject.activeSelf)
             WindowManager.Instance.SetCurrentWindow(WindowName.MAP_WINDOW);
-        // OnDestroy clears every listener on this event, including ones other objects added.
+        // OnDestroy removes this listener again.
         WindowManager.Instance.OnMapWindowClose.AddListener(OnBackButtonClick);
 		ShopManager.Instance.onShowLastChance += starterPackPopup.ShowLastChance;
 		UpdateShopButton();
@@ -280,7 +280,7 @@ public class MapWindow : MonoBehaviour
 
     public void OnDestroy()
     {
-        WindowManager.Instance.OnMapWindowClose.RemoveAllListeners();
+        WindowManager.Instance.OnMapWindowClose.RemoveListener(OnBackButtonClick);
         PlayerData.Instance.UpdateCoinsCount -= UpdateShopButton;
 		PlayerData.Instance.UpdateSpinsCount -= UpdateSpinsCountText;
 		ShopManager.Instance.onShowLastChance -= starterPackPopup.ShowLastChance;

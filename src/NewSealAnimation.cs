@@ -99,7 +99,7 @@ public class NewSealAnimation : MonoBehaviour
         SealAppearBurst.SetActive(true);
         SealAppearBurst2.SetActive(true);
         Seal.gameObject.SetActive(true);
-        LeanTween.delayedCall(ShakeTime, () =>
+        LeanTween.delayedCall(SealDelayTime, () =>
         {
             ScreenButton.enabled = true;
             if (Singleton<WindowManager>.Instance.CurrentScene == SceneType.Levels)

@@ -126,9 +126,9 @@ public class NotificationController : Singleton<NotificationController>
         double sec = (Singleton<ConsoleUtils>.Instance.ServerTime - showDate).TotalSeconds;
         double time1 = offer.OfferTime - offer.NotificationTime1 - sec;
         double time2 = offer.OfferTime - offer.NotificationTime2 - sec;
-        if (time1 > 0)
+        if (offer.NotificationTime1 >= 0 && time1 > 0)
             ScheduleNotification(NotificationID.ThreeStars1.GetHashCode(), (long)time1, GetNotifMessage(NotificationID.ThreeStars1));
-        if (time2 > 0)
+        if (offer.NotificationTime2 >= 0 && time2 > 0)
             ScheduleNotification(NotificationID.ThreeStars2.GetHashCode(), (long)time2, GetNotifMessage(NotificationID.ThreeStars2));
     }
 

@@ -26,6 +26,9 @@ public class PieceInfoPanelItem : MonoBehaviour {
             this.AmountText.text = amount;
             this.AmountText.gameObject.SetActive(true);
         }
+        else {
+            this.AmountText.gameObject.SetActive(false);
+        }
         
         this.gameObject.SetActive(true);
     }

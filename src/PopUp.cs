@@ -83,8 +83,7 @@ public class PopUp : PopupBase
     }
 
     /// <summary>
-    /// One-button info box. OnCancel is left untouched, so a cancel action set by an earlier Popup
-    /// call can still fire if this box is closed through Close.
+    /// One-button info box. A cancel action set by an earlier Popup call is dropped.
     /// </summary>
     public void PopupInfo(string message, string title, Action okAction = null, string ok_text = null, bool showGirl = false, bool silent = false)
     {
@@ -104,6 +103,7 @@ public class PopUp : PopupBase
         messageText.text = message;
         titleText.text = title;
         OnOK = okAction;
+        OnCancel = null;
 
         // Silent skips the popup sound only; the slide-in animation still runs.
         Appear(null, null, silent);
@@ -119,6 +119,8 @@ public class PopUp : PopupBase
         OkButton.gameObject.SetActive(false);
         messageText.text = LanguageManager.Instance.GetTextValue("util_pleaseWait");
         titleText.text = LanguageManager.Instance.GetTextValue("util_pleaseWait");
+        OnOK = null;
+        OnCancel = null;
 
         Appear();
     }
@@ -183,6 +185,7 @@ public class PopUp : PopupBase
         messageText.text = message;
         titleText.text = title;
         OnOK = okAction;
+        OnCancel = null;
         // The countdown starts only once the box is active, because StartCoroutine needs an active
         // GameObject.
         Action onOpen = () => StartCoroutine(UpdateTimeLeft(message, timeLeft));

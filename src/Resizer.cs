@@ -195,10 +195,10 @@ public class Resizer : MonoBehaviour
         LeanTween.scale(GameFieldBackground, fieldBackOrigScale, zoomTime).setEase(LeanTweenType.easeOutBack);
         LeanTween.scale(Cracks, cracksOrigScale, zoomTime).setEase(LeanTweenType.easeOutBack);
         LeanTween.scale(FakeFloor, fakeFloorOrigScale, zoomTime).setEase(LeanTweenType.easeOutBack);
-        LeanTween.move(ChipsParent, chipsParentOrigin, zoomTime).setEase(LeanTweenType.easeOutBack);
+        LeanTween.moveLocal(ChipsParent, chipsParentOrigin, zoomTime).setEase(LeanTweenType.easeOutBack);
         LeanTween.move(GameFieldBackground, fieldBackOrigin, zoomTime).setEase(LeanTweenType.easeOutBack);
         LeanTween.move(Cracks, cracksOrigin, zoomTime).setEase(LeanTweenType.easeOutBack);
-        LeanTween.move(FakeFloor, fakeFloorOrigin, zoomTime).setEase(LeanTweenType.easeOutBack);
+        LeanTween.moveLocal(FakeFloor, fakeFloorOrigin, zoomTime).setEase(LeanTweenType.easeOutBack);
     }
 
     /// <summary>
@@ -210,7 +210,7 @@ public class Resizer : MonoBehaviour
         LeanTween.scale(ChipsParent, chipsParentOrigScale, hiddenTime).setEase(LeanTweenType.easeOutBack).setOnComplete(() => { OnEnlargeAnimEnd(0); });
         LeanTween.scale(GameFieldBackground, fieldBackOrigScale, hiddenTime).setEase(LeanTweenType.easeOutBack);
         LeanTween.scale(Cracks, cracksOrigScale, hiddenTime).setEase(LeanTweenType.easeOutBack);
-        LeanTween.move(ChipsParent, chipsParentOrigin, hiddenTime).setEase(LeanTweenType.easeOutBack);
+        LeanTween.moveLocal(ChipsParent, chipsParentOrigin, hiddenTime).setEase(LeanTweenType.easeOutBack);
         LeanTween.move(GameFieldBackground, fieldBackOrigin, hiddenTime).setEase(LeanTweenType.easeOutBack);
         LeanTween.move(Cracks, cracksOrigin, hiddenTime).setEase(LeanTweenType.easeOutBack);
     }
@@ -218,7 +218,7 @@ public class Resizer : MonoBehaviour
     public void DiminishFakeFloor()
     {
         LeanTween.scale(FakeFloor, fakeFloorOrigScale, hiddenTime).setEase(LeanTweenType.easeOutBack);
-        LeanTween.move(FakeFloor, fakeFloorOrigin, hiddenTime).setEase(LeanTweenType.easeOutBack);
+        LeanTween.moveLocal(FakeFloor, fakeFloorOrigin, hiddenTime).setEase(LeanTweenType.easeOutBack);
     }
     #endregion
 

@@ -137,7 +137,7 @@ public class RewardsController : MonoBehaviour
 			{
 				DayNoRewards = 1;
 			}
-			if(NowDay - SaveDay == 1 && SaveMonth != NowMonth)
+			if(NowDay - SaveDay >= 1 && SaveMonth != NowMonth)
 			{
 				DayNoRewards = 1;
 			}	

@@ -232,13 +232,14 @@ public class RewardsWindow : PopupBase
 		int _day = RewardsController.Instance.DayRewards;
 		int _noReward = RewardsController.Instance.DayNoRewards;
 
+		// Each call lists the five days anew, one entry a day; a missing pack gives icon 0 with
+		// amount 0.
+		itemBonusIcon.Clear();
+		itemBonusAmount.Clear();
 		for (int r = 0; r < 5; r += 1) {
 			num_bonus = 0;
 			amount_bonus = 0;
 			
-			// Every call appends to itemBonusIcon and itemBonusAmount without clearing them.
-			// SetRewardBase reads only indices 0 to 4, so it always uses the entries from the
-			// first call.
 			var rewardData = Singleton<ServerConfig>.Instance.Config.GetBonusPack($"DailyReward_{r + 1}");
 
 			if (rewardData != null) {
@@ -257,9 +258,9 @@ public class RewardsWindow : PopupBase
 						num_bonus = m;
 					}
 				}
-				itemBonusIcon.Add (num_bonus);
-				itemBonusAmount.Add (amount_bonus);
 			}
+			itemBonusIcon.Add (num_bonus);
+			itemBonusAmount.Add (amount_bonus);
 
 			SetRewardBase (r);
 

@@ -9,8 +9,9 @@ public class ScoreEffect : MonoBehaviour {
 
 	public void SetCombo(int score, int hit = 0)
 	{
-		// Text appears only from three hits; score is not used.
-		ScoreText.text = hit >= MIN_HIT_COUNT ? hit + " COMBO" : string.Empty;
+		// The score always shows; the combo text appears only from three hits.
+		ScoreText.text = score.ToString();
+		HitText.text = hit >= MIN_HIT_COUNT ? hit + " COMBO" : string.Empty;
 	}
 	public void SetDisable()
     {

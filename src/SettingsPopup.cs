@@ -73,7 +73,10 @@ public class SettingsPopup : PopupBase
 
     private void UpdateSynchronizeToggle()
     {
-        _synchronizeToggle.isOn = Singleton<SyncController>.Instance.IsSyncEnabled;
+        if (_synchronizeToggle)
+        {
+            _synchronizeToggle.isOn = Singleton<SyncController>.Instance.IsSyncEnabled;
+        }
     }
 
     public void OnAboutButtonClick()

@@ -13,6 +13,7 @@ public class ShopButtonOffer : MonoBehaviour
 
   private void OnDisable()
   {
+    LeanTween.cancel(offerImage.gameObject);
     offerImage.gameObject.SetActive(false);
   }
 

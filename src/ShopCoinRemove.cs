@@ -36,6 +36,9 @@ public class ShopCoinRemove : MonoBehaviour
     void OnMouseDown()
 
     {
+        // A coin already on its way to the shop keeps its one flight.
+        if (trailCoin.activeSelf)
+            return;
         CoinMoveShop();
     }
 

@@ -13,12 +13,20 @@ public class ShopCoinShine : MonoBehaviour
 
     public void StartShine()
     {
+        // A new start replaces the running chain, so one coin never shines twice over.
+        foreach (int id in tweenIds)
+        {
+            LeanTween.cancel(id);
+        }
+        tweenIds.Clear();
         // First shine after 2.5 to 4.5 s; Random.Range with ints excludes 10.
         tweenIds.Add(LeanTween.delayedCall(Random.Range(5, 10) * ANIM_TIME, CoinShine).id);
     }
 
     private void CoinShine()
     {
+        // The tweens of the last shine have ended by now.
+        tweenIds.Clear();
         tweenIds.Add(LeanTween.alpha(_shine.rectTransform, 1, ANIM_TIME).setEase(LeanTweenType.easeInCubic).id);
 
         tweenIds.Add(LeanTween.delayedCall(ANIM_TIME, () => 

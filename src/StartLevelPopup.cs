@@ -82,6 +82,7 @@ public class StartLevelPopup : PopupBase
     private void SetAppearance() {
 
         if(boostersEnabled) {
+            boostersContainer.SetActive(true);
             SetBoostersAmount();
         } else {
             boostersContainer.SetActive(false);

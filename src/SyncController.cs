@@ -205,6 +205,8 @@ public class SyncController : Singleton<SyncController>
 
 	private bool IsUpdating { get; set; }
 
+	private Dictionary<string, int> sentDeltas = new Dictionary<string, int>();
+
 	public bool IsSyncEnabled
 	{
 		get
@@ -332,7 +334,6 @@ public class SyncController : Singleton<SyncController>
 						syncDO.syncProgressDO.completedLevels[levelId] = bestResult;
 						SaveCommonData(syncDO);
 						StartCoroutine(UploadProgress(syncDO));
-						IsUpdating = false;
 					}
 				}));
 			}
@@ -356,7 +357,6 @@ public class SyncController : Singleton<SyncController>
 					{
 						SaveCommonData(syncDO);
 						StartCoroutine(UploadProgress(syncDO));
-						IsUpdating = false;
 					}
 				}));
 			}
@@ -382,7 +382,6 @@ public class SyncController : Singleton<SyncController>
 						{
 							SaveCommonData(syncDO);
 							StartCoroutine(UploadProgress(syncDO));
-							IsUpdating = false;
 						}
 					}));
 				}
@@ -392,6 +391,7 @@ public class SyncController : Singleton<SyncController>
 
 	private void SaveCommonData(SyncDO syncDO)
 	{
+		sentDeltas.Clear();
 		SaveMagnetData(syncDO);
 		SaveReverseData(syncDO);
 		SaveHammerData(syncDO);
@@ -491,6 +491,7 @@ public class SyncController : Singleton<SyncController>
 	private IEnumerator UploadProgress(SyncDO syncDO, string method)
 	{
 		Debug.Log("GEMS, Upload progress");
+		Dictionary<string, int> sent = new Dictionary<string, int>(sentDeltas);
 		syncDO.FillFlags();
 		syncDO.method = method;
 		syncDO.token = activeStateManager.GetAccessToken();
@@ -503,7 +504,14 @@ public class SyncController : Singleton<SyncController>
 		else
 		{
 			Debug.Log("GEMS, Upload progress, response error = " + www.error);
+			// The server kept its old counts, so the local changes sent with this upload are
+			// counted again for the next sync.
+			foreach (KeyValuePair<string, int> delta in sent)
+			{
+				PlayerPrefs.SetInt(delta.Key, PlayerPrefs.GetInt(delta.Key, 0) + delta.Value);
+			}
 		}
+		IsUpdating = false;
 	}
 
 	private SyncDO SaveFullData(SyncDO syncDO)
@@ -625,6 +633,7 @@ public class SyncController : Singleton<SyncController>
 		if (syncProgressDO.coins != -888)
 		{
 			int delta = PlayerPrefs.GetInt("CoinsDelta", 0);
+			sentDeltas["CoinsDelta"] = delta;
 			int total = syncProgressDO.coins + delta;
 			Debug.Log("GEMS, Local coins = " + PlayerData.Instance.CoinsCount);
 			Debug.Log("GEMS, Server coins = " + syncProgressDO.coins);
@@ -643,6 +652,7 @@ public class SyncController : Singleton<SyncController>
 		if (syncProgressDO.spins != -888)
 		{
 			int delta = PlayerPrefs.GetInt("TotemSpinsDelta", 0);
+			sentDeltas["TotemSpinsDelta"] = delta;
 			int total = syncProgressDO.spins + delta;
 			Debug.Log("GEMS, Local spins = " + PlayerData.Instance.SpinsCount);
 			Debug.Log("GEMS, Server spins = " + syncProgressDO.spins);
@@ -661,6 +671,7 @@ public class SyncController : Singleton<SyncController>
 		if (syncProgressDO.reverse != -888)
 		{
 			int delta = PlayerPrefs.GetInt("RBD", 0);
+			sentDeltas["RBD"] = delta;
 			int total = syncProgressDO.reverse + delta;
 			Debug.Log("GEMS, Local reverse = " + PlayerData.Instance.ReverseBonusCount);
 			Debug.Log("GEMS, Server reverse = " + syncProgressDO.reverse);
@@ -679,6 +690,7 @@ public class SyncController : Singleton<SyncController>
 		if (syncProgressDO.magnet != -888)
 		{
 			int delta = PlayerPrefs.GetInt("MBD", 0);
+			sentDeltas["MBD"] = delta;
 			int total = syncProgressDO.magnet + delta;
 			Debug.Log("GEMS, Local magnet = " + PlayerData.Instance.MagnetBonusCount);
 			Debug.Log("GEMS, Server magnet = " + syncProgressDO.magnet);
@@ -697,6 +709,7 @@ public class SyncController : Singleton<SyncController>
 		if (syncProgressDO.hammer != -888)
 		{
 			int delta = PlayerPrefs.GetInt("HBD", 0);
+			sentDeltas["HBD"] = delta;
 			int total = syncProgressDO.hammer + delta;
 			Debug.Log("GEMS, Local hammer = " + PlayerData.Instance.HammerBonusCount);
 			Debug.Log("GEMS, Server hammer = " + syncProgressDO.hammer);
@@ -715,6 +728,7 @@ public class SyncController : Singleton<SyncController>
 		if (syncProgressDO.shuffle != -888)
 		{
 			int delta = PlayerPrefs.GetInt("SBD", 0);
+			sentDeltas["SBD"] = delta;
 			int total = syncProgressDO.shuffle + delta;
 			Debug.Log("GEMS, Local shuffle = " + PlayerData.Instance.ShuffleBonusCount);
 			Debug.Log("GEMS, Server shuffle = " + syncProgressDO.shuffle);
@@ -733,6 +747,7 @@ public class SyncController : Singleton<SyncController>
 		if (syncProgressDO.crystals != -888)
 		{
 			int delta = PlayerPrefs.GetInt("CrystalsDelta", 0);
+			sentDeltas["CrystalsDelta"] = delta;
 			int total = syncProgressDO.crystals + delta;
 			Debug.Log("GEMS, Local crystals = " + PlayerData.Instance.CrystalsCount);
 			Debug.Log("GEMS, Server crystals = " + syncProgressDO.crystals);

@@ -53,7 +53,10 @@ public class TextEqualer : MonoBehaviour {
         
         // For best-fit sizes 40, 32 and 0, the minimum is 32, since zero is skipped. A canvas
         // scale factor of 2 turns that into 16. The size is then raised to the smallest
-        // resizeTextMinSize if that is larger.
+        // resizeTextMinSize if that is larger. With no size found the labels are left as they are.
+        if (min == int.MaxValue)
+            return;
+
         min = (int)((float)min / GetComponentInParent<Canvas>().scaleFactor);
         
         if(min < minLimit)

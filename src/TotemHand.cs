@@ -52,12 +52,11 @@ public class TotemHand : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 	}
 
 	public void OnPointerDown(PointerEventData eventData) {
-		// Reads the first touch instead of eventData, so a mouse click with no touches throws.
-		_startSwipe = Input.touches[0].position;
+		_startSwipe = eventData.position;
 	}
 
 	public void OnPointerUp(PointerEventData eventData) {
-		_endSwipe = Input.touches[0].position;
+		_endSwipe = eventData.position;
 
 		// Only the vertical distance counts. A move of more than 20 pixels up or down is a swipe,
 		// and any direction of pull spins.

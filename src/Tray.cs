@@ -319,6 +319,9 @@ public class Tray
         }
 
         TrayItem tr = ordered[oldOrder];
+        // The tiles from the new slot up to the moved one step right, so no two share a slot.
+        foreach (var item in ordered.Where(t => t.Order >= newOrder && t.Order < tr.Order))
+            item.Order++;
         tr.Order = newOrder;
         tr.MovedFrom = oldOrder;
         OffsetLeftSlotsRelative();
@@ -339,12 +342,13 @@ public class Tray
     }
 
     /// <summary>
-    /// A group is the three rightmost visible, unchained tiles of the type, and they must sit in
-    /// consecutive slots. Other matching tiles further left do not count.
+    /// A group is the three rightmost visible (or, with includeInvisible, any), unchained tiles of
+    /// the type, and they must sit in consecutive slots. Other matching tiles further left do not
+    /// count.
     /// </summary>
     private List<TrayItem> ContainsGroup(ChipType chipType, bool includeInvisible = false)
     {
-        List<TrayItem> chipsToRemove = _tiles.FindAll(item => item.Visible && item.Type == chipType && !(item.ChainsLeft > 0));
+        List<TrayItem> chipsToRemove = _tiles.FindAll(item => (item.Visible || includeInvisible) && item.Type == chipType && !(item.ChainsLeft > 0));
         if (chipsToRemove.Count < 3)
             return null;
 

@@ -47,12 +47,12 @@ public class TutorialBoosters : TutorialBase
     }
         
     /// <summary>
-    /// Before step 1, a clear refills the tray to start the booster steps. After the four boosters
-    /// (tutorStep reaches 5), it records completion and hides.
+    /// Before step 1, the clear that closes the intro clip refills the tray to start the booster
+    /// steps. After the four boosters (tutorStep reaches 5), it records completion and hides.
     /// </summary>
     protected override void ClearAll()
     {
-        if (tutorStep < 1)
+        if (tutorStep < 1 && animStep % 2 == 1)
         {
             base.ClearAll();
             FillTray();

@@ -3,10 +3,11 @@ using UnityEngine;
 public class TutorialChipContent : TutorialBase
 {
     /// <summary>
-    /// Any clear completes these single-step tutorials.
+    /// Any clear completes these single-step tutorials; later clears before the hide are ignored.
     /// </summary>
     protected override void ClearAll()
     {
+        TutorialController.Instance.OnRemoveAll -= ClearAll;
         base.ClearAll();
         LeanTween.delayedCall(0.3f, Hide);
         PlayerPrefs.SetInt("TutorialType" + type, 1);

@@ -21,8 +21,10 @@ public class TutorialGameChains : TutorialGameBase
 
 	public void InterruptTutorial()
 	{
+		GameManager.Instance.OnChipEndMove -= FirstStep;
 		GameManager.Instance.OnRemoveGroup -= NextStep;
 		GameWindow.Instance.PauseButtonEnabled = true;
+		GameWindow.Instance.BoostersPanelEnabled = true;
 
 		IsTutorialActive = false;
 

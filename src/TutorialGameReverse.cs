@@ -31,6 +31,7 @@ public class TutorialGameReverse : TutorialCoreGame
 		base.ClearAll();
 
 		ReverseGlowParent.SetActive(false);		
+		LeanTween.cancel(ReverseGlow.gameObject);
 		FinishTutorial();
 	}
 
@@ -65,6 +66,7 @@ public class TutorialGameReverse : TutorialCoreGame
 	private void StepReverse()
 	{
 		TrayGlowParent.SetActive(false);
+		LeanTween.cancel(TrayGlow.gameObject);
 		ReverseGlowParent.SetActive(true);
 		ReverseGlow.color = Transparent;
 		LeanTween.alpha(ReverseGlow.rectTransform, 0.8f, 0.25f).setLoopPingPong();

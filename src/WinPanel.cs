@@ -382,8 +382,13 @@ public class WinPanel : PopupBase
     public void OnDisable()
     {
         ClearGirls();
+        // A limited-time win hides the stars and shows the well-done text; the next win starts
+        // from the usual panel.
+        starsContainer.SetActive(true);
+        wellDoneText.SetActive(false);
 
         _totalNewStars = 0;
+        _coinsCount = 0;
 
         foreach(int animID in animIds)
         {

@@ -57,6 +57,18 @@ namespace Game.Tests
             Assert.Equal(before, Board.Select(c => c.Chip.Type).OrderBy(t => t).ToList());
             Assert.Equal(0, PlayerData.Instance.ShuffleBonusCount);
 
+            PlayerData.Instance.HammerBonusCount = 1;
+            var hammer = Booster<HammerToggle>().toggle;
+            var leaving = Free.First();
+            hammer.isOn = true;
+            Engine.SendMessage(leaving.gameObject, "MoveByCountdown"); // a chip leaves by itself
+            hammer.isOn = false;
+            Assert.True(hammer.isOn);
+            Assert.Equal(BoosterType.Hammer, BoostersController.Instance.ActiveBooster);
+            Settle();
+            hammer.isOn = false;
+            Assert.Equal(BoosterType.None, BoostersController.Instance.ActiveBooster);
+
             Booster<ShuffleButton>().button.onClick.Invoke();
             Run(1);
             Assert.Equal(WindowName.BUY_BOOSTERS_PANEL, Window);

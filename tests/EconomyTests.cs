@@ -127,7 +127,11 @@ namespace Game.Tests
             Assert.Equal(WindowName.SHOP_WINDOW_FROM_LEVEL, Window);
 
             PlayerData.Instance.CoinsCount = 1000;
-            OpenLevelsWithLives(4);
+            OpenLevelsWithLives(3);
+            PlayerPrefsUtils.SetDateTime("LivesStartTime", DateTime.Now.AddSeconds(-ServerConfig.Instance.Config.Common.OneLiveTime - 1));
+            Run(1); // a life comes in while the popup is open, and one is still missing
+            Assert.Equal(4, LivesController.Instance.LivesCount);
+            Assert.True(Private<GameObject>(Any<LivesBuy>(), "buttonsContainer").activeSelf);
             Any<LivesBuy>().OnUnlimButtonClick(0);
             Assert.True(LivesController.Instance.IsLivesUnlimited);
             Assert.Equal(1000 - ServerConfig.Instance.Config.Prices.UnlimitedLivesCost[0], PlayerData.Instance.CoinsCount);
@@ -204,7 +208,8 @@ namespace Game.Tests
             var free = ShopWindow.Instance.GetComponentsInChildren<ShopCoinRemove>().Where(c => c.transform.parent.name == "coinsContainer").ToList();
             Assert.Equal(3, free.Count);
             int coins = PlayerData.Instance.CoinsCount;
-            free[0].CoinMoveShop();
+            Engine.SendMessage(free[0].gameObject, "OnMouseDown");
+            Engine.SendMessage(free[0].gameObject, "OnMouseDown"); // a second tap while it flies
             Run(2);
             Assert.Equal(coins + 1, PlayerData.Instance.CoinsCount);
             Assert.Equal(2, PlayerPrefs.GetInt("ShopCoinsCount_"));

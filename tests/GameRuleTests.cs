@@ -56,6 +56,10 @@ namespace Game.Tests
             Assert.Equal(9, all.Count(c => c.Type == ChipType.CHIP_STONE));
             Assert.All(all.Where(c => c.Type != ChipType.CHIP_STONE).GroupBy(c => c.Type), g => Assert.Equal(0, g.Count() % 3));
             Assert.Equal(9, all.Where(c => c.Type != ChipType.CHIP_STONE).Select(c => c.Type).Distinct().Count());
+
+            level.Layers[1].Chips[0].Type = ChipType.DUMMY; // a partly dealt board is dealt again
+            new LevelGenerator(level).Generate();
+            Assert.DoesNotContain(level.Layers.SelectMany(l => l.Chips), c => c.Type == ChipType.DUMMY);
             NoErrors();
         }
 

@@ -32,6 +32,7 @@ namespace Game.Tests
             foreach (var chip in Free.Where(c => c.Chip.Type == type).Take(2).ToList()) Tap(chip);
             Assert.Empty(Game.Tray.Tiles);
             Assert.Equal(200, GameWindow.Instance.CurrentScore);
+            Assert.Contains(All<ScoreEffect>(), e => e.ScoreText.text == "200");
             PlayToEnd();
             Assert.True(Game.IsFinishedLevel);
             RunUntil(() => Window == WindowName.WIN_PANEL, "the win panel");

@@ -104,12 +104,14 @@ namespace Game.Tests
         /// <summary>Runs frames until no chip flies and the tray has settled.</summary>
         protected static void Settle() => RunUntil(() => !Game.HasMovingChips, "the chips to land", 10);
 
-        /// <summary>Taps the free chip that best completes a group: the type with most tiles in the tray that can still make three.</summary>
+        /// <summary>Taps the free chip that best completes a group: a type that free chips can make three of now, else a chip that uncovers others, then the type with most tiles in the tray.</summary>
         protected static ChipBehavior NextMove()
         {
             var tray = Game.Tray.Tiles.GroupBy(t => t.Type).ToDictionary(g => g.Key, g => g.Count());
             return Free.Where(c => c.Chip.Type != ChipType.CHIP_STONE || Free.Count(f => f.Chip.Type == ChipType.CHIP_STONE) >= 3)
-                .OrderByDescending(c => tray.TryGetValue(c.Chip.Type, out var n) ? n : 0)
+                .OrderByDescending(c => (tray.TryGetValue(c.Chip.Type, out var n) ? n : 0) + Free.Count(f => f.Chip.Type == c.Chip.Type) >= 3)
+                .ThenByDescending(c => c.LayerIndex)
+                .ThenByDescending(c => tray.TryGetValue(c.Chip.Type, out var n) ? n : 0)
                 .ThenByDescending(c => Free.Count(f => f.Chip.Type == c.Chip.Type))
                 .FirstOrDefault();
         }

@@ -1,6 +1,7 @@
 using System.Linq;
 using StandIn;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -62,7 +63,10 @@ namespace Game.Tests
             Assert.False(GameWindow.Instance.IsPaused);
             Assert.Equal(WindowName.GAME_WINDOW, Window);
 
-            Tap(Free.First());
+            Free.First().OnPointerDown(new PointerEventData(null));
+            GameWindow.Instance.OnPauseButtonClick(); // no pause while the chip flies
+            Assert.False(GameWindow.Instance.IsPaused);
+            Settle();
             int lives = LivesController.Instance.LivesCount;
             GameWindow.Instance.OnPauseButtonClick();
             Run(1);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using StandIn;
 using UnityEngine;
@@ -36,6 +37,14 @@ namespace Game.Tests
             Assert.Equal(WindowName.LEVEL_WINDOW, Window);
             var content = Private<RectTransform>(LevelsWindow.Instance.levelScroll, "_contentRectTransform");
             Assert.NotEqual(0, content.anchoredPosition.x);
+
+            Complete(1, 10);
+            PlayerPrefs.SetInt("BestResult_epi1_lev8", 500); // the first level short of stars comes after two hidden ones
+            OpenLevels(1);
+            var scroll = LevelsWindow.Instance.levelScroll;
+            var level8 = Object.FindObjectsOfType<LevelElement>().Single(l => l.LevelNumber == 8).transform;
+            var elements = Private<List<Transform>>(scroll, "elemTransform");
+            Assert.Equal(Private<List<float>>(scroll, "positions")[elements.IndexOf(level8)], Private<RectTransform>(scroll, "_contentRectTransform").anchoredPosition.x);
             NoErrors();
         }
 

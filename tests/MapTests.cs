@@ -20,6 +20,14 @@ namespace Game.Tests
             Assert.True(Piece("Map23").gameObject.activeSelf);
             Assert.Equal(AddContentState.ShownOnMap, Piece("Map23").State);
             Assert.False(Piece("Map1").gameObject.activeSelf);
+
+            Complete(0, 16);
+            PlayerPrefs.SetInt("MapPieceState_Map24", (int)AddContentState.PopupShown);
+            OpenMap();
+            var icon = Private<GameObject>(Piece("Map24"), "foundedObject").transform;
+            var raised = icon.localPosition;
+            MapWindow.Instance.RefreshMap(); // as after a sync
+            Assert.Equal(raised, icon.localPosition);
             NoErrors();
         }
 
@@ -54,6 +62,14 @@ namespace Game.Tests
             Run(2);
             Assert.Equal(2, PlayerData.Instance.ReverseBonusCount);
             Assert.Equal(2, PlayerPrefs.GetInt("rew_day"));
+
+            var missed = DateTime.Now.AddMonths(-1).AddDays(-2); // two days back, a month earlier
+            PlayerPrefs.SetInt("save_day", missed.Day);
+            PlayerPrefs.SetInt("save_month", missed.Month);
+            OpenMap();
+            Any<RewardsWindow>().OnClickContinueButton();
+            Run(1);
+            Assert.Equal(1, PlayerPrefs.GetInt("rew_day"));
             NoErrors();
         }
 
@@ -155,10 +171,8 @@ namespace Game.Tests
         static void Swipe()
         {
             var hand = Any<TotemHand>();
-            Input.touches = new[] { new Touch { position = new Vector2(0, 0) } };
-            hand.OnPointerDown(new PointerEventData(null));
-            Input.touches = new[] { new Touch { position = new Vector2(0, 100) } };
-            hand.OnPointerUp(new PointerEventData(null));
+            hand.OnPointerDown(new PointerEventData(null) { position = new Vector2(0, 0) });
+            hand.OnPointerUp(new PointerEventData(null) { position = new Vector2(0, 100) });
         }
 
         [Fact]

@@ -149,6 +149,13 @@ namespace Game.Tests
             Engine.SendToAll("OnApplicationPause", false);
             Assert.True(Logged("Canceled all notifications"));
 
+            OfferController.Instance.SetShownGetThreeStars();
+            ServerConfig.Instance.Config.ThreeStarsOffer.NotificationTime1 = -1; // its first reminder turned off
+            Engine.SendToAll("OnApplicationPause", true);
+            Assert.False(Logged("Scheduled notification with id 3000"));
+            Assert.True(Logged("Scheduled notification with id 3001"));
+            Engine.SendToAll("OnApplicationPause", false);
+
             PlayerData.Instance.IsNotificationsEnabled = false;
             Engine.Log.Clear();
             Engine.SendToAll("OnApplicationPause", true);

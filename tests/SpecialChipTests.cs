@@ -34,16 +34,23 @@ namespace Game.Tests
         public void CountdownChipMovesItselfAtZero()
         {
             PlayerPrefs.SetInt("TutorialTypeCountdown", 1);
+            PlayerPrefs.SetInt("TutorialTypeBoosters", 1);
+            SetBoosters(1);
             StartLevel(14, 0);
             var countdown = Free.First(c => c.Chip.MovesCount > 0);
             Assert.Equal(5, countdown.Chip.MovesCount);
+            var cleaned = Free.Last(c => c.Chip.MovesCount > 0);
+            BoostersController.Instance.boosters.OfType<HammerToggle>().Single().toggle.isOn = true;
+            Tap(cleaned); // the hammer takes its countdown away
+            Run(1);
             for (int i = 0; i < 6 && !countdown.InsideTray; i++)
             {
-                Tap(Free.Where(c => c.Chip.MovesCount <= 0).OrderByDescending(c => Game.Tray.ChipsByType(c.Chip.Type).Count).First());
+                Tap(Free.Where(c => c != cleaned && c.Chip.MovesCount <= 0).OrderByDescending(c => Game.Tray.ChipsByType(c.Chip.Type).Count).First());
                 Run(0.5f);
                 Settle();
             }
             Assert.True(countdown.InsideTray);
+            Assert.False(cleaned.InsideTray);
             NoErrors();
         }
 
@@ -51,6 +58,8 @@ namespace Game.Tests
         public void RaisedSpikesBlockTheTapAndFlipOnOtherTaps()
         {
             PlayerPrefs.SetInt("TutorialTypeSpikes", 1);
+            PlayerPrefs.SetInt("TutorialTypeBoosters", 1);
+            SetBoosters(1);
             StartLevel(2, 2);
             var spiked = Free.First(c => c.Chip.Spiked);
             if (!Private<bool>(spiked, "_spikesActive")) TapOther(spiked);
@@ -60,6 +69,14 @@ namespace Game.Tests
             TapOther(spiked);
             Tap(spiked);
             Assert.True(spiked.InsideTray);
+
+            var cleaned = Free.First(c => c.Chip.Spiked);
+            BoostersController.Instance.boosters.OfType<HammerToggle>().Single().toggle.isOn = true;
+            Tap(cleaned); // the hammer takes its spikes away
+            Run(1);
+            TapOther(cleaned);
+            Tap(cleaned);
+            Assert.True(cleaned.InsideTray);
             NoErrors();
         }
 

@@ -85,7 +85,9 @@ namespace Game.Tests
             var shown = All<TutorialBase>().Where(t => t.gameObject.activeSelf).ToList();
             Assert.Single(shown);
             if (name == "Countdown") Assert.Equal(2, Free.Count(c => c.Chip.MovesCount > 0 && Private<GameObject>(c, "selectEffect").activeSelf));
-            shown[0].GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == "TapArea").onClick.Invoke();
+            var tap = shown[0].GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == "TapArea");
+            tap.onClick.Invoke();
+            tap.onClick.Invoke(); // a second tap before it hides
             Run(2);
             Assert.Equal(1, PlayerPrefs.GetInt("TutorialType" + name));
             Assert.False(shown[0].gameObject.activeSelf);
@@ -142,8 +144,11 @@ namespace Game.Tests
             var tutorial = LevelsWindow.Instance._tutorialThreeStarsChest;
             Assert.True(tutorial.gameObject.activeSelf);
             tutorial.OnBackClick();
-            tutorial.OnBackClick();
+            var level = Object.FindObjectsOfType<LevelElement>().Single(l => l.LevelNumber == 1);
+            level.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null)); // a level tap hides the tutorial
+            level.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null));
             Run(1);
+            Assert.Equal(1, Engine.Log.Count(l => l.Contains("FLURRY: Event Tutorial.Completed.ThreeStarsChest")));
             Assert.Equal(1, PlayerPrefs.GetInt("TutorialTypeStarsChest"));
             Assert.False(tutorial.gameObject.activeSelf);
             Assert.False(LevelsStorage.Instance.GetThreeStarsChestGot(0));
