@@ -49,7 +49,8 @@ public class LevelGenerator {
     public void Generate(bool force = false, bool disableRandom = false) {
         // Only DUMMY slots are counted, after a reset has emptied the tiles it deals again; the
         // generator fills these and leaves other tile types alone.
-        if (force || _level.HasEmptyChips()) ResetBoard();
+        bool deal = force || _level.HasEmptyChips();
+        if (deal) ResetBoard();
         _chipsCount = _level.ChipsCount(ChipType.DUMMY);
         // Every kind is dealt in whole groups of three, so a count that is not a multiple of three
         // cannot be filled and generation stops here.
@@ -72,8 +73,7 @@ public class LevelGenerator {
         }
         // Existing tiles are kept unless forced or some slot is still empty, but extras are still
         // added below.
-        if (force || _level.HasEmptyChips()) {
-            ResetBoard();
+        if (deal) {
             HandOutV5();
         }
         if (!disableRandom) {

@@ -9,8 +9,6 @@ namespace Game.Tests
     /// <summary>J25, J26: the four boosters and buying them for coins.</summary>
     public class BoosterTests : GameplayTest
     {
-        static T Booster<T>() where T : BoosterSelector => BoostersController.Instance.boosters.OfType<T>().Single();
-
         void StartWithBoosters(int episode, int level, int count)
         {
             PlayerPrefs.SetInt("TutorialTypeBoosters", 1);

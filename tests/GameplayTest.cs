@@ -85,6 +85,8 @@ namespace Game.Tests
             Run(1);
         }
 
+        protected static T Booster<T>() where T : BoosterSelector => BoostersController.Instance.boosters.OfType<T>().Single();
+
         /// <summary>Gives each of the four boosters the same count.</summary>
         protected static void SetBoosters(int count)
         {
@@ -108,11 +110,12 @@ namespace Game.Tests
         protected static ChipBehavior NextMove()
         {
             var tray = Game.Tray.Tiles.GroupBy(t => t.Type).ToDictionary(g => g.Key, g => g.Count());
-            return Free.Where(c => c.Chip.Type != ChipType.CHIP_STONE || Free.Count(f => f.Chip.Type == ChipType.CHIP_STONE) >= 3)
-                .OrderByDescending(c => (tray.TryGetValue(c.Chip.Type, out var n) ? n : 0) + Free.Count(f => f.Chip.Type == c.Chip.Type) >= 3)
+            var free = Free;
+            return free.Where(c => c.Chip.Type != ChipType.CHIP_STONE || free.Count(f => f.Chip.Type == ChipType.CHIP_STONE) >= 3)
+                .OrderByDescending(c => (tray.TryGetValue(c.Chip.Type, out var n) ? n : 0) + free.Count(f => f.Chip.Type == c.Chip.Type) >= 3)
                 .ThenByDescending(c => c.LayerIndex)
                 .ThenByDescending(c => tray.TryGetValue(c.Chip.Type, out var n) ? n : 0)
-                .ThenByDescending(c => Free.Count(f => f.Chip.Type == c.Chip.Type))
+                .ThenByDescending(c => free.Count(f => f.Chip.Type == c.Chip.Type))
                 .FirstOrDefault();
         }
 

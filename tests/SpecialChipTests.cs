@@ -40,7 +40,7 @@ namespace Game.Tests
             var countdown = Free.First(c => c.Chip.MovesCount > 0);
             Assert.Equal(5, countdown.Chip.MovesCount);
             var cleaned = Free.Last(c => c.Chip.MovesCount > 0);
-            BoostersController.Instance.boosters.OfType<HammerToggle>().Single().toggle.isOn = true;
+            Booster<HammerToggle>().toggle.isOn = true;
             Tap(cleaned); // the hammer takes its countdown away
             Run(1);
             for (int i = 0; i < 6 && !countdown.InsideTray; i++)
@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.True(spiked.InsideTray);
 
             var cleaned = Free.First(c => c.Chip.Spiked);
-            BoostersController.Instance.boosters.OfType<HammerToggle>().Single().toggle.isOn = true;
+            Booster<HammerToggle>().toggle.isOn = true;
             Tap(cleaned); // the hammer takes its spikes away
             Run(1);
             TapOther(cleaned);
