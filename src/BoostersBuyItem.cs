@@ -20,7 +20,7 @@ public class BoostersBuyItem : MonoBehaviour
     private System.Action<int, int> onBtnPress;
 
     private Color COLOR_HALF_ALPHA = new Color(1.0f, 1.0f, 1.0f, 0.3f);
-    private Color COLOR_HALPH_TEXT = new Color32(105, 157, 135, 255);
+    private Color COLOR_HALF_TEXT = new Color32(105, 157, 135, 255);
 
     public void SetAppearance(Sprite iconSprite, int[] costs, System.Action<int, int> onPress)
     {
@@ -80,7 +80,7 @@ public class BoostersBuyItem : MonoBehaviour
         panelImg.color = COLOR_HALF_ALPHA;
         coinsImg.color = COLOR_HALF_ALPHA;
 
-        amountTxt.color = COLOR_HALPH_TEXT;
-        costTxt.color = COLOR_HALPH_TEXT;
+        amountTxt.color = COLOR_HALF_TEXT;
+        costTxt.color = COLOR_HALF_TEXT;
     }
 }

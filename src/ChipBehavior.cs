@@ -162,11 +162,11 @@ public class ChipBehavior : MonoBehaviour, IPointerDownHandler
 		LeanTween.moveLocal(gameObject, GameManager.Instance.GetPosition(X, Y, LayerIndex), time).setEase(LeanTweenType.easeInOutQuad);
 	}
 
-	public void SetDarkColor(bool _stat)
+	public void SetDarkColor(bool dark)
 	{
 		// Darkening also blocks taps, and removing it makes the chip clickable again.
-		_spriteRenderer.color = _stat ? _dark : Color.white;
-		SetInteractable(!_stat);
+		_spriteRenderer.color = dark ? _dark : Color.white;
+		SetInteractable(!dark);
 	}
 
 	public void SetInteractable(bool interactable)

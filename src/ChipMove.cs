@@ -135,11 +135,11 @@ public class ChipMove : MonoBehaviour
 		}
 	}
 	
-	public void SetPath(string dir, Vector3 _startPos, Vector3 _targetPosition, Vector3 control)
+	public void SetPath(string dir, Vector3 startPosition, Vector3 targetPosition, Vector3 control)
 	{	
 		_chip_dir = dir;
-		_startPosition = _startPos;
-		this._targetPosition = _targetPosition;
+		_startPosition = startPosition;
+		_targetPosition = targetPosition;
 		// Both paths rise 2 units above the start. A TRAY move takes the caller's second control
 		// point; any other move uses a point 2 units above the target.
 		if (dir == "TRAY") {
@@ -169,7 +169,7 @@ public class ChipMove : MonoBehaviour
 	
 	private bool UpdatePositionAndScale()
 	{
-			if ((transform.localPosition - _targetPosition).magnitude > 0.0001f)
+			if ((transform.localPosition - _targetPosition).magnitude > MOVEMENT_ERROR)
 			{
 				transform.localPosition = CalculateBezierPoint (_lastTime, _startPosition, _controlPoint1, _controlPoint2, _targetPosition);
 				transform.localScale = Vector3.Lerp(_startScale, _targetScale, _lastTime);

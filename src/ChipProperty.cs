@@ -9,14 +9,14 @@ public class ChipProperty
 	{
 		Type = type;
 		_groupCount = groupCount;
-		_freeChips = groupCount * 3;
+		_freeChips = groupCount * LevelGenerator.CHIPS_PER_GROUP;
 	}
 
 	public ChipProperty(ChipType type, int groupCount, bool limited)
 	{
 		Type = type;
 		_groupCount = groupCount;
-		_freeChips = groupCount * 3;
+		_freeChips = groupCount * LevelGenerator.CHIPS_PER_GROUP;
 		IsLimited = limited;
 	}
 
@@ -32,7 +32,7 @@ public class ChipProperty
 		set
 		{
 			_groupCount = value;
-			_freeChips = _groupCount * 3;
+			_freeChips = _groupCount * LevelGenerator.CHIPS_PER_GROUP;
 		}
 	}
 

@@ -149,8 +149,8 @@ public class DailyGoalPanel : MonoBehaviour
 
 		timeTillNext.gameObject.SetActive(false);
         
-		var timeLefInSeconds = Singleton<ServerConfig>.Instance.Config.DailyGoal.Duration - this.OffersController.SecondsSinceDailyGoalLastStart;
-		this.timeLeftText.text = TimeFormatter.GetShortFormattedTime(timeLefInSeconds);
+		var timeLeftInSeconds = Singleton<ServerConfig>.Instance.Config.DailyGoal.Duration - this.OffersController.SecondsSinceDailyGoalLastStart;
+		this.timeLeftText.text = TimeFormatter.GetShortFormattedTime(timeLeftInSeconds);
 		
 		SetGradesAndProgress();
 		SetChests();
@@ -191,25 +191,25 @@ public class DailyGoalPanel : MonoBehaviour
 			}
 			
 			int level = Singleton<ServerConfig>.Instance.Config.DailyGoal.LevelsToPrize[i];
-			var s = this.prizes[3 + i - prizesCount];
-			s.LevelsToReach = level;
+			var prize = this.prizes[3 + i - prizesCount];
+			prize.LevelsToReach = level;
 
 			if (PreviousPassedLevels >= level)
 			{
-				s.SetReceived();
+				prize.SetReceived();
 			}
 			else
 			{
-				s.SetNotReached();
-				if (Singleton<OffersController>.Instance.DailyGoalPassedLevels == s.LevelsToReach)
+				prize.SetNotReached();
+				if (Singleton<OffersController>.Instance.DailyGoalPassedLevels == prize.LevelsToReach)
 				{
-					unlockedPrize = s;
+					unlockedPrize = prize;
 					unlockedPrizePackId = RandomBonusId(Singleton<ServerConfig>.Instance.Config.DailyGoal.Prizes[i]);
 					unlockedPrizeIndex = i + 1;
 					
 					Singleton<AnalyticsController>.Instance.RegisterDailyGoalPrize(unlockedPrizePackId);
 				
-					if (s == this.prizes.Last())
+					if (prize == this.prizes.Last())
 					{
 						this.FinishDailyGoal();
 					}
@@ -218,7 +218,7 @@ public class DailyGoalPanel : MonoBehaviour
 
 			if (i != Singleton<ServerConfig>.Instance.Config.DailyGoal.LevelsToPrize.Length - 1)
 			{
-				s.RectTransform.localPosition = new Vector3(0f, grades[level].transform.localPosition.y + 12f, 0f);
+				prize.RectTransform.localPosition = new Vector3(0f, grades[level].transform.localPosition.y + 12f, 0f);
 			}
 		}
 	}

@@ -186,21 +186,21 @@ public class EndGamePanel : PopupBase
 
     private void ContinueGame()
     {
-        bool adCheat = false;
+        bool paid = false;
         // Crystals are spent before coins; the coin check uses the cost fixed when the popup
         // opened.
         if (PlayerData.Instance.CrystalsCount > 0)
         {
-            adCheat = true;
+            paid = true;
             PlayerData.Instance.CrystalsCount--;
         }
         else if (PlayerData.Instance.CoinsCount >= continueCost)
         {
-            adCheat = true;
+            paid = true;
             PlayerData.Instance.CoinsCount -= continueCost;
         }
 
-        if (adCheat)
+        if (paid)
         {
             Singleton<AudioController>.Instance.PlaySound(SoundType.ButtonClick, false);
             GameManager.Instance.usedContinue += 1;

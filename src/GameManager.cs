@@ -152,9 +152,9 @@ public class GameManager : MonoBehaviour
         // Bonus and totem episodes use fixed episode indexes 12 and 16 instead of the selected
         // one.
         if (GameStateManager.Instance.isBonusEpisode)
-            _episodeIndex = 12;
+            _episodeIndex = LevelsStorage.BonusEpisodeNum;
         else if (GameStateManager.Instance.isTotemEpisode)
-            _episodeIndex = 16;
+            _episodeIndex = LevelsStorage.TotemEpisodeNum;
         else
             _episodeIndex = GameStateManager.Instance.SelectedEpisode;
         _levelIndex = GameStateManager.Instance.SelectedLevel;
@@ -644,20 +644,20 @@ public class GameManager : MonoBehaviour
 
         // Chained tray tiles of this type are held back. They are used only if the free tiles plus
         // the board chips found cannot make three.
-        var haveClockAndChaind = trayChips.FindAll(c => c.ChainsLeft > 0);
+        var chainedTrayChips = trayChips.FindAll(c => c.ChainsLeft > 0);
         trayChips.RemoveAll(c => c.ChainsLeft > 0);
 
         if (trayChips.Count == 0)
             return;
         // With two free tiles of the type in the tray, one chip is fetched from the board; with
         // one tile, two are fetched.
-        var requiredCount = 3 - trayChips.Count;
+        var requiredCount = LevelGenerator.CHIPS_PER_GROUP - trayChips.Count;
 
         _level.GetLackingChips(type, requiredCount, removedLackingChips, removedLinkedChips);
 
-        if (removedLackingChips.Count + trayChips.Count < 3)
+        if (removedLackingChips.Count + trayChips.Count < LevelGenerator.CHIPS_PER_GROUP)
         {
-            trayChips.AddRange(haveClockAndChaind);
+            trayChips.AddRange(chainedTrayChips);
         }
 
         ScreenLock.Instance.Activate(true);
@@ -775,7 +775,7 @@ public class GameManager : MonoBehaviour
             var tiles = _tray.ChipsByType(type);
             trayChips.AddRange(tiles);
 
-            var requiredChips = 3 - tiles.Count;
+            var requiredChips = LevelGenerator.CHIPS_PER_GROUP - tiles.Count;
             Dictionary<Chip, int> remChips = new Dictionary<Chip, int>();
             Dictionary<Chip, int> liChips = new Dictionary<Chip, int>();
 
@@ -815,7 +815,7 @@ public class GameManager : MonoBehaviour
                     continue;
                 }
                 Dictionary<Chip, int> destroying = new Dictionary<Chip, int>();
-                for (int j = 0; j < 3; j++)
+                for (int j = 0; j < LevelGenerator.CHIPS_PER_GROUP; j++)
                 {
                     // Each extra type must still have at least three chips in `available`, or Last
                     // throws.
@@ -836,10 +836,10 @@ public class GameManager : MonoBehaviour
     /// Spawns a sprite copy that flies to the magnet effect. ClonePosNum cycles 0, 1, 2, so the
     /// three clones of a group start from different spots.
     /// </summary>
-    private void ChipCloneMove(ChipBehavior _chipBehavior)
+    private void ChipCloneMove(ChipBehavior chipBehavior)
     {
         GameObject chipClone = pool.GetObjectFromPool("Chips", Vector3.zero, Quaternion.identity);
-        Sprite spriteToSet = _chipBehavior.GetChipSprite();
+        Sprite spriteToSet = chipBehavior.GetChipSprite();
         chipClone.transform.SetParent(ChipsHint.transform);
         chipClone.GetComponent<SpriteRenderer>().sprite = spriteToSet;
         chipClone.GetComponent<SpriteRenderer>().color = Color.white;
@@ -847,7 +847,7 @@ public class GameManager : MonoBehaviour
         chipClone.GetComponent<SpriteRenderer>().sortingLayerName = "ScreenLock";
         chipClone.GetComponent<SpriteRenderer>().sortingOrder = 30;
 
-        chipClone.transform.position = new Vector2(_chipBehavior.gameObject.transform.position.x, _chipBehavior.gameObject.transform.position.y);
+        chipClone.transform.position = new Vector2(chipBehavior.gameObject.transform.position.x, chipBehavior.gameObject.transform.position.y);
         
         var cloneMove = chipClone.GetComponent<ChipMove>();
         cloneMove.CloneStartMove(ClonePosNum);
@@ -1131,7 +1131,7 @@ public class GameManager : MonoBehaviour
 
         // The middle path point is the target scaled by 0.8 and lifted by 1, which makes the
         // flight arc over the tray.
-        chipBehavior.ChipMove.SetPath("TRAY", initialPos, new Vector2(targetPosition.x * 0.8f, targetPosition.y * 0.8f + 1f), targetPosition + new Vector3(0, 0, 0));
+        chipBehavior.ChipMove.SetPath("TRAY", initialPos, new Vector2(targetPosition.x * 0.8f, targetPosition.y * 0.8f + 1f), targetPosition);
         chipBehavior.ChipMove.SetScale(chipBehavior.transform.localScale, TRAY_SCALE);
         chipBehavior.ChipMove.Move();
         // Registered here so Update can re-aim this chip if tray order changes during the flight.
@@ -1637,7 +1637,7 @@ public class GameManager : MonoBehaviour
 
         // From the third combo hit on, the text appears at the given position; earlier hits are
         // pushed 25% further from the origin.
-        if (_bonusHits >= 3)
+        if (_bonusHits >= MIN_HIT_COUNT)
             instance.transform.position = position;
         else
             instance.transform.position = new Vector2(position.x * 1.25f, position.y * 1.25f);
@@ -1823,12 +1823,12 @@ public class GameManager : MonoBehaviour
     }
 
     // Developer methods	
-    public void LevelDeveloperPanel(bool IsWin, int score)
+    public void LevelDeveloperPanel(bool isWin, int score)
     {
         if (GameWindow.Instance.LevelType == LevelType.StarsForTime)
         {
             // In time mode a win subtracts 2 from the entered value when it is above 2.
-            if (IsWin && score > 2)
+            if (isWin && score > 2)
                 score -= 2;
             GameWindow.Instance.TimeElapsed = score;
         }
@@ -1836,7 +1836,7 @@ public class GameManager : MonoBehaviour
         {
             GameWindow.Instance.CurrentScore = score;
         }
-        StartCoroutine(ShowLevelCompleteWindow(IsWin));
+        StartCoroutine(ShowLevelCompleteWindow(isWin));
     }
 
     #endregion

@@ -201,9 +201,9 @@ public class GameWindow : MonoBehaviour {
 		// Bonus and totem episodes are looked up as episodes 12 and 16 instead of the selected
 		// episode.
 		if (GameStateManager.Instance.isBonusEpisode) {
-			_episodeIndex = 12;
+			_episodeIndex = LevelsStorage.BonusEpisodeNum;
 		} else if (GameStateManager.Instance.isTotemEpisode) {
-			_episodeIndex = 16;
+			_episodeIndex = LevelsStorage.TotemEpisodeNum;
 		} else
 			_episodeIndex = GameStateManager.Instance.SelectedEpisode;
 
@@ -549,7 +549,7 @@ public class GameWindow : MonoBehaviour {
 	/// 0.5.
 	/// </summary>
 	float GetStarFill (int current, int max, int threshold = 0) {
-		var fillValue = (float)(current - threshold) / (float)(max - threshold);
+		var fillValue = (float)(current - threshold) / (max - threshold);
 		if (fillValue == 0)
 			return fillValue;
 		else

@@ -19,7 +19,7 @@ public class GoalsElement : MonoBehaviour {
 
 		if (curState < goal) {
 			goalText.text = curState + "/" + goal;
-			barImage.fillAmount = (float)curState / (float)goal;
+			barImage.fillAmount = (float)curState / goal;
 			unitText.text = units;
 			unitText.gameObject.SetActive (true);
 		} else {

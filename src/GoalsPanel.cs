@@ -28,17 +28,17 @@ public class GoalsPanel : MonoBehaviour
     /// </summary>
     public void Activate()
     {
-        if (GameManager.Instance.EpisodeIndex == 13)
+        if (GameManager.Instance.EpisodeIndex == LevelsStorage.BigQuestEpisodeNum)
         {
             return;
         }
 
-        bool hasMainGoal = SetMainGoal();
+        bool hasGoal = SetMainGoal();
         // The chest goal call comes first so it always runs, even when a main goal was already
         // found.
-        hasMainGoal = SetThreeStarsChestGoal() || hasMainGoal;
+        hasGoal = SetThreeStarsChestGoal() || hasGoal;
 
-        if (hasMainGoal)
+        if (hasGoal)
         {
             gameObject.SetActive(true);
         }
@@ -69,25 +69,25 @@ public class GoalsPanel : MonoBehaviour
         int nextMap = LevelsStorage.Instance.GetNextUncompletedMap(episodeIndex, levelInd) + 1;
 
         int completedLvl = LevelsStorage.Instance.GetFakeIndex(episodeIndex, LevelsStorage.Instance.CompletedLevelCount(episodeIndex));
-        // A helper is how many levels remain to the next goal of that kind; a negative value means
-        // it is already passed.
-        float chestHelper = nextChest - completedLvl;
-        float mapHelper = nextMap - completedLvl;
-        float questHelper = nextQuest - completedLvl;
+        // How many levels remain to the next goal of that kind; a negative value means it is
+        // already passed.
+        float levelsToChest = nextChest - completedLvl;
+        float levelsToMap = nextMap - completedLvl;
+        float levelsToQuest = nextQuest - completedLvl;
 
         // A pending quest always wins; otherwise the nearer of map and chest is shown, and a tie
         // between them shows neither.
-        if (questHelper >= 0)
+        if (levelsToQuest >= 0)
         {
             SetMainGoalQuest(completedLvl, nextQuest);
             return true;
         }
-        else if (mapHelper >= 0 && (mapHelper < chestHelper || chestHelper < 0))
+        else if (levelsToMap >= 0 && (levelsToMap < levelsToChest || levelsToChest < 0))
         {
             SetMainGoalMap(completedLvl, nextMap);
             return true;
         }
-        else if (chestHelper >= 0 && (chestHelper < mapHelper || mapHelper < 0))
+        else if (levelsToChest >= 0 && (levelsToChest < levelsToMap || levelsToMap < 0))
         {
             SetMainGoalChest(completedLvl, nextChest);
             return true;

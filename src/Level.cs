@@ -24,7 +24,7 @@ public class Level
     
     #endregion
 
-    #region Propereties
+    #region Properties
 
     public LevelParams Params
     {
@@ -570,11 +570,11 @@ public class Level
     /// <summary>
     /// This writes to the absolute project data path, with the .txt extension, and clears Modified.
     /// </summary>
-    public void Save( LevelParams paramz )
+    public void Save( LevelParams levelParams )
     {
         Hashtable hash = new Hashtable();
 
-        Params = paramz;
+        Params = levelParams;
 
         hash.Add( "Difficult",          Params.Difficult );
         hash.Add( "TrayBlockers",       Params.TrayBlockers );

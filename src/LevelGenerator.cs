@@ -109,13 +109,13 @@ public class LevelGenerator {
         // same type.
         foreach (var property in ToFlatPropList(_chipPropertyList)) {
             List<QueueChipProperty> queue = property.IsLimited ? limitedChipQueue : arbitraryChipQueue;
-            for (int i = 0; i < 3; i++) {
+            for (int i = 0; i < CHIPS_PER_GROUP; i++) {
                 queue.Add(new QueueChipProperty { Type = property.Type, IsGathered = true, IsLimited = property.IsLimited });
             }
         }
 
         // Limited tiles stay in order so that every run of three in the queue is one group, which
-        // the i % 3 switch below depends on.
+        // the switch below depends on.
         arbitraryChipQueue = Shuffle(arbitraryChipQueue);
 
 
@@ -128,7 +128,7 @@ public class LevelGenerator {
         for (int i = 0; i < limitedChipQueue.Count; i++) {
             // Each limited group is spread out: first tile on a low layer, third exactly
             // maxStuckinessLayer layers higher, second somewhere in between.
-            switch (i % 3) {
+            switch (i % CHIPS_PER_GROUP) {
 
                 case 0:
                      // Unity's int Range excludes the upper bound, so the start layer leaves room
@@ -178,10 +178,10 @@ public class LevelGenerator {
             _difficult = MAX_DIFFICULT;
         }
         // Difficulty 0 gives 4 kinds, 50 gives 8, 100 gives 12.
-        int chipTypeCount = (int)(0.08 * _difficult + 4); // значение от 4 до 12
+        int chipTypeCount = (int)(0.08 * _difficult + MIN_CHIP_TYPES); // значение от 4 до 12
 
         if (chipTypeCount * CHIPS_PER_GROUP > chipsCount) {
-            Debug.LogError("Количество пустых фишек должно быть не менее " + chipTypeCount * 3);
+            Debug.LogError("Количество пустых фишек должно быть не менее " + chipTypeCount * CHIPS_PER_GROUP);
             // Returns a negative value holding the needed tile count; callers only check for a
             // result below zero.
             return -chipTypeCount * CHIPS_PER_GROUP;
@@ -208,7 +208,7 @@ public class LevelGenerator {
         }
 
         if (chipTypeCount * CHIPS_PER_GROUP > chipsCount) {
-            Debug.LogError("Количество фишек должно быть не менее " + chipTypeCount * 3);
+            Debug.LogError("Количество фишек должно быть не менее " + chipTypeCount * CHIPS_PER_GROUP);
             return -1;
         }
 
@@ -449,11 +449,11 @@ public class LevelGenerator {
     IList<ChipProperty> GetChipPropertyListV4() {
         // Number of kinds, at the start of the list, that become limited: one per 33 difficulty,
         // so 66 gives 2.
-        int deteremianantBefroe10 = _difficult / 33;
+        int limitedTypesLeft = _difficult / 33;
 
         // Average groups per kind, raised by the limited count; e.g. 40 groups, 8 kinds,
         // difficulty 66 gives 5 + 2 = 7.
-        int groupAverageCountForItem11 = (int) (1f * _groupsCount / _chipTypeCount + deteremianantBefroe10); // формула немного кривая, но работает
+        int groupAverageCount = (int) (1f * _groupsCount / _chipTypeCount + limitedTypesLeft); // формула немного кривая, но работает
 
         int groupsCount = 0;
         int chipTypeCount = 1;
@@ -466,15 +466,15 @@ public class LevelGenerator {
                 type = (ChipType)Enum.ToObject(typeof(ChipType), RandomRange(1, MAX_CHIP_TYPES + 1));
             } while (chipPropertyList.Exists(p => p.Type == type));
 
-            bool isLimited = deteremianantBefroe10 > 0;
+            bool isLimited = limitedTypesLeft > 0;
 
             int maxDiff = 2;
 
-            int a = groupAverageCountForItem11 - maxDiff - 2;
+            int a = groupAverageCount - maxDiff - 2;
             if (a <= 0) {
                 a = 1;
             }
-            int b = groupAverageCountForItem11 + maxDiff - 1;
+            int b = groupAverageCount + maxDiff - 1;
             // Limited kinds get 1 or 2 groups; others get a random count near the average, with
             // the upper bound excluded.
             int groupCount = isLimited ? RandomRange(1, 3) : RandomRange(a, b);
@@ -490,21 +490,21 @@ public class LevelGenerator {
 
             chipPropertyList.Add(new ChipProperty(type, groupCount, isLimited));
 
-            deteremianantBefroe10 -= 1;
+            limitedTypesLeft -= 1;
         }
 
-        int pgroupsCount = chipPropertyList.Sum(p => p.GroupCount);
+        int dealtGroupsCount = chipPropertyList.Sum(p => p.GroupCount);
         int index = 0;
-        int chipProrpertyListCount = chipPropertyList.Count;
+        int chipPropertyCount = chipPropertyList.Count;
         // Hands out the groups still missing to unlimited kinds in turn; if every kind is limited
         // this loop never ends.
-        while (pgroupsCount < _groupsCount) {
-            ChipProperty chipProperty = chipPropertyList[index++ % chipProrpertyListCount];
+        while (dealtGroupsCount < _groupsCount) {
+            ChipProperty chipProperty = chipPropertyList[index++ % chipPropertyCount];
             if (chipProperty.IsLimited) {
                 continue;
             }
             chipProperty.GroupCount++;
-            pgroupsCount++;
+            dealtGroupsCount++;
         }
         return chipPropertyList;
     }

@@ -10,19 +10,19 @@ using Random = UnityEngine.Random;
 /// </summary>
 public class LosePanel : PopupBase {
     [SerializeField] private Text _infoText;
-    private int _lengt=3;
+    private int _failedTextCount=3;
     private List<string> _failedText = new List<string>();
 
     public void Show() {
         // The localized fail texts are loaded once and cached for later shows.
         if (_failedText.Count == 0) {
-            for (int i = 0; i < _lengt; i++) {
+            for (int i = 0; i < _failedTextCount; i++) {
                 _failedText.Add(LanguageManager.Instance.GetTextValue("failed_string_" + i));
             }
         }
         // Picks one of the three cached texts; the upper bound is exclusive for integer
         // Random.Range.
-        _infoText.text = _failedText[Random.Range(0,3)];
+        _infoText.text = _failedText[Random.Range(0,_failedTextCount)];
         AudioController.Instance.PlaySound(SoundType.LifeGone);
         Appear(null, ()=> {
             Resizer.Instance.DiminishChips();

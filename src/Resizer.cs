@@ -80,30 +80,30 @@ public class Resizer : MonoBehaviour
     public void AlignField()
     {
         List<KeyValuePair<Chip, int>> chips = GameManager.Instance.Level.GetAllChips().ToList();
-        // Names are swapped: minY holds the largest y and maxY the smallest.
-        int minY = chips.Max((KeyValuePair<Chip, int> chip) => { return chip.Key.Position.y; });
-        int maxY = chips.Min((KeyValuePair<Chip, int> chip) => { return chip.Key.Position.y; });
+        // Rows count down the screen, so the bottom row has the largest y.
+        int bottomRow = chips.Max((KeyValuePair<Chip, int> chip) => { return chip.Key.Position.y; });
+        int topRow = chips.Min((KeyValuePair<Chip, int> chip) => { return chip.Key.Position.y; });
 
-        List<KeyValuePair<Chip, int>> chipsSelectedMin = chips.FindAll((KeyValuePair<Chip, int> chip) => { return chip.Key.Position.y == minY; });
-        List<KeyValuePair<Chip, int>> chipsSelectedMax = chips.FindAll((KeyValuePair<Chip, int> chip) => { return chip.Key.Position.y == maxY; });
+        List<KeyValuePair<Chip, int>> bottomRowChips = chips.FindAll((KeyValuePair<Chip, int> chip) => { return chip.Key.Position.y == bottomRow; });
+        List<KeyValuePair<Chip, int>> topRowChips = chips.FindAll((KeyValuePair<Chip, int> chip) => { return chip.Key.Position.y == topRow; });
 
-        int zRVal = 1;
-        // zRVal is 1 when any chip in the largest-y row sits on an odd layer, else 0.
-        if (chipsSelectedMin.FindAll((chip => { return chip.Value % 2 == 1; })).Count == 0)
+        int bottomLayer = 1;
+        // bottomLayer is 1 when any chip in the bottom row sits on an odd layer, else 0.
+        if (bottomRowChips.FindAll((chip => { return chip.Value % 2 == 1; })).Count == 0)
         {
-            zRVal = 0;
+            bottomLayer = 0;
         }
-        // If the smallest-y row has an even-layer chip, odd layers are ignored when picking its
-        // top layer.
-        if (chipsSelectedMax.FindAll((chip => { return chip.Value % 2 == 0; })).Count > 0)
+        // If the top row has an even-layer chip, odd layers are ignored when picking its top
+        // layer.
+        if (topRowChips.FindAll((chip => { return chip.Value % 2 == 0; })).Count > 0)
         {
-            chipsSelectedMax.RemoveAll((chip => { return chip.Value % 2 == 1; }));
+            topRowChips.RemoveAll((chip => { return chip.Value % 2 == 1; }));
         }
 
-        int maxZ = chipsSelectedMax.Max((KeyValuePair<Chip, int> chip) => { return chip.Value; });
+        int topLayer = topRowChips.Max((KeyValuePair<Chip, int> chip) => { return chip.Value; });
 
-        float oldMinY = GameManager.Instance.GetPosition(0, minY, zRVal).y;
-        float oldMaxY = GameManager.Instance.GetPosition(0, maxY, maxZ).y;
+        float oldMinY = GameManager.Instance.GetPosition(0, bottomRow, bottomLayer).y;
+        float oldMaxY = GameManager.Instance.GetPosition(0, topRow, topLayer).y;
 
         // Centres the chips between the two extreme rows; the background moves by the same amount
         // in its own units.
@@ -255,9 +255,8 @@ public class Resizer : MonoBehaviour
         }
 
         List<ChipBehavior> chips = new List<ChipBehavior>(GameManager.Instance.GetChips.Values);
-        bool trayOn = true;
         // Chips in the tray do not count toward the board's extent.
-        chips.RemoveAll((chip) => { return chip.InsideTray == trayOn; });
+        chips.RemoveAll((chip) => { return chip.InsideTray; });
         if (chips.Count == 0)
         {
             return Vector3.zero;
@@ -269,24 +268,24 @@ public class Resizer : MonoBehaviour
             return Vector3.zero;
         }
 
-        int realRMaxX = chips.Max((chip) => { return chip.X; });
-        int offsetMaxX = maxPossibleX - realRMaxX;
+        int realMaxX = chips.Max((chip) => { return chip.X; });
+        int offsetMaxX = maxPossibleX - realMaxX;
 
-        int realRMinX = chips.Min((chip) => { return chip.X; });
-        int offsetMinX = realRMinX - minPossibleX;
+        int realMinX = chips.Min((chip) => { return chip.X; });
+        int offsetMinX = realMinX - minPossibleX;
 
-        int realRMaxY = chips.Max((chip) => { return chip.Y; });
-        int offsetMaxY = maxPossibleY - realRMaxY;
+        int realMaxY = chips.Max((chip) => { return chip.Y; });
+        int offsetMaxY = maxPossibleY - realMaxY;
 
-        int realRMinY = chips.Min((chip) => { return chip.Y; });
-        int offsetMinY = realRMinY - minPossibleY;
+        int realMinY = chips.Min((chip) => { return chip.Y; });
+        int offsetMinY = realMinY - minPossibleY;
 
         // Shift toward the side with less room; e.g. 3 free right and 1 free left gives moveX 2.
         float moveX = offsetMaxX - offsetMinX;
         float moveY = offsetMinY - offsetMaxY;
 
         //correction for offset height
-        if (chips.FindAll((chip) => { return chip.X == realRMaxX && chip.LayerIndex % 2 == 1; }).Count > 0)
+        if (chips.FindAll((chip) => { return chip.X == realMaxX && chip.LayerIndex % 2 == 1; }).Count > 0)
         {
             moveX -= 1;
         }

@@ -140,9 +140,7 @@ public class Tray
             return null;
         }
 
-        TrayItem trItem = Add(id, chip, layerIndex, slot, visible);
-
-        return trItem;
+        return Add(id, chip, layerIndex, slot, visible);
     }
 
     public void AddChipToStack(TrayItem trayItem)
@@ -349,10 +347,10 @@ public class Tray
     private List<TrayItem> ContainsGroup(ChipType chipType, bool includeInvisible = false)
     {
         List<TrayItem> chipsToRemove = _tiles.FindAll(item => (item.Visible || includeInvisible) && item.Type == chipType && !(item.ChainsLeft > 0));
-        if (chipsToRemove.Count < 3)
+        if (chipsToRemove.Count < LevelGenerator.CHIPS_PER_GROUP)
             return null;
 
-        chipsToRemove = chipsToRemove.OrderByDescending(item => item.Order).Take(3).ToList();
+        chipsToRemove = chipsToRemove.OrderByDescending(item => item.Order).Take(LevelGenerator.CHIPS_PER_GROUP).ToList();
         if (chipsToRemove[0].Order == chipsToRemove[1].Order + 1 && chipsToRemove[1].Order == chipsToRemove[2].Order + 1)
         {
             return chipsToRemove;

@@ -112,9 +112,9 @@ public class WinPanel : PopupBase
         // the previous best.
         bestResult = PlayerPrefs.GetInt("BestResult_" + GameManager.Instance.StartLevelId, 0);
 
-        LevelType level = (LevelType)levelAddInfo.Type;
+        LevelType levelType = (LevelType)levelAddInfo.Type;
 
-        switch (level)
+        switch (levelType)
         {
             case LevelType.LimitedTime:
 
@@ -128,7 +128,7 @@ public class WinPanel : PopupBase
 
             case LevelType.StarsForTime:
 
-                SetStartsForTime();
+                SetStarsForTime();
                 break;
 
             default:
@@ -137,7 +137,7 @@ public class WinPanel : PopupBase
 
         // Limited-time levels show no stars, so star-based girls, text and coin flight are skipped
         // for them.
-        if (level != LevelType.LimitedTime)
+        if (levelType != LevelType.LimitedTime)
         {
             SetGirls();
 
@@ -295,7 +295,7 @@ public class WinPanel : PopupBase
         }
     }
 
-    private void SetStartsForTime()
+    private void SetStarsForTime()
     {
         gameResult = GameWindow.Instance.GetTimeElapsed();
 
@@ -538,9 +538,9 @@ public class WinPanel : PopupBase
     {
         int bestResult = PlayerPrefs.GetInt("BestResult_" + GameManager.Instance.StartLevelId, 0);
 
-        LevelType level = (LevelType)GameWindow.Instance.LevelType;
+        LevelType levelType = GameWindow.Instance.LevelType;
 
-        switch (level)
+        switch (levelType)
         {
             case LevelType.Standart:
 
