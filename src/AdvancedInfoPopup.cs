@@ -350,7 +350,7 @@ public class AdvancedInfoPopup : PopupBase
     {
         // Handles only the second and later taps on a video piece; the first tap shows the
         // explanation popup.
-        if (_mapPiece.type == PieceType.RewardedVideo && _mapPiece.PopupShown && EnoughTimePasssed())
+        if (_mapPiece.type == PieceType.RewardedVideo && _mapPiece.PopupShown && EnoughTimePassed())
         {
             if (CheckForInternet())
             {
@@ -498,7 +498,7 @@ public class AdvancedInfoPopup : PopupBase
         return true;
     }
 
-    private bool EnoughTimePasssed()
+    private bool EnoughTimePassed()
     {
         return MapWindow.Instance.RewardedVideoAvailable();
     }

@@ -71,7 +71,7 @@ public class BonusLevelPopup : PopupBase
         if (isQuest)
         {
             // Episode 13 gets its own quest sprite.
-            if (episodeNum == 13)
+            if (episodeNum == LevelsStorage.BigQuestEpisodeNum)
             {
                 Image.sprite = questGhost;
             }

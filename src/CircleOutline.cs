@@ -80,9 +80,9 @@ public class CircleOutline : ModifiedShadow
 		sampleCount = sampleCount * m_circleCount / 2;
 		 
 		// Reserves room for the original vertices plus one copy per segment.
-		var neededCpacity = verts.Count * (sampleCount + 1);
-		if (verts.Capacity < neededCpacity)
-			verts.Capacity = neededCpacity;
+		var neededCapacity = verts.Count * (sampleCount + 1);
+		if (verts.Capacity < neededCapacity)
+			verts.Capacity = neededCapacity;
  
 		var end = verts.Count;
 

@@ -249,7 +249,7 @@ public class DeveloperPanel : MonoBehaviour
         {
              NameLevel = LevelsStorage.Instance.GetLevelId(_selectedEpisode, lvl);
             
-            AllLevelsComplete(NameLevel, star);
+            CompleteLevel(NameLevel, star);
         }
 
         //сундуки
@@ -346,7 +346,7 @@ public class DeveloperPanel : MonoBehaviour
     /// Marks a level complete and writes the score threshold for the star count as its best result;
     /// star counts other than 1 to 3 leave the best result untouched.
     /// </summary>
-    private void AllLevelsComplete(string _levelID, int _starsAdd, bool refresh = true)
+    private void CompleteLevel(string _levelID, int _starsAdd, bool refresh = true)
     {
        
         LevelAddInfo levelAddInfo = LevelsStorage.Instance.GetLevelAddInfo(_levelID);
@@ -424,8 +424,8 @@ public class DeveloperPanel : MonoBehaviour
 
     public void OnTotemsDeleteChains()
     {
-        // Only episode 16 is completed here, without stars or rewards.
-        int episodeId = 16;
+        // Only the totem episode is completed here, without stars or rewards.
+        int episodeId = LevelsStorage.TotemEpisodeNum;
 
         int countLevels = LevelsStorage.Instance.LevelCount(episodeId);
 

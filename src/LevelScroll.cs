@@ -91,7 +91,7 @@ public class LevelScroll : MonoBehaviour
 				levelElementForm = _levelElementPrefab;
 			}
 
-			GameObject item = (GameObject)Instantiate(levelElementForm);
+			GameObject item = Instantiate(levelElementForm);
 			item.transform.SetParent(_contentRectTransform, false);
 			item.name = "Level " + episodeNumber + "-" + LevelsStorage.Instance.GetFakeIndex(i - 1);
 			elemTransform.Add(item.transform);
@@ -236,7 +236,7 @@ public class LevelScroll : MonoBehaviour
 
 	void SpawnMapElement(MapRegion map, int elementIndex)
 	{
-		GameObject element = (GameObject)Instantiate(_mapElementPrefab);
+		GameObject element = Instantiate(_mapElementPrefab);
 		element.transform.SetParent(_contentRectTransform, false);
 		element.name = "Map " + map.PieceId;
 		elemTransform.Add(element.transform);
@@ -255,7 +255,7 @@ public class LevelScroll : MonoBehaviour
 
 	void SpawnThreeStarsChestElement(MapRegion map, int elementIndex)
 	{
-		GameObject element = (GameObject)Instantiate(_threeStarsChestElementPrefab);
+		GameObject element = Instantiate(_threeStarsChestElementPrefab);
 		element.transform.SetParent(_contentRectTransform, false);
 		element.name = "ThreeStarsChest " + map.PieceId;
 		elemTransform.Add(element.transform);
@@ -266,7 +266,7 @@ public class LevelScroll : MonoBehaviour
 
 	void SpawnChestElement(Chest chest, int elementIndex)
 	{
-		GameObject element = (GameObject)Instantiate(_chestElementPrefab);
+		GameObject element = Instantiate(_chestElementPrefab);
 		element.transform.SetParent(_contentRectTransform, false);
 		element.name = "Chest " + chest.Id;
 		elemTransform.Add(element.transform);
@@ -283,7 +283,7 @@ public class LevelScroll : MonoBehaviour
 
 	void SpawnQuestElement(Quest quest, int elementIndex)
 	{
-		GameObject element = (GameObject)Instantiate(_questElementPrefab);
+		GameObject element = Instantiate(_questElementPrefab);
 		element.transform.SetParent(_contentRectTransform, false);
 		element.name = "Quest " + quest.Id;
 		elemTransform.Add(element.transform);
@@ -300,7 +300,7 @@ public class LevelScroll : MonoBehaviour
 
 	void SpawnFakeElement()
 	{
-		GameObject element = (GameObject)Instantiate(_mapElementPrefab);
+		GameObject element = Instantiate(_mapElementPrefab);
 		element.transform.SetParent(_contentRectTransform, false);
 		element.name = "Fake";
 
@@ -486,7 +486,7 @@ public class LevelScroll : MonoBehaviour
 	List<float> positions;
 	int GetClosest()
 	{
-		int ret = 0;
+		int closest = 0;
 		float pos = 0f;
 		float minDist = float.PositiveInfinity;
 		for (int i = 0; i < positions.Count; i++)
@@ -494,10 +494,10 @@ public class LevelScroll : MonoBehaviour
 			pos = Mathf.Abs(_contentRectTransform.anchoredPosition.x - positions[i]);
 			if (pos < minDist)
 			{
-				ret = i; minDist = pos;
+				closest = i; minDist = pos;
 			}
 		}
-		return ret;
+		return closest;
 	}
 
 	IEnumerator WatchForStop()
@@ -506,13 +506,13 @@ public class LevelScroll : MonoBehaviour
 		{
 			if (Mathf.Abs(_scrollRect.velocity.x) < _speedToStopScroll)
 			{
-				int moving = GetClosest();
+				int closest = GetClosest();
 
 				// A drag under 20 units snaps back to the nearest slot; a longer one moves one
 				// slot in the drag direction.
-				if (Mathf.Abs(endDragX - _contentRectTransform.anchoredPosition.x) < 20) LeanToPosition(moving);
-				else if (_scrollRect.velocity.x > 0) LeanToPosition(moving - 1);
-				else LeanToPosition(moving + 1);
+				if (Mathf.Abs(endDragX - _contentRectTransform.anchoredPosition.x) < 20) LeanToPosition(closest);
+				else if (_scrollRect.velocity.x > 0) LeanToPosition(closest - 1);
+				else LeanToPosition(closest + 1);
 
 				yield break;
 			}

@@ -429,9 +429,8 @@ public class LevelsStorage
     /// <param name="levelId">Id уровня.</param>
     /// <returns>Опции уровня.</returns>
     public LevelAddInfo GetLevelAddInfo(string levelId) {
-        // TryGetValue overwrites lv with the default value when the id is missing, so this initial
-        // value is never what gets returned.
-        LevelAddInfo lv = new LevelAddInfo();
+        // TryGetValue gives the default value, null, when the id is missing.
+        LevelAddInfo lv;
         int ep = -1;
         int level = -1;
         GetLevelParametersById(levelId, ref ep, ref level);
@@ -892,15 +891,13 @@ public class LevelsStorage
     /// </summary>
     public void Save()
     {
-        // Advances together with e, so it indexes the episode id of the current position.
-        int episodeLength = 0;
         Hashtable hash = new Hashtable();
-        ArrayList eposodes = new ArrayList(); 
+        ArrayList episodes = new ArrayList(); 
         for (int e = 0; e < _storage.Count; e++)
         {
             Hashtable ep = new Hashtable();
             // Needs an episode id for every position; a shorter _storageEpisodeId throws here.
-            ep.Add("EpisodeId", _storageEpisodeId[episodeLength]);
+            ep.Add("EpisodeId", _storageEpisodeId[e]);
             ArrayList levels = new ArrayList();
             // Levels are written in the dictionary's enumeration order, which becomes their order
             // on the next Load.
@@ -954,11 +951,9 @@ public class LevelsStorage
             ep.Add("Comment", _episodeComments[e].ToString() );
 
             // Add Episode to Array
-            eposodes.Add(ep);
-            // Kept equal to e so the next episode id matches the next position.
-            episodeLength++;
+            episodes.Add(ep);
         }
-        hash.Add("Episodes", eposodes);
+        hash.Add("Episodes", episodes);
 
         // The keys mirror those read by Load, so a saved file loads back into the same catalogue.
         string _str = hash.toJson(); 

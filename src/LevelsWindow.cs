@@ -79,7 +79,7 @@ public class LevelsWindow : MonoBehaviour
 		{
 			_tutorialLevel.Show();
 		}// manual show open window 17-th episode
-		else if (GameStateManager.Instance.SelectedEpisode == 17 &&
+		else if (GameStateManager.Instance.SelectedEpisode == LevelsStorage.SmallQuestEpisodeNum &&
 			PlayerPrefs.GetInt("TutorialType" + TutorialType.Quest) == 0)
 		{
 			_tutorialQuest.Show();
@@ -130,7 +130,7 @@ public class LevelsWindow : MonoBehaviour
 		_selectedEpisode = GameStateManager.Instance.SelectedEpisode;
 		_levelsCount = LevelsStorage.Instance.LevelCount(_selectedEpisode);
 
-		LoadlevelsForEpisode();
+		LoadLevelsForEpisode();
 
 		yield return new WaitForEndOfFrame();
 	}
@@ -218,7 +218,7 @@ public class LevelsWindow : MonoBehaviour
 		burst.transform.position = _position;
 	}
 
-	private void LoadlevelsForEpisode()
+	private void LoadLevelsForEpisode()
 	{
 		_levelsCount = LevelsStorage.Instance.LevelCount(_selectedEpisode);
 		if (_levelsCount > 0)

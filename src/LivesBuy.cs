@@ -30,7 +30,7 @@ public class LivesBuy : PopupBase {
     /// <summary>
     /// Refill price last shown, recomputed by SetLivesCost; OnRefillButtonClick charges this value.
     /// </summary>
-    private int _amountValue;
+    private int _refillCost;
 
     public void Show() {
         // Tutorial is checked only after the appear animation completes.
@@ -168,8 +168,8 @@ public class LivesBuy : PopupBase {
         }
         var cfg = ServerConfig.Instance.Config;
         // Price per missing life, e.g. cost 100 with nominal 5 and 2 lives gives 100 * 3 = 300.
-        this._amountValue = cfg.Prices.LivesCost * (cfg.Common.NominalLives - LivesController.Instance.LivesCount);
-        this.buyCostText.text = this._amountValue.ToString();
+        this._refillCost = cfg.Prices.LivesCost * (cfg.Common.NominalLives - LivesController.Instance.LivesCount);
+        this.buyCostText.text = this._refillCost.ToString();
     }
 
     private void SetUnlimButtons() {
@@ -199,10 +199,10 @@ public class LivesBuy : PopupBase {
             LivesController.Instance.RefillLives();
             SetForUnlimOnly();
         }
-        else if (PlayerData.Instance.CoinsCount >= this._amountValue) {
+        else if (PlayerData.Instance.CoinsCount >= this._refillCost) {
             AudioController.Instance.PlaySound(SoundType.ButtonClick);
             LivesController.Instance.RefillLives();
-            PlayerData.Instance.CoinsCount -= _amountValue;
+            PlayerData.Instance.CoinsCount -= _refillCost;
             AnalyticsController.Instance.RegisterLivesRestored();
             SetForUnlimOnly();
         }

@@ -131,8 +131,8 @@ public class LivesController : MonoBehaviour {
         // Only below nominal does a countdown need to keep running for the next life.
         if (newLivesCount < this.cachedNominalLives) { 
             this.LivesCount = newLivesCount;
-            TimeSpan dif = TimeSpan.FromSeconds(secondsFromLastLive - (common.OneLiveTime * possibleLives));
-            PlayerPrefsUtils.SetDateTime("LivesStartTime", Singleton<Bravinor.ConsoleUtils>.Instance.ServerTime - dif);
+            TimeSpan remainder = TimeSpan.FromSeconds(secondsFromLastLive - (common.OneLiveTime * possibleLives));
+            PlayerPrefsUtils.SetDateTime("LivesStartTime", Singleton<Bravinor.ConsoleUtils>.Instance.ServerTime - remainder);
             StartCoroutine(this.LivesCountdown());
         } else {
             this.LivesCount = this.cachedNominalLives;

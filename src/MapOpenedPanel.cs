@@ -26,7 +26,7 @@ public class MapOpenedPanel : PopupBase {
         MarksImages = new List<Sprite>();
         // The list order matches BackgroundsImages and MarksImages; index i art belongs to the id
         // at position i.
-        List<string> MapID = new List<string>();
+        MapID = new List<string>();
         MapID.Add("Map24");
         MapID.Add("Map23");
         MapID.Add("Map4");
@@ -39,7 +39,6 @@ public class MapOpenedPanel : PopupBase {
         MapID.Add("Map19");
         MapID.Add("Map13");
         MapID.Add("Map14");
-        this.MapID = MapID;
     }
 
     public void Show(MapPiece piece, int packNum) {

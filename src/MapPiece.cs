@@ -144,9 +144,8 @@ public class MapPiece : MonoBehaviour, IPointerDownHandler
 
     public void UpdateState()
     {
-		// States with an integer value above 20 force the piece fully opaque before applying the
-		// state.
-		if ((int)State > 20)
+		// States past Received force the piece fully opaque before applying the state.
+		if (State > AddContentState.Received)
 		{
 			LeanTween.alpha(gameObject, 1f, 0f);
 		}
@@ -321,8 +320,8 @@ public class MapPiece : MonoBehaviour, IPointerDownHandler
     
     private bool HasUnfinishedBonusLevel()
     {
-        // -1 means no bonus level. Bonus levels are looked up in episode 12.
-        return bonusLevelNum >= 0 && !GameStateManager.Instance.IsCompleted(LevelsStorage.Instance.GetLevelId(12, bonusLevelNum));
+        // -1 means no bonus level. Bonus levels are looked up in the bonus episode.
+        return bonusLevelNum >= 0 && !GameStateManager.Instance.IsCompleted(LevelsStorage.Instance.GetLevelId(LevelsStorage.BonusEpisodeNum, bonusLevelNum));
     }
     
     private bool HasUnfinishedQuest()

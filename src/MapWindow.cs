@@ -250,9 +250,9 @@ public class MapWindow : MonoBehaviour
 	public void ShowStarterPackPopup() {
 		ServerConfig.StarterPackSettingsDO starterPack = ServerConfig.Instance.Config.StarterPack;
 		if (starterPack.Enabled) {
-			// The starter pack waits until the Map17 piece's stored state is at least 40. It
+			// The starter pack waits until the Map17 piece's stored state is at least PopupShown. It
 			// appears only if no "StarterPackShown" date is stored yet.
-			if (PlayerPrefs.GetInt("MapPieceState_Map17", 0) >= 40) {
+			if (PlayerPrefs.GetInt("MapPieceState_Map17", 0) >= (int)AddContentState.PopupShown) {
 				if (!PlayerPrefsUtils.HasDateTime("StarterPackShown")) {
 					starterPackPopup.Show(() => { starterPackButton.SetActive(true); });
 					AnalyticsController.Instance.RegisterOpenStore("Starter", "MapFirst");
@@ -380,9 +380,9 @@ public class MapWindow : MonoBehaviour
     }
 
 	public void SetObjectStateForTotem (bool state) {
-		foreach (var myobj in objectsToDisable)
+		foreach (var obj in objectsToDisable)
 		{
-			myobj.SetActive(state);
+			obj.SetActive(state);
 		}
 	}
 	
@@ -427,8 +427,7 @@ public class MapWindow : MonoBehaviour
             new Vector3(scaleRate, scaleRate, 1), 
             duration
         ).setEase(LeanTweenType.easeInExpo);
-		// 0.5 = duration / 2
-		LeanTween.delayedCall(0.5f, ScreenLock.Instance.FadeScreen);
+		LeanTween.delayedCall(duration / 2, ScreenLock.Instance.FadeScreen);
 	}
 
 	public void ClearCameraAnimation() {

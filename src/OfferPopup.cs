@@ -50,8 +50,7 @@ public class OfferPopup : PopupBase {
         ShopOfferImage.SetActive(true);
         // OfferTime is seconds shown as whole hours by integer division, e.g. 7200 gives 2 and
         // 5400 gives 1.
-        string offInfo = string.Format(LanguageManager.Instance.GetTextValue("shop_DoubleOfferText"), ServerConfig.Instance.Config.ShopOffer.OfferTime / 3600);
-        infoText.text = offInfo;
+        infoText.text = string.Format(LanguageManager.Instance.GetTextValue("shop_DoubleOfferText"), ServerConfig.Instance.Config.ShopOffer.OfferTime / 3600);
         titleText.text = LanguageManager.Instance.GetTextValue("shop_DoubleOfferTitle");
         Appear();
     }

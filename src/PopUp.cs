@@ -188,9 +188,7 @@ public class PopUp : PopupBase
         OnCancel = null;
         // The countdown starts only once the box is active, because StartCoroutine needs an active
         // GameObject.
-        Action onOpen = () => StartCoroutine(UpdateTimeLeft(message, timeLeft));
-
-        Appear(onOpen);
+        Appear(() => StartCoroutine(UpdateTimeLeft(message, timeLeft)));
     }
 
     /// <summary>

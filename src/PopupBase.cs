@@ -104,12 +104,12 @@ public class PopupBase : MonoBehaviour
         });
     }
 
-    protected void Disappear(Action onDeativateIn = null)
+    protected void Disappear(Action onDeactivateIn = null)
     {
         // The caller window is restored at the start of the close, so window checks made inside
         // the deactivate callback already see the caller.
         WindowManager.Instance.SetCurrentWindow(callerWindowName);
-        onDeactivate = onDeativateIn;
+        onDeactivate = onDeactivateIn;
         ScreenLock.Instance.Activate(false);
 
         LeanTween.moveY(background, INIT_Y, ANM_TM_E).setEase(LeanTweenType.easeInCirc);
@@ -134,7 +134,7 @@ public class PopupBase : MonoBehaviour
     /// <summary>
     /// Closes with zero-duration tweens, without the screen lock or a deactivate callback.
     /// </summary>
-    protected void DisappearImmideate() {
+    protected void DisappearImmediate() {
     
     WindowManager.Instance.SetCurrentWindow(callerWindowName);
 

@@ -83,7 +83,7 @@ public class Preload : MonoBehaviour {
         // True only when a leave time exists and the absence reaches DelayBeforeResetToMap
         // seconds.
         return PlayerPrefsUtils.HasDateTime("TimeUserLeftGame") &&
-            TimeSpan.FromTicks((System.DateTime.UtcNow - PlayerPrefsUtils.GetDateTime("TimeUserLeftGame")).Ticks).TotalSeconds >= Singleton<ServerConfig>.Instance.Config.Common.DelayBeforeResetToMap;
+            (System.DateTime.UtcNow - PlayerPrefsUtils.GetDateTime("TimeUserLeftGame")).TotalSeconds >= Singleton<ServerConfig>.Instance.Config.Common.DelayBeforeResetToMap;
     }
 
 

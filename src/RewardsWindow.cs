@@ -47,11 +47,11 @@ public class RewardsWindow : PopupBase
 	private Action callback;
 
 	private bool _anim = false;
-	private string _stat;
+	private string _state;
 	private int _currentSign = 0;
 
-	private int num_bonus;
-	private int amount_bonus;
+	private int bonusIcon;
+	private int bonusAmount;
 
 	public void Show(Action onClose = null)
 	{
@@ -83,20 +83,20 @@ public class RewardsWindow : PopupBase
 
 		Singleton<AudioController>.Instance.PlaySound(SoundType.ButtonClick);
 
-		// Only one branch acts per click: CONFIRM switches _stat to CONTINUE, which is checked
+		// Only one branch acts per click: CONFIRM switches _state to CONTINUE, which is checked
 		// afterwards, and the `!_anim` guard stops CONTINUE while the icon animations run.
-		if (_stat == "CONTINUE" && !_anim) {
+		if (_state == "CONTINUE" && !_anim) {
 			RewardsContinue ();
 		}
 
-		if (_stat == "CONFIRM") {
+		if (_state == "CONFIRM") {
 			ConfirmReward ();
 
-			_stat = "CONTINUE";
+			_state = "CONTINUE";
 			_textButton.text = LanguageManager.Instance.GetTextValue("rewards_Continue");
 		}
 
-		if (_stat == "RESET") {
+		if (_state == "RESET") {
 			ResetReward ();
 		}
 	}
@@ -106,7 +106,7 @@ public class RewardsWindow : PopupBase
 		StartCoroutine (RedrawIcons ());
 
 		_currentSign = 0;
-		_stat = "CONFIRM";
+		_state = "CONFIRM";
 		// A reset goes back to day 1 with no missed days, then redraws the panel as CONFIRM.
 		RewardsController.Instance.DayRewards = 1;
 		RewardsController.Instance.DayNoRewards = 0;
@@ -139,7 +139,7 @@ public class RewardsWindow : PopupBase
 		Amounts [_currentSign].text = string.Empty;
 		
 		// First icon
-		var _setIcon = Instantiate(_getIcon) as GameObject;
+		var _setIcon = Instantiate(_getIcon);
 		_setIcon.transform.SetParent(gameObject.transform);
 		_setIcon.transform.position = RewardIcons [_currentSign].gameObject.transform.position;
 		_setIcon.GetComponent<Image>().sprite = RewardIcons [_currentSign].sprite;
@@ -163,7 +163,7 @@ public class RewardsWindow : PopupBase
 	}
 	
 	private void MoveGetIcon() {
-		var _setSign = Instantiate(_getSign) as GameObject;
+		var _setSign = Instantiate(_getSign);
 		_setSign.transform.SetParent(gameObject.transform);
 		Vector2 pos = GetIcons [_currentSign].gameObject.transform.position;
 		_setSign.transform.position = pos;
@@ -180,36 +180,36 @@ public class RewardsWindow : PopupBase
 
 		// DayRewards is 1-based, so day 1 reads index 0. The lists need an entry for every day, or
 		// the read throws.
-		int num_bonus = itemBonusAmount[RewardsController.Instance.DayRewards - 1];
+		int amount = itemBonusAmount[RewardsController.Instance.DayRewards - 1];
 		if (PlayerData.Instance.CrystaDoubleRewardActive) {
-			num_bonus = num_bonus * 2;
+			amount = amount * 2;
 		}
 		// The index follows the bonusAmounts order in SetRewards: coins, spins, reverses, magnets,
 		// hammers, shuffles, crystals, lives.
 		switch (itemBonusIcon[RewardsController.Instance.DayRewards - 1]) {
 			case 0:
-				PlayerData.Instance.CoinsCount += num_bonus;
+				PlayerData.Instance.CoinsCount += amount;
 				break;
 			case 1:
-				PlayerData.Instance.SpinsCount += num_bonus;
+				PlayerData.Instance.SpinsCount += amount;
 				break;
 			case 2:
-				PlayerData.Instance.ReverseBonusCount += num_bonus;
+				PlayerData.Instance.ReverseBonusCount += amount;
 				break;
 			case 3:
-				PlayerData.Instance.MagnetBonusCount += num_bonus;
+				PlayerData.Instance.MagnetBonusCount += amount;
 				break;
 			case 4:
-                PlayerData.Instance.HammerBonusCount += num_bonus;
+                PlayerData.Instance.HammerBonusCount += amount;
 				break;
 			case 5:
-				PlayerData.Instance.ShuffleBonusCount += num_bonus;
+				PlayerData.Instance.ShuffleBonusCount += amount;
 				break;
 			case 6:
-				PlayerData.Instance.CrystalsCount += num_bonus;
+				PlayerData.Instance.CrystalsCount += amount;
 				break;
 			case 7:
-                LivesController.Instance.WinLives(num_bonus);
+                LivesController.Instance.WinLives(amount);
                 break;
 		}
 
@@ -237,8 +237,8 @@ public class RewardsWindow : PopupBase
 		itemBonusIcon.Clear();
 		itemBonusAmount.Clear();
 		for (int r = 0; r < 5; r += 1) {
-			num_bonus = 0;
-			amount_bonus = 0;
+			bonusIcon = 0;
+			bonusAmount = 0;
 			
 			var rewardData = Singleton<ServerConfig>.Instance.Config.GetBonusPack($"DailyReward_{r + 1}");
 
@@ -253,14 +253,14 @@ public class RewardsWindow : PopupBase
 				// Strict greater-than keeps the first field on ties, and a pack that is all zeros
 				// yields icon 0 with amount 0.
 				for (int m = 0; m < bonusAmounts.Count; m++) {
-					if (bonusAmounts[m] > amount_bonus) {
-						amount_bonus = bonusAmounts [m];
-						num_bonus = m;
+					if (bonusAmounts[m] > bonusAmount) {
+						bonusAmount = bonusAmounts [m];
+						bonusIcon = m;
 					}
 				}
 			}
-			itemBonusIcon.Add (num_bonus);
-			itemBonusAmount.Add (amount_bonus);
+			itemBonusIcon.Add (bonusIcon);
+			itemBonusAmount.Add (bonusAmount);
 
 			SetRewardBase (r);
 
@@ -288,10 +288,10 @@ public class RewardsWindow : PopupBase
 
 		if (RewardsController.Instance.DayNoRewards > 0) {
 			_textButton.text = LanguageManager.Instance.GetTextValue("rewards_Reset");
-			_stat = "RESET";
+			_state = "RESET";
 		} else {
 			_textButton.text = LanguageManager.Instance.GetTextValue("rewards_Take");
-			_stat = "CONFIRM";
+			_state = "CONFIRM";
 		}
 
 	}

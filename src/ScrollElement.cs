@@ -24,10 +24,9 @@ public abstract class ScrollElement : MonoBehaviour, IPointerDownHandler, IPoint
 	protected bool interactable = false;
 
 	protected void Awake() {
-		// Width is divided by HEIGHT_SCALE and height by WIDTH_SCALE; both are 1.3, so a scale of
-		// 1.3 becomes 1.
-		WIDTH_TRANSFORM = _layoutTransform.localScale.x / HEIGHT_SCALE;
-		HEIGHT_TRANSFORM = _layoutTransform.localScale.y / WIDTH_SCALE;
+		// Both scales are 1.3, so a scale of 1.3 becomes 1.
+		WIDTH_TRANSFORM = _layoutTransform.localScale.x / WIDTH_SCALE;
+		HEIGHT_TRANSFORM = _layoutTransform.localScale.y / HEIGHT_SCALE;
 		_layoutTransform.localScale = new Vector3 (WIDTH_TRANSFORM, HEIGHT_TRANSFORM, Z_SCALE);
 	}
 

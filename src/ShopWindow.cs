@@ -120,7 +120,7 @@ public class ShopWindow : MonoBehaviour {
 
     public void CoinRemoveShine()
     {
-        GameObject boom = Instantiate(coinBoom, Vector2.zero, Quaternion.identity) as GameObject;
+        GameObject boom = Instantiate(coinBoom, Vector2.zero, Quaternion.identity);
         boom.transform.position = shopBtn.transform.position;
         boom.transform.localScale = new Vector2(0.03f, 0.03f);
         boom.transform.parent = shopBtn.transform;
@@ -129,8 +129,7 @@ public class ShopWindow : MonoBehaviour {
 
     public void SpawnCoins()
     {
-        int coinsCount = 0;
-        coinsCount = PlayerPrefs.GetInt("ShopCoinsCount_", -1);
+        int coinsCount = PlayerPrefs.GetInt("ShopCoinsCount_", -1);
 
         if (_develop)
             coinsCount = maxCoins - UnityEngine.Random.Range(2, maxCoins);
@@ -150,7 +149,7 @@ public class ShopWindow : MonoBehaviour {
             for (int i = 0; i < coinsCount + newCoins; i++)
             {
                 pos = new Vector2(UnityEngine.Random.Range(coinsStart.x, coinsEnd.x), UnityEngine.Random.Range(coinsStart.y, coinsEnd.y));
-                GameObject coin = Instantiate(coinPrefab, Vector2.zero, Quaternion.identity) as GameObject;
+                GameObject coin = Instantiate(coinPrefab, Vector2.zero, Quaternion.identity);
                 coin.transform.SetParent(coinsContainer);
                 coin.transform.localPosition = pos;
                 coin.transform.localScale = Vector3.one;

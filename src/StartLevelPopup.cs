@@ -88,20 +88,20 @@ public class StartLevelPopup : PopupBase
             boostersContainer.SetActive(false);
         }
 
-        // Totem levels are always looked up in episode 16, and this overwrites the selected
+        // Totem levels are always looked up in the totem episode, and this overwrites the selected
         // episode as a side effect.
         if(GameStateManager.Instance.isTotemEpisode) {
-            GameStateManager.Instance.SelectedEpisode = 16;
+            GameStateManager.Instance.SelectedEpisode = LevelsStorage.TotemEpisodeNum;
         }
 
-        var levelAddTypes = LevelsStorage.Instance.GetLevelAddInfo(GameStateManager.Instance.SelectedEpisode, GameStateManager.Instance.SelectedLevel);
+        var levelAddInfo = LevelsStorage.Instance.GetLevelAddInfo(GameStateManager.Instance.SelectedEpisode, GameStateManager.Instance.SelectedLevel);
 
-        SetGems(levelAddTypes.Style);
+        SetGems(levelAddInfo.Style);
 
         if(GameStateManager.Instance.isTotemEpisode) {
             SetForTotem();
         } else {
-            var levelType = (LevelType)levelAddTypes.Type;
+            var levelType = (LevelType)levelAddInfo.Type;
             // Classic and StarsForTime levels show star rewards; every other level type shows the
             // clock goal.
             if(levelType == LevelType.Standart || levelType == LevelType.StarsForTime) {

@@ -57,7 +57,7 @@ public class TextEqualer : MonoBehaviour {
         if (min == int.MaxValue)
             return;
 
-        min = (int)((float)min / GetComponentInParent<Canvas>().scaleFactor);
+        min = (int)(min / GetComponentInParent<Canvas>().scaleFactor);
         
         if(min < minLimit)
             min = minLimit;

@@ -166,11 +166,11 @@ public class ThreeStarsChestElement : ScrollElement {
 		starsCount.text = string.Format("{0}/{1}", gainedStars, levelCount*3);
 		
 		// Average stars per level, 0 to 3; a count of 0 levels divides by zero.
-		completedStars = (float)gainedStars / (float)levelCount;
+		completedStars = (float)gainedStars / levelCount;
 		var starsFilled = (int)completedStars;
 
-		for (int ik = 0; ik < starsFilled; ++ik) {
-			stars[ik].fillAmount = 1.0f;
+		for (int i = 0; i < starsFilled; ++i) {
+			stars[i].fillAmount = 1.0f;
 		}
 		
 		if (starsFilled < 3) {
@@ -179,7 +179,7 @@ public class ThreeStarsChestElement : ScrollElement {
 			if (part > 0.0f) {
 				// A partial star is drawn from 0.3 to 0.7 full so it always looks partial; 2.5
 				// average fills the third star to 0.5.
-				stars[starsFilled].fillAmount = ANIM_TIME + part * 0.4f;
+				stars[starsFilled].fillAmount = 0.3f + part * 0.4f;
 			}
 		}
 	}

@@ -113,9 +113,8 @@ public class TotemLane : MonoBehaviour
 		
 		LeanTween.move(rectTransform, new Vector3(0, endValue, 0), 0.5f).setEase(LeanTweenType.easeOutBack).setOnComplete(_callback);
 
-		const int stopSoundAdd = 15;
-		// Stop sounds for each reel follow one another in SoundType, starting 15 after the enum's
-		// zero value.
+		const int stopSoundAdd = (int)SoundType.TotemStop1;
+		// Stop sounds for each reel follow one another in SoundType, starting at TotemStop1.
 		Singleton<AudioController>.Instance.PlaySound((SoundType)(curNum + stopSoundAdd));
 		// Reel index 2 is the last to stop, so it ends the looped spin sound.
 		if (curNum == 2)

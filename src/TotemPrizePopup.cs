@@ -137,11 +137,11 @@ public class TotemPrizePopup : PopupBase
                 break;
             case PrizeLevel.LotsOfLives:
                 prizeImage.sprite = livesUnlimSprite;
-                var minutes = config.BigLivesReward;
-                LivesController.Instance.EnableUnlimitedLives(minutes);
-                // BigLivesReward is treated as minutes of unlimited lives, and the label shows it
+                var seconds = config.BigLivesReward;
+                LivesController.Instance.EnableUnlimitedLives(seconds);
+                // BigLivesReward is treated as seconds of unlimited lives, and the label shows it
                 // as a short duration rather than a count.
-                resultText = TimeFormatter.GetShortFormattedTime(minutes);
+                resultText = TimeFormatter.GetShortFormattedTime(seconds);
                 break;
             case PrizeLevel.LotsOfSpins:
                 prizeImage.sprite = totemSprite;

@@ -74,7 +74,7 @@ public class Totems : MonoBehaviour
     /// Target tile for each reel, 1-based; ChoosePrize rewrites it on every spin.
     /// </summary>
     private int[] lanesPos = { 1, 1, 1 }; 
-    private int[] _cooinsAmount = { 35, 25, 12 };
+    private int[] _coinsAmount = { 35, 25, 12 };
 
     private int _prizeLevel = -1;
     /// <summary>
@@ -169,12 +169,12 @@ public class Totems : MonoBehaviour
         if (PlayerData.Instance.SpinsCount > 0) { totemsBuy.HideButtons(); }
     }
 
-    void AnimateBase (bool immideately)
+    void AnimateBase (bool immediately)
     {
-        float time = (immideately) ? 0f : 0.5f;
+        float time = (immediately) ? 0f : 0.5f;
         
         float normalScale = 0.88f;
-        Vector3 randomScale = new Vector3(normalScale, normalScale, 1f);
+        Vector3 baseScale = new Vector3(normalScale, normalScale, 1f);
 
         float screenRatio = WindowManager.Instance.ScreenRatio;
         // Wider screens also shrink the chains, by 0.82 / 0.88 relative to the base, so they stay
@@ -184,11 +184,11 @@ public class Totems : MonoBehaviour
             float wideScale = 0.82f;
             float correctedScale = wideScale / normalScale;
 
-            randomScale = new Vector3(normalScale, normalScale, 1f);
-            Vector3 wideRandomScale = new Vector3(correctedScale, correctedScale, 1f);
-            LeanTween.scale(totemsChains, wideRandomScale, time).setEase(LeanTweenType.easeOutCubic);
+            baseScale = new Vector3(normalScale, normalScale, 1f);
+            Vector3 chainsScale = new Vector3(correctedScale, correctedScale, 1f);
+            LeanTween.scale(totemsChains, chainsScale, time).setEase(LeanTweenType.easeOutCubic);
         }
-        LeanTween.scale(totemsBase, randomScale, time).setEase(LeanTweenType.easeOutCubic);
+        LeanTween.scale(totemsBase, baseScale, time).setEase(LeanTweenType.easeOutCubic);
     }
 
     public void ClearGirls ()
@@ -202,17 +202,17 @@ public class Totems : MonoBehaviour
         // Prize levels above 7 bring in the second girl; the minimum prize, level 0 or below,
         // shows neither.
         if (_prizeLevel > 0)
-            if (_prizeLevel > 7)
+            if (_prizeLevel > (int)PrizeLevel.SmallCoins)
                 LeanTween.moveX(winGirlSecond, girlVisiblePos, 0.4f).setEase(LeanTweenType.easeOutCubic);
             else
                 LeanTween.moveX(winGirlFirst, girlVisiblePos, 0.4f).setEase(LeanTweenType.easeOutCubic);
     }
 
-    void UpdateGlow(bool stat)
+    void UpdateGlow(bool active)
     {
-        glowLeft.SetActive(stat);
-        glowCenter.SetActive(stat);
-        glowRight.SetActive(stat);
+        glowLeft.SetActive(active);
+        glowCenter.SetActive(active);
+        glowRight.SetActive(active);
     }
 
     void UpdateShopButton ()
@@ -288,8 +288,8 @@ public class Totems : MonoBehaviour
         if (totalSpinsDone == 2)
         {
             int isRandom = UnityEngine.Random.Range(0, 2);
-            _prizeLevel = (isRandom == 1) ? 12 : _prizeLevel;
-            if (_prizeLevel == 12)
+            _prizeLevel = (isRandom == 1) ? (int)PrizeLevel.LotsOfLives : _prizeLevel;
+            if (_prizeLevel == (int)PrizeLevel.LotsOfLives)
             {
                 totalSpinsDone += 10; // If we got the best prize then next spin will be normal
             }
@@ -297,7 +297,7 @@ public class Totems : MonoBehaviour
         else if (totalSpinsDone == 3)
         {
             // If the second spin did not give the top prize, the third one always does.
-            _prizeLevel = 12;
+            _prizeLevel = (int)PrizeLevel.LotsOfLives;
         }
 
         Debug.Log("prizeLevel = " + _prizeLevel);
@@ -443,11 +443,11 @@ public class Totems : MonoBehaviour
         LeanTween.delayedCall(0.3f, TotemShake);
 
         // Level 0 plays the coin sound; levels 1 to 13 play the max-win sound.
-        if (_prizeLevel == 0)
+        if (_prizeLevel == (int)PrizeLevel.MinimumPrize)
         {
             Singleton<AudioController>.Instance.PlaySound(SoundType.GetCoin, false);
         }
-        else if (_prizeLevel < 14)
+        else if (_prizeLevel < (int)PrizeLevel.LotsOfCoins)
         {
             Singleton<AudioController>.Instance.PlaySound(SoundType.TotemWinMax, false);
         }
@@ -542,8 +542,8 @@ public class Totems : MonoBehaviour
 
     void AnimCoins(int effectNum, float delayOff)
     {
-        // effectNum indexes _cooinsAmount: 0 jackpot, 1 small coins, 2 minimum prize.
-        coinsParticle.maxParticles = _cooinsAmount[effectNum];
+        // effectNum indexes _coinsAmount: 0 jackpot, 1 small coins, 2 minimum prize.
+        coinsParticle.maxParticles = _coinsAmount[effectNum];
         ParticleSystem.EmissionModule em = coinsParticle.emission;
         ParticleSystem.MinMaxCurve minMaxCurve = em.rate;
         // The emission rate is set equal to the particle cap, so the burst fills up within about a

@@ -35,8 +35,8 @@ public class TotemsChains : MonoBehaviour
 
         foreach (TotemsLock t in locks)
         {
-            // Every lock points to a level in the same episode, with index 16.
-            levelToCheck = LevelsStorage.Instance.GetLevelId(16, t.LevelNum);
+            // Every lock points to a level in the totem episode.
+            levelToCheck = LevelsStorage.Instance.GetLevelId(LevelsStorage.TotemEpisodeNum, t.LevelNum);
             if (GameStateManager.Instance.IsCompleted(levelToCheck))
             {
                 completedLocks++;
@@ -66,7 +66,7 @@ public class TotemsChains : MonoBehaviour
                 Singleton<AudioController>.Instance.PlaySound(SoundType.Success);
             });
 
-            var t = LeanTween.alpha(chainsImage, 0f, 1).setOnComplete(()=>
+            var chainsFade = LeanTween.alpha(chainsImage, 0f, 1).setOnComplete(()=>
             {
                 Totems.Instance.HideChains(true);
                 PlayerPrefs.SetInt("TotemQuestComplete", 1);
@@ -76,7 +76,7 @@ public class TotemsChains : MonoBehaviour
             }).setDelay(1);
 
             // Keeps the alpha tween on chainsImage alone and leaves its children as they are.
-            t.useRecursion = false;
+            chainsFade.useRecursion = false;
         }
     }
 }

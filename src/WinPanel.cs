@@ -444,7 +444,7 @@ public class WinPanel : PopupBase
             // actually shown.
             if (Singleton<AdsController>.Instance.ShowFSAd(GameManager.Instance.Level.Id, () => { Invoke("OnExitLevel", 0.1f); }))
             {
-                this.DisappearImmideate();
+                this.DisappearImmediate();
             }
         }
         else

@@ -65,7 +65,7 @@ public class WindowManager : MonoBehaviour {
     {
         Instance = this;
 		// Width over height, measured once at wake; a 1080 by 1920 portrait screen gives 0.5625.
-		ScreenRatio = (float)Screen.width / (float)Screen.height;
+		ScreenRatio = (float)Screen.width / Screen.height;
     }
 
     public void Update()
