@@ -131,12 +131,12 @@ public class TutorialController : MonoBehaviour
 
     public bool CheckSkipAppearEffect()
     {
-        string str = GameManager.Instance.LevelId;
+        string levelId = GameManager.Instance.LevelId;
 
         // Returns true if this level's tutorial is not done, meaning the appear effect is skipped.
-        if (levelsTutors.ContainsKey(str) && str != "epi0_lev5")
+        if (levelsTutors.ContainsKey(levelId) && levelId != "epi0_lev5")
         {
-            return PlayerPrefs.GetInt("TutorialType" + levelsTutors[str], 0) == 0;
+            return PlayerPrefs.GetInt("TutorialType" + levelsTutors[levelId], 0) == 0;
         }
                 
         return false;
@@ -202,8 +202,8 @@ public class TutorialController : MonoBehaviour
         return levelId == "epi2_lev19" && PlayerPrefs.GetInt("TutorialType" + TutorialType.TrayBlock, 0) == 0;
     }
 
-    public bool HasUnfinishedTutorialForLevel(string levedlId)
+    public bool HasUnfinishedTutorialForLevel(string levelId)
     {
-        return levelsTutors.ContainsKey(levedlId) && PlayerPrefs.GetInt("TutorialType" + levelsTutors[levedlId], 0) == 0;
+        return levelsTutors.ContainsKey(levelId) && PlayerPrefs.GetInt("TutorialType" + levelsTutors[levelId], 0) == 0;
     }
 }

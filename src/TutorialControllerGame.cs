@@ -68,12 +68,12 @@ public class TutorialControllerGame : MonoBehaviour {
 	private void StartInternal()
 	{
 		isActive = true;
-		var l = GameManager.Instance.LevelId;
+		var levelId = GameManager.Instance.LevelId;
 
-		if (!HasUnfinishedTutorialForLevel(l))
+		if (!HasUnfinishedTutorialForLevel(levelId))
 			return;
 
-		switch (l)
+		switch (levelId)
 		{
 			case "epi0_lev0":
 				tutorialGameHowToPlay.Show();
