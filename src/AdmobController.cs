@@ -16,18 +16,18 @@ public class AdmobController : IFSAdsProvider, IVideoAdsProvider
     {
         // A reward fires before the close event, so the caller sees (true, true) first and the
         // later (true, false) finds the callback already cleared.
-        Action<object, Reward> rewardHandler = delegate(object obj, Reward reward) {
+        EventHandler<Reward> rewardHandler = delegate(object obj, Reward reward) {
             CallExternalCallback(true, true);
         };
-        Action<object, EventArgs> closeHandler = delegate (object obj, EventArgs eventArgs)
+        EventHandler<EventArgs> closeHandler = delegate (object obj, EventArgs eventArgs)
         {
             CallExternalCallback(true, false);
             // Reloads right after closing so the next rewarded video is ready.
             PrepareVideoAd();
         };
 
-        RewardBasedVideoAd.Instance.OnAdRewarded += new EventHandler<Reward>(rewardHandler);
-        RewardBasedVideoAd.Instance.OnAdClosed += new EventHandler<EventArgs>(closeHandler);
+        RewardBasedVideoAd.Instance.OnAdRewarded += rewardHandler;
+        RewardBasedVideoAd.Instance.OnAdClosed += closeHandler;
     }
 
     public void CacheFSAd(string levelTitle)
@@ -49,7 +49,7 @@ public class AdmobController : IFSAdsProvider, IVideoAdsProvider
             return false;
         }
 
-        Action<object, EventArgs> eh = delegate(object obj, EventArgs args)
+        eHandler = delegate(object obj, EventArgs args)
         {
             if (callback != null)
             {
@@ -61,7 +61,6 @@ public class AdmobController : IFSAdsProvider, IVideoAdsProvider
             fsAd = null;
         };
 
-        eHandler = new EventHandler<EventArgs>(eh);
         fsAd.OnAdClosed += eHandler;
         fsAd.Show();
         return true;

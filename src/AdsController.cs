@@ -8,8 +8,8 @@ using UnityEngine;
 /// </summary>
 public class AdsController : Singleton<AdsController>, IFSAdsProvider, IVideoAdsProvider
 {
-    private IFSAdsProvider preferedFSAdProvider;
-    private IVideoAdsProvider preferedVideoAdProvider;
+    private IFSAdsProvider preferredFSAdProvider;
+    private IVideoAdsProvider preferredVideoAdProvider;
 
     private List<IFSAdsProvider> fsAdProviders = new List<IFSAdsProvider>();
     private List<IVideoAdsProvider> videoAdProviders = new List<IVideoAdsProvider>();
@@ -56,11 +56,11 @@ public class AdsController : Singleton<AdsController>, IFSAdsProvider, IVideoAds
         // config if it has not arrived yet.
         if (Singleton<ServerConfig>.Instance.ConfigUpdated)
         {
-            SetPrefferedProviders();
+            SetPreferredProviders();
         }
         else
         {
-            Singleton<ServerConfig>.Instance.OnConfigUpdated += SetPrefferedProviders;
+            Singleton<ServerConfig>.Instance.OnConfigUpdated += SetPreferredProviders;
         }
     }
 
@@ -74,7 +74,7 @@ public class AdsController : Singleton<AdsController>, IFSAdsProvider, IVideoAds
         PrepareVideoAdProviders();
     }
 
-    private void SetPrefferedProviders()
+    private void SetPreferredProviders()
     {
         ServerConfig.AdsSettingsDO adsConfig = Singleton<ServerConfig>.Instance.Config.Ads;
 
@@ -84,11 +84,11 @@ public class AdsController : Singleton<AdsController>, IFSAdsProvider, IVideoAds
         int rnd = UnityEngine.Random.Range(0, total);
         if (rnd < adsConfig.FSAdmobPercent)
         {
-            preferedFSAdProvider = admobController;
+            preferredFSAdProvider = admobController;
         }
         else
         {
-            preferedFSAdProvider = chartboostController;
+            preferredFSAdProvider = chartboostController;
         }
 
         // Bands run Admob, then Chartboost, then Unity; with 50/30/20 Admob gets 0..49, Chartboost
@@ -97,19 +97,19 @@ public class AdsController : Singleton<AdsController>, IFSAdsProvider, IVideoAds
         rnd = UnityEngine.Random.Range(0, total);
         if (rnd >= adsConfig.VideoChartboostPercent + adsConfig.VideoAdmobPercent)
         {
-            preferedVideoAdProvider = unityAdsController;
+            preferredVideoAdProvider = unityAdsController;
         }
         else if (rnd >= adsConfig.VideoAdmobPercent)
         {
-            preferedVideoAdProvider = chartboostController;
+            preferredVideoAdProvider = chartboostController;
         }
         else
         {
-            preferedVideoAdProvider = admobController;
+            preferredVideoAdProvider = admobController;
         }
 
         // Unhooks itself so a later config update does not draw again.
-        Singleton<ServerConfig>.Instance.OnConfigUpdated -= SetPrefferedProviders;
+        Singleton<ServerConfig>.Instance.OnConfigUpdated -= SetPreferredProviders;
     }
 
     private void PrepareFSAdProviders()
@@ -118,7 +118,7 @@ public class AdsController : Singleton<AdsController>, IFSAdsProvider, IVideoAds
         fsAdProviders.Add(chartboostController);
 
         // Default until the server config arrives and the draw runs.
-        preferedFSAdProvider = admobController;
+        preferredFSAdProvider = admobController;
     }
 
     private void PrepareVideoAdProviders()
@@ -127,7 +127,7 @@ public class AdsController : Singleton<AdsController>, IFSAdsProvider, IVideoAds
         videoAdProviders.Add(unityAdsController);
         videoAdProviders.Add(chartboostController);
 
-        preferedVideoAdProvider = admobController;
+        preferredVideoAdProvider = admobController;
     }
 
     public void CacheFSAd(string levelTitle)
@@ -169,9 +169,9 @@ public class AdsController : Singleton<AdsController>, IFSAdsProvider, IVideoAds
             return false;
         }
 
-        if (preferedFSAdProvider != null)
+        if (preferredFSAdProvider != null)
         {
-            if (preferedFSAdProvider.ShowFSAd(levelTitle, callback))
+            if (preferredFSAdProvider.ShowFSAd(levelTitle, callback))
             {
                 return true;
             }
@@ -181,7 +181,7 @@ public class AdsController : Singleton<AdsController>, IFSAdsProvider, IVideoAds
         // once on any path that returns false.
         foreach (IFSAdsProvider provider in fsAdProviders)
         {
-            if (provider == preferedFSAdProvider)
+            if (provider == preferredFSAdProvider)
             {
                 continue;
             }
@@ -209,9 +209,9 @@ public class AdsController : Singleton<AdsController>, IFSAdsProvider, IVideoAds
     public void ShowVideoAd(Action<bool, bool> callback)
     {
 
-        if (preferedVideoAdProvider != null)
+        if (preferredVideoAdProvider != null)
         {
-            preferedVideoAdProvider.ShowVideoAd(delegate(bool loaded, bool success) 
+            preferredVideoAdProvider.ShowVideoAd(delegate(bool loaded, bool success) 
             {
                 if (loaded)
                 {
@@ -226,7 +226,7 @@ public class AdsController : Singleton<AdsController>, IFSAdsProvider, IVideoAds
                     // the caller, whether or not it has an ad.
                     foreach (IVideoAdsProvider provider in videoAdProviders)
                     {
-                        if (provider == preferedVideoAdProvider)
+                        if (provider == preferredVideoAdProvider)
                         {
                             continue;
                         }

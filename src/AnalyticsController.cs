@@ -437,9 +437,9 @@ public class AnalyticsController : Singleton<AnalyticsController>
     {
         if (param == null)
             param = new Dictionary<string, string>();
-        int chain = PlayerData.Instance.DaysFromFirstLaunch;
-        if (chain >= 0)
-            param.Add("Day", chain.ToString());
+        int days = PlayerData.Instance.DaysFromFirstLaunch;
+        if (days >= 0)
+            param.Add("Day", days.ToString());
         return param;
     }
 
@@ -481,20 +481,20 @@ public class AnalyticsController : Singleton<AnalyticsController>
     }
 
     /// <summary>
-    /// Episode numbers are hard-coded here: 12 is Bonus, 13 and 17 are Quest, 16 is Totem, and
+    /// The bonus episode is Bonus, the two quest episodes are Quest, the totem episode is Totem, and
     /// every other episode counts as Standard.
     /// </summary>
     private LevelType GetLevelTypeByEpisode(int episode)
     {
-        if (episode == 12)
+        if (episode == LevelsStorage.BonusEpisodeNum)
         {
             return LevelType.Bonus;
         }
-        else if (episode == 17 || episode == 13)
+        else if (episode == LevelsStorage.SmallQuestEpisodeNum || episode == LevelsStorage.BigQuestEpisodeNum)
         {
             return LevelType.Quest;
         }
-        else if (episode == 16)
+        else if (episode == LevelsStorage.TotemEpisodeNum)
             return LevelType.Totem;
         else
             return LevelType.Standart;

@@ -11,7 +11,7 @@ public class AudioController : Singleton<AudioController>
 	/// <summary>
 	/// Do not erase
 	/// </summary>
-	public event Action OnSounsStateChanged;
+	public event Action OnSoundsStateChanged;
 	/// <summary>
 	/// Do not erase
 	/// </summary>
@@ -150,8 +150,8 @@ public class AudioController : Singleton<AudioController>
 		// The event fires only on a real change, so setting the same state twice raises nothing.
 		if (GetOn(false) != on) {
 			PlayerData.Instance.SoundActive = on;
-			if (OnSounsStateChanged != null)
-				OnSounsStateChanged ();
+			if (OnSoundsStateChanged != null)
+				OnSoundsStateChanged ();
 		}
 	}
 

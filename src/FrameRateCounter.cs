@@ -37,18 +37,18 @@ public class FrameRateCounter: MonoBehaviour {
 
 		// Label height is 8% of the screen height, truncated, so a 1920-pixel-tall screen gives
 		// 153-pixel text.
-		int hei = (int)(Screen.height * 0.08f);
-		rect = new Rect(0f, 0f, (float)Screen.width, hei);
-		rect2 = new Rect(0f, 0f, (float)Screen.width, hei);
+		int height = (int)(Screen.height * 0.08f);
+		rect = new Rect(0f, 0f, Screen.width, height);
+		rect2 = new Rect(0f, 0f, Screen.width, height);
 		style = new GUIStyle();
 		style.alignment = TextAnchor.UpperRight;
-		style.fontSize = hei;
+		style.fontSize = height;
 		style.fontStyle = FontStyle.Bold;
 		style.normal.textColor = Color.cyan;
 
 		style2 = new GUIStyle();
 		style2.alignment = TextAnchor.UpperLeft;
-		style2.fontSize = hei;
+		style2.fontSize = height;
 		style2.fontStyle = FontStyle.Bold;
 		style2.normal.textColor = Color.cyan;
 	}

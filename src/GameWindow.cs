@@ -784,7 +784,7 @@ public class GameWindow : MonoBehaviour {
 		// The completion reward is offered once, guarded by a stored per-offer flag.
 		if (OfferController.Instance.GetThreeStarsCompleted () && PlayerPrefs.GetInt("OfferUtilized" + OfferType.GetThreeStars,0) == 0) {
 			_offerPopup.ShowDoubleReward (false, () => {
-				PlayerData.Instance.CrystaDoubleRewardActive = true;
+				PlayerData.Instance.CrystalDoubleRewardActive = true;
 				OfferController.Instance.UtilizeGetThreeStars ();
 				GameManager.Instance.StartLoadingCoroutine ();
 			});

@@ -9,7 +9,7 @@ public class  GooglePlayConfig : BuildConfigurator
 	public GooglePlayConfig() : base()
 	{
 		CurrentBuildType = BuildType.GooglePlay;
-		Common.RateUri = "market://details?id=com.dorrotra.gems.google.free";
+		Common.RateUri = "market://details?id=" + BundleId;
 	}
 
 	public override string GetBundleId ()

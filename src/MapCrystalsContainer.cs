@@ -53,7 +53,7 @@ public class MapCrystalsContainer : MonoBehaviour
 			threeStarsOfferCrystal.SetActive(true);
 			threeStarsOfferCrystalText.text = OfferController.Instance.ThreeStarsCompletedLevelsCount() + "/" + ServerConfig.Instance.Config.ThreeStarsOffer.LevelsToComplete;
 		}
-		else if (PlayerData.Instance.CrystaDoubleRewardActive && !doubleRewardCoroutineStarted) {
+		else if (PlayerData.Instance.CrystalDoubleRewardActive && !doubleRewardCoroutineStarted) {
 			doubleRewardCrystal.SetActive(true);
 			StartCoroutine(CountdownDoubleReward());
 			doubleRewardCoroutineStarted = true;

@@ -136,15 +136,15 @@ public class NotificationController : Singleton<NotificationController>
     {
         if (!Singleton<ServerConfig>.Instance.Config.cDRn)
             return;
-        DateTime gameStart = PlayerPrefsUtils.GetDateTime("CrystalsDoubleBonusActivated");
-        DateTime gameEnd = gameStart+TimeSpan.FromSeconds(Singleton<ServerConfig>.Instance.Config.cDRt);
-        if (Singleton<ConsoleUtils>.Instance.ServerTime > gameEnd)
+        DateTime bonusStart = PlayerPrefsUtils.GetDateTime("CrystalsDoubleBonusActivated");
+        DateTime bonusEnd = bonusStart+TimeSpan.FromSeconds(Singleton<ServerConfig>.Instance.Config.cDRt);
+        if (Singleton<ConsoleUtils>.Instance.ServerTime > bonusEnd)
             return;
         // Next calendar-day boundary measured from the bonus start; the reminder goes 10 minutes
         // before it, and none is sent if that boundary is past the bonus end.
-        int i = (Singleton<ConsoleUtils>.Instance.ServerTime.Date - gameStart.Date).Days+1;
-        DateTime nextDay = gameStart+TimeSpan.FromDays(i);
-        if (nextDay > gameEnd)
+        int i = (Singleton<ConsoleUtils>.Instance.ServerTime.Date - bonusStart.Date).Days+1;
+        DateTime nextDay = bonusStart+TimeSpan.FromDays(i);
+        if (nextDay > bonusEnd)
             return;
         double notifInSec = (nextDay - Singleton<ConsoleUtils>.Instance.ServerTime).TotalSeconds-TimeSpan.FromMinutes(10).TotalSeconds;
         ScheduleNotification(NotificationID.DoubleReward.GetHashCode(), (int)notifInSec, GetNotifMessage(NotificationID.DoubleReward));
@@ -177,14 +177,14 @@ public class NotificationController : Singleton<NotificationController>
     /// <summary>
     /// Отправка нотификации.
     /// </summary>
-    private void ScheduleNotification(int type, long timeInSec, string message)
+    private void ScheduleNotification(int notificationId, long timeInSec, string message)
     {
         // Final gate shared by every schedule path, including quit.
         if (!PlayerData.Instance.IsNotificationsEnabled || PlayerPrefs.GetInt("RegisteredForNotif", 0) != 1)
             return;
         string title = message;
         string subTitle = null;
-        PlatformUtils.Notifications.ScheduleNotification(type, timeInSec, title, subTitle);
+        PlatformUtils.Notifications.ScheduleNotification(notificationId, timeInSec, title, subTitle);
     }
 
 }

@@ -152,7 +152,7 @@ public class PlayerData
                 return false;
             // Reading this can clear the bonus, since the helper deletes both keys once no time is
             // left.
-            return (CrystalBonusTimeElapsedTime() > 0);
+            return (CrystalBonusTimeLeft() > 0);
         }
     }
 
@@ -162,11 +162,11 @@ public class PlayerData
         {
             // Remaining seconds, zero or negative once expired; unlike the active check, it does
             // not test for the start key first.
-            return CrystalBonusTimeElapsedTime();
+            return CrystalBonusTimeLeft();
         }
     }
 
-    public bool CrystaDoubleRewardActive
+    public bool CrystalDoubleRewardActive
     {
         get
         {
@@ -399,11 +399,11 @@ public class PlayerData
             ZoomActive = false;
         }
 
-        // Raises this map piece state to at least 40 on every load and never lowers a higher saved
-        // value.
-        if (PlayerPrefs.GetInt("MapPieceState_Map24", 0) < 40)
+        // Raises the default map piece's state to at least PopupShown on every load and never
+        // lowers a higher saved value.
+        if (PlayerPrefs.GetInt("MapPieceState_" + DefaultPieceId, 0) < (int)AddContentState.PopupShown)
         {
-            PlayerPrefs.SetInt("MapPieceState_Map24", 40);
+            PlayerPrefs.SetInt("MapPieceState_" + DefaultPieceId, (int)AddContentState.PopupShown);
         }
     }
 
@@ -494,7 +494,7 @@ public class PlayerData
     /// Returns the remaining seconds, which is the total minus the seconds since the start: a total
     /// of 3600 started 1000 seconds ago gives 2600; at zero or below it also clears the bonus keys.
     /// </summary>
-    int CrystalBonusTimeElapsedTime()
+    int CrystalBonusTimeLeft()
     {
         int seconds = PlayerPrefs.GetInt("CrystalsBonusTimeSeconds");
         int elapsed = (int)(Bravinor.ConsoleUtils.Instance.ServerTime - PlayerPrefsUtils.GetDateTime("CrystalsBonusTimeStartTime")).TotalSeconds;

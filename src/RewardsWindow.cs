@@ -181,7 +181,7 @@ public class RewardsWindow : PopupBase
 		// DayRewards is 1-based, so day 1 reads index 0. The lists need an entry for every day, or
 		// the read throws.
 		int amount = itemBonusAmount[RewardsController.Instance.DayRewards - 1];
-		if (PlayerData.Instance.CrystaDoubleRewardActive) {
+		if (PlayerData.Instance.CrystalDoubleRewardActive) {
 			amount = amount * 2;
 		}
 		// The index follows the bonusAmounts order in SetRewards: coins, spins, reverses, magnets,
@@ -300,7 +300,7 @@ public class RewardsWindow : PopupBase
 
 		RewardIcons [r].sprite = RewardIconsSprites [itemBonusIcon [r]];
 		
-		if (PlayerData.Instance.CrystaDoubleRewardActive) {
+		if (PlayerData.Instance.CrystalDoubleRewardActive) {
 			Amounts [r].text = "+" + itemBonusAmount [r] + " x 2";
 		} else {
 			Amounts [r].text = "+" + itemBonusAmount [r];

@@ -151,11 +151,11 @@ public class SyncController : Singleton<SyncController>
 			syncProgressDO.questState = new List<string>();
 			foreach (int questEpisodeId in LevelsStorage.Instance.StorageEpisodeId)
 			{
-				foreach (Quest questChest in LevelsStorage.Instance.GetQuestsForEpisode(questEpisodeId))
+				foreach (Quest quest in LevelsStorage.Instance.GetQuestsForEpisode(questEpisodeId))
 				{
-					if (PlayerPrefs.GetInt("QuestState_" + questChest.Id, 0) >= (int)AddContentState.Received)
+					if (PlayerPrefs.GetInt("QuestState_" + quest.Id, 0) >= (int)AddContentState.Received)
 					{
-						syncProgressDO.questState.Add(questChest.Id);
+						syncProgressDO.questState.Add(quest.Id);
 					}
 				}
 			}
@@ -286,7 +286,7 @@ public class SyncController : Singleton<SyncController>
 		{
 			if (result && !IsUpdating)
 			{
-				StartCoroutine(DownloadProgress("download_full", delegate(bool result1, SyncDO syncDO)
+				StartCoroutine(DownloadProgress(MethodDownloadFull, delegate(bool result1, SyncDO syncDO)
 				{
 					if (result1 && !IsUpdating)
 					{
@@ -318,7 +318,7 @@ public class SyncController : Singleton<SyncController>
 			if (result)
 			{
 				IsUpdating = true;
-				StartCoroutine(DownloadProgress("download_hints", delegate(bool result1, SyncDO syncDO)
+				StartCoroutine(DownloadProgress(MethodDownloadHints, delegate(bool result1, SyncDO syncDO)
 				{
 					if (!result1)
 					{
@@ -347,7 +347,7 @@ public class SyncController : Singleton<SyncController>
 			if (result)
 			{
 				IsUpdating = true;
-				StartCoroutine(DownloadProgress("download_hints", delegate(bool result1, SyncDO syncDO)
+				StartCoroutine(DownloadProgress(MethodDownloadHints, delegate(bool result1, SyncDO syncDO)
 				{
 					if (!result1)
 					{
@@ -365,14 +365,14 @@ public class SyncController : Singleton<SyncController>
 
 	public void SendHints()
 	{
-		if (Math.Abs(PlayerPrefs.GetInt("MBD", 0)) >= 2 || Math.Abs(PlayerPrefs.GetInt("RBD", 0)) >= 2 || Math.Abs(PlayerPrefs.GetInt("HBD", 0)) >= 2 || Math.Abs(PlayerPrefs.GetInt("SBD", 0)) >= 2 || Math.Abs(PlayerPrefs.GetInt("CoinsDelta", 0)) >= 1 || Math.Abs(PlayerPrefs.GetInt("TotemSpinsDelta", 0)) >= 1 || Math.Abs(PlayerPrefs.GetInt("CrystalsDelta", 0)) >= 1)
+		if (Math.Abs(PlayerPrefs.GetInt("MBD", 0)) >= SyncDelta2 || Math.Abs(PlayerPrefs.GetInt("RBD", 0)) >= SyncDelta2 || Math.Abs(PlayerPrefs.GetInt("HBD", 0)) >= SyncDelta2 || Math.Abs(PlayerPrefs.GetInt("SBD", 0)) >= SyncDelta2 || Math.Abs(PlayerPrefs.GetInt("CoinsDelta", 0)) >= SyncDelta1 || Math.Abs(PlayerPrefs.GetInt("TotemSpinsDelta", 0)) >= SyncDelta1 || Math.Abs(PlayerPrefs.GetInt("CrystalsDelta", 0)) >= SyncDelta1)
 		{
 			StartCoroutine(CheckLogin(delegate(bool result)
 			{
 				if (result)
 				{
 					IsUpdating = true;
-					StartCoroutine(DownloadProgress("download_hints", delegate(bool result1, SyncDO syncDO)
+					StartCoroutine(DownloadProgress(MethodDownloadHints, delegate(bool result1, SyncDO syncDO)
 					{
 						if (!result1)
 						{
@@ -485,7 +485,7 @@ public class SyncController : Singleton<SyncController>
 
 	private IEnumerator UploadProgress(SyncDO syncDO)
 	{
-		return UploadProgress(syncDO, "upload");
+		return UploadProgress(syncDO, MethodUpload);
 	}
 
 	private IEnumerator UploadProgress(SyncDO syncDO, string method)
@@ -517,7 +517,7 @@ public class SyncController : Singleton<SyncController>
 	private SyncDO SaveFullData(SyncDO syncDO)
 	{
 		SyncProgressDO syncProgressDO = syncDO.syncProgressDO;
-		Dictionary<string, int> dictionary = new Dictionary<string, int>();
+		Dictionary<string, int> localOnlyLevels = new Dictionary<string, int>();
 		if (syncProgressDO.completedLevels != null)
 		{
 			foreach (KeyValuePair<string, int> completedLevel in syncProgressDO.completedLevels)
@@ -540,10 +540,10 @@ public class SyncController : Singleton<SyncController>
 		{
 			if (GameStateManager.Instance.IsCompleted(completedLevelId) && !syncProgressDO.completedLevels.ContainsKey(completedLevelId))
 			{
-				dictionary.Add(completedLevelId, PlayerPrefs.GetInt("BestResult_" + completedLevelId, 0));
+				localOnlyLevels.Add(completedLevelId, PlayerPrefs.GetInt("BestResult_" + completedLevelId, 0));
 			}
 		}
-		syncProgressDO.completedLevels = dictionary;
+		syncProgressDO.completedLevels = localOnlyLevels;
 		if (syncProgressDO.mapPiecesState != null)
 		{
 			for (int i = 0; i < syncProgressDO.mapPiecesState.Count; i++)
@@ -630,7 +630,7 @@ public class SyncController : Singleton<SyncController>
 	{
 		Debug.Log("GEMS, Save coins");
 		SyncProgressDO syncProgressDO = syncDO.syncProgressDO;
-		if (syncProgressDO.coins != -888)
+		if (syncProgressDO.coins != ValuesIgnoreValue)
 		{
 			int delta = PlayerPrefs.GetInt("CoinsDelta", 0);
 			sentDeltas["CoinsDelta"] = delta;
@@ -649,7 +649,7 @@ public class SyncController : Singleton<SyncController>
 	{
 		Debug.Log("GEMS, Save spins");
 		SyncProgressDO syncProgressDO = syncDO.syncProgressDO;
-		if (syncProgressDO.spins != -888)
+		if (syncProgressDO.spins != ValuesIgnoreValue)
 		{
 			int delta = PlayerPrefs.GetInt("TotemSpinsDelta", 0);
 			sentDeltas["TotemSpinsDelta"] = delta;
@@ -668,7 +668,7 @@ public class SyncController : Singleton<SyncController>
 	{
 		Debug.Log("GEMS, Save reverse");
 		SyncProgressDO syncProgressDO = syncDO.syncProgressDO;
-		if (syncProgressDO.reverse != -888)
+		if (syncProgressDO.reverse != ValuesIgnoreValue)
 		{
 			int delta = PlayerPrefs.GetInt("RBD", 0);
 			sentDeltas["RBD"] = delta;
@@ -687,7 +687,7 @@ public class SyncController : Singleton<SyncController>
 	{
 		Debug.Log("GEMS, Save magnet");
 		SyncProgressDO syncProgressDO = syncDO.syncProgressDO;
-		if (syncProgressDO.magnet != -888)
+		if (syncProgressDO.magnet != ValuesIgnoreValue)
 		{
 			int delta = PlayerPrefs.GetInt("MBD", 0);
 			sentDeltas["MBD"] = delta;
@@ -706,7 +706,7 @@ public class SyncController : Singleton<SyncController>
 	{
 		Debug.Log("GEMS, Save hammer");
 		SyncProgressDO syncProgressDO = syncDO.syncProgressDO;
-		if (syncProgressDO.hammer != -888)
+		if (syncProgressDO.hammer != ValuesIgnoreValue)
 		{
 			int delta = PlayerPrefs.GetInt("HBD", 0);
 			sentDeltas["HBD"] = delta;
@@ -725,7 +725,7 @@ public class SyncController : Singleton<SyncController>
 	{
 		Debug.Log("GEMS, Save shuffle");
 		SyncProgressDO syncProgressDO = syncDO.syncProgressDO;
-		if (syncProgressDO.shuffle != -888)
+		if (syncProgressDO.shuffle != ValuesIgnoreValue)
 		{
 			int delta = PlayerPrefs.GetInt("SBD", 0);
 			sentDeltas["SBD"] = delta;
@@ -744,7 +744,7 @@ public class SyncController : Singleton<SyncController>
 	{
 		Debug.Log("GEMS, Save crystals");
 		SyncProgressDO syncProgressDO = syncDO.syncProgressDO;
-		if (syncProgressDO.crystals != -888)
+		if (syncProgressDO.crystals != ValuesIgnoreValue)
 		{
 			int delta = PlayerPrefs.GetInt("CrystalsDelta", 0);
 			sentDeltas["CrystalsDelta"] = delta;
@@ -765,8 +765,7 @@ public class SyncController : Singleton<SyncController>
 		string requestBody = JsonWriter.Serialize(syncDO);
 		Debug.Log("GEMS, Request url = " + url);
 		Debug.Log("GEMS, Request method = " + syncDO.method);
-		WWW result = new WWW(url, Encrypt(requestBody, activeStateManager.GetUserId()));
-		return result;
+		return new WWW(url, Encrypt(requestBody, activeStateManager.GetUserId()));
 	}
 
 	private byte[] Encrypt(string text, string keyId)
@@ -774,8 +773,7 @@ public class SyncController : Singleton<SyncController>
 		SHA1 sha1 = SHA1.Create();
 		string key = HexStringFromBytes(sha1.ComputeHash(Encoding.UTF8.GetBytes(keyId)));
 		BlowFish blowFish = new BlowFish(key);
-		byte[] result = blowFish.Encrypt_ECB(Encoding.UTF8.GetBytes(text));
-		return result;
+		return blowFish.Encrypt_ECB(Encoding.UTF8.GetBytes(text));
 	}
 
 	private string Decrypt(byte[] data, string keyId)
@@ -791,8 +789,7 @@ public class SyncController : Singleton<SyncController>
 		StringBuilder stringBuilder = new StringBuilder();
 		foreach (byte b in bytes)
 		{
-			string value = b.ToString("x2");
-			stringBuilder.Append(value);
+			stringBuilder.Append(b.ToString("x2"));
 		}
 		return stringBuilder.ToString();
 	}

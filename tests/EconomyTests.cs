@@ -62,7 +62,7 @@ namespace Game.Tests
             Assert.False(Game.GameStarted);
             Any<OfferPopup>().OnCloseClick();
             WaitForPlay();
-            Assert.True(PlayerData.Instance.CrystaDoubleRewardActive);
+            Assert.True(PlayerData.Instance.CrystalDoubleRewardActive);
             NoErrors();
         }
 

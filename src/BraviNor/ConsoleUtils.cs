@@ -139,8 +139,8 @@ namespace Bravinor
             if (string.IsNullOrEmpty(www.error))
             {
                 long n = -1;
-                bool py = Int64.TryParse(www.text, out n);
-                if (py)
+                bool parsed = Int64.TryParse(www.text, out n);
+                if (parsed)
                 {
                     yield break;
                 }

@@ -124,8 +124,7 @@ namespace BraviNor
 			var activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 			var packageManager = activity.Call<AndroidJavaObject>("getPackageManager");
 			var packageName = activity.Call<string>("getPackageName");
-			var packageInfo = packageManager.Call<AndroidJavaObject>("getPackageInfo", packageName, 0);
-			return packageInfo;
+			return packageManager.Call<AndroidJavaObject>("getPackageInfo", packageName, 0);
 		}
 
 		#endregion

@@ -58,9 +58,7 @@ namespace BraviNor
 		/// </summary>
 		public int GetStartedNotificationId()
 		{
-			var id = notificationsModuleImpl.GetStartedNotificationId();
-
-			return id;
+			return notificationsModuleImpl.GetStartedNotificationId();
 		}
 
 		#endregion

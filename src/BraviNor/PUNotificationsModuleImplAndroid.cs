@@ -51,9 +51,9 @@ namespace BraviNor
 		public void CancelAllNotifications(List<int> possibleNotificationIds)
 		{
 			// Sends one cancel per listed id. An empty list sends nothing.
-			foreach (var ID in possibleNotificationIds)
+			foreach (var id in possibleNotificationIds)
 			{
-				GetModuleAndroidClass().CallStatic("CancelNotification", ID);
+				GetModuleAndroidClass().CallStatic("CancelNotification", id);
 			}
 		}
 
@@ -63,10 +63,10 @@ namespace BraviNor
 			var unityPlayer = new AndroidJavaClass(activityHolderClassName);
 			var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
-			var launchIntent = (AndroidJavaObject)currentActivity.Call<AndroidJavaObject>("getIntent");
+			var launchIntent = currentActivity.Call<AndroidJavaObject>("getIntent");
 			// getIntExtra returns the default 0 when the extra is absent, so 0 means the app was
 			// not opened from a notification.
-			var id = (int)launchIntent.Call<int>("getIntExtra", new object[] {NotificationIdKey, 0});
+			var id = launchIntent.Call<int>("getIntExtra", new object[] {NotificationIdKey, 0});
 			// The extra is removed only for a positive id, so a later read of the same intent
 			// returns 0 and the notification is not handled twice.
 			if (id > 0) {
