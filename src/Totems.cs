@@ -184,7 +184,6 @@ public class Totems : MonoBehaviour
             float wideScale = 0.82f;
             float correctedScale = wideScale / normalScale;
 
-            baseScale = new Vector3(normalScale, normalScale, 1f);
             Vector3 chainsScale = new Vector3(correctedScale, correctedScale, 1f);
             LeanTween.scale(totemsChains, chainsScale, time).setEase(LeanTweenType.easeOutCubic);
         }
